@@ -1,0 +1,66 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace BriroTor.Ui.Primitives.Actions;
+
+/// <summary>
+/// A quiet text action (DS §1.4): a green underlined link, a plain button so a handler, not a
+/// navigation, answers a click.
+/// </summary>
+/// <remarks>
+/// <see cref="External"/> adds the outward icon; <see cref="Dropdown"/> the chevron.
+/// Captured attributes land on the button (e.g. <c>id</c> for <c>aria-describedby</c>).
+/// </remarks>
+public sealed class Link : ComponentBase
+{
+    /// <summary>Gives the link an outward icon, indicating it leaves the app (DS §1.4).</summary>
+    [Parameter]
+    public bool External { get; set; }
+
+    /// <summary>Gives the link a chevron down, indicating it opens a choice (DS §1.4).</summary>
+    [Parameter]
+    public bool Dropdown { get; set; }
+
+    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    [Parameter(CaptureUnmatchedValues = true)]
+    public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
+
+    /// <summary>Fires on click (DS §1.4).</summary>
+    [Parameter]
+    public EventCallback OnClick { get; set; }
+
+    /// <summary>The link's label.</summary>
+    [Parameter]
+    public RenderFragment? ChildContent { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        __builder.OpenElement(0, "button");
+        // Spread before the fixed attributes, so a caller's type, class or onclick is overridden
+        // by the ones below.
+        __builder.AddMultipleAttributes(1, AdditionalAttributes);
+        __builder.AddAttribute(2, "type", "button");
+        // A false flag contributes null, leaving only extra spaces in the class list, e.g. "link
+        // " when neither is set.
+        __builder.AddAttribute(3, "class", "link " + (External ? "link-external" : null) + " " + (Dropdown ? "link-dropdown" : null));
+        __builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+        // With both flags set only the outward icon shows; External wins the icon choice.
+        if (External || Dropdown)
+        {
+            __builder.OpenElement(5, "span");
+            __builder.AddAttribute(6, "class", "link-label");
+            __builder.AddContent(7, ChildContent);
+            __builder.CloseElement();
+            __builder.AddMarkupContent(8, "\n        ");
+            __builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(9);
+            __builder.AddComponentParameter(10, "Name", External ? "general/externalLink" : "general/chevronDown");
+            __builder.CloseComponent();
+        }
+        else
+        {
+            __builder.AddContent(11, ChildContent);
+        }
+        __builder.CloseElement();
+    }
+}

@@ -1,0 +1,13 @@
+global using System;
+global using System.Collections.Generic;
+global using System.Linq;
+global using Microsoft.AspNetCore.Components;
+global using Microsoft.AspNetCore.Components.Web;
+global using Microsoft.JSInterop;
+global using Jalronor.Sdk.Desktop;
+global using Jalronor.Sdk.ApiClient;
+global using BriroTor.Ui.Components.Overlays;
+global using Jalronor.Sdk.Application.Dispatching;
+global using Jalronor.Sdk.Identity.Contracts;
+global using Microsoft.Extensions.Localization;
+global using Microsoft.AspNetCore.Components.Rendering;
