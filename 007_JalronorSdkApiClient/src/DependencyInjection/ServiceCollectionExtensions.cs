@@ -368,7 +368,7 @@ public static class ServiceCollectionExtensions
         return new RefitSettings
         {
             ContentSerializer = new SystemTextJsonContentSerializer(ApiClientSerialization.Json),
-            UrlResolution = UrlResolutionMode.LeaveAsIs,
+            UrlResolution = UrlResolutionMode.Rfc3986,
         };
     }
 

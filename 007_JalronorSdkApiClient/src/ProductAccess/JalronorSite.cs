@@ -84,7 +84,7 @@ public sealed class JalronorSite
     /// </summary>
     /// <param name="cancellationToken">Forwarded to the browser launch.</param>
     /// <returns>The task.</returns>
-    public Task SignUpAsync(CancellationToken cancellationToken) =>
+    public Task SignUpAsync(CancellationToken cancellationToken = default) =>
         OpenAsync(SignUpPage, cancellationToken);
 
     /// <summary>
@@ -92,7 +92,7 @@ public sealed class JalronorSite
     /// </summary>
     /// <param name="cancellationToken">Forwarded to the browser launch.</param>
     /// <returns>The task.</returns>
-    public Task ForgotPasswordAsync(CancellationToken cancellationToken) =>
+    public Task ForgotPasswordAsync(CancellationToken cancellationToken = default) =>
         OpenAsync(ForgotPasswordPage, cancellationToken);
 
     /// <summary>
@@ -100,7 +100,7 @@ public sealed class JalronorSite
     /// </summary>
     /// <param name="cancellationToken">Forwarded to the browser launch.</param>
     /// <returns>The task.</returns>
-    public Task SubscriptionAsync(CancellationToken cancellationToken) =>
+    public Task SubscriptionAsync(CancellationToken cancellationToken = default) =>
         OpenAsync(SubscriptionPage, cancellationToken);
 
     /// <summary>

@@ -94,7 +94,7 @@ public sealed class ProductAccess
         ?? false;
 
     /// <summary>reads the session and decides the standing, so every screen asks the same question in the same order</summary>
-    public async Task<ProductStanding> StandingAsync(CancellationToken cancellationToken)
+    public async Task<ProductStanding> StandingAsync(CancellationToken cancellationToken = default)
     {
         ApiSession? session = await _sessions.ReadAsync(cancellationToken).ConfigureAwait(false);
         // with no stored session the API is not asked, and only the person and plan are dropped;
@@ -112,7 +112,7 @@ public sealed class ProductAccess
     }
 
     /// <summary>clears what the product kept and decides the standing again without signing out</summary>
-    public async Task<ProductStanding> CheckAgainAsync(CancellationToken cancellationToken)
+    public async Task<ProductStanding> CheckAgainAsync(CancellationToken cancellationToken = default)
     {
         // the stored session is not read here, and SessionEnded keeps its last value
         await ForgetWhatWasKeptAsync(cancellationToken).ConfigureAwait(false);
@@ -123,7 +123,7 @@ public sealed class ProductAccess
     }
 
     /// <summary>signs in on the credential given, clearing what the product kept of any earlier session</summary>
-    public async Task<ProductAnswer> SignInAsync(SignInRequest request, CancellationToken cancellationToken)
+    public async Task<ProductAnswer> SignInAsync(SignInRequest request, CancellationToken cancellationToken = default)
     {
         ArgumentNullException.ThrowIfNull(request);
 
@@ -149,7 +149,7 @@ public sealed class ProductAccess
     }
 
     /// <summary>asks for the verification mail to be sent again</summary>
-    public async Task<ProductAnswer> ResendVerificationAsync(CancellationToken cancellationToken)
+    public async Task<ProductAnswer> ResendVerificationAsync(CancellationToken cancellationToken = default)
     {
         ApiResult<EmailVerificationResponse> result = await _identity.ResendEmailVerificationAsync(cancellationToken).ConfigureAwait(false);
         return result.IsSuccess
@@ -158,7 +158,7 @@ public sealed class ProductAccess
     }
 
     /// <summary>signs out and forgets who was in</summary>
-    public async Task SignOutAsync(CancellationToken cancellationToken)
+    public async Task SignOutAsync(CancellationToken cancellationToken = default)
     {
         // the API's answer is not checked; local state is dropped once the call returns, and stays
         // as it was if it throws
@@ -201,10 +201,10 @@ public sealed class ProductAccess
 
             Enter(me.Value, null);
             // only the exact not-verified code asks for verification; every other refusal becomes
-            // CannotVerify
+            // NoPlan
             return string.Equals(tenant.Problem?.Code, NotVerifiedCode, StringComparison.Ordinal)
-                ? ProductStanding.NotVerified
-                : ProductStanding.CannotVerify;
+                ? ProductStanding.Unverified
+                : ProductStanding.NoPlan;
         }
 
         // not being entitled still enters the person and plan, so the view can name who lacks the
@@ -212,7 +212,7 @@ public sealed class ProductAccess
         bool entitled = await _entitlements.HasFeatureAsync(_product.Feature, cancellationToken).ConfigureAwait(false);
         // the plan is null when the tenant holds none for this product
         Enter(me.Value, tenant.Value?.PlanOf(_product.Product)?.PlanId);
-        return entitled ? ProductStanding.Entitled : ProductStanding.CannotVerify;
+        return entitled ? ProductStanding.Granted : ProductStanding.NoPlan;
     }
 
     private async Task<ProductStanding> EndedAsync(CancellationToken cancellationToken)
@@ -253,7 +253,7 @@ public sealed class ProductAccess
         {
             Standing = Standing,
             Refusal = IsOutOfReach(problem)
-                ? ProductRefusal.CannotReach
+                ? ProductRefusal.Unreachable
                 : string.Equals(problem?.Code, InvalidCredentialCode, StringComparison.Ordinal)
                     ? ProductRefusal.InvalidCredential
                     : ProductRefusal.Refused,

@@ -34,7 +34,7 @@ public static class ProductAccessServiceCollectionExtensions
         ArgumentException.ThrowIfNullOrWhiteSpace(feature);
         ArgumentNullException.ThrowIfNull(sessionStore);
 
-        services.AddApiClient(configuration, [], sessionStore: sessionStore);
+        services.AddApiClient(configuration, [], sessionStore: sessionStore, identity: true, entitlements: true);
 
         // set from the arguments, not bound from configuration; calling this again adds another
         // configure step, so the last call's values win

@@ -12,5 +12,5 @@ public enum ProductStanding
     Unverified,
     /// <summary>The service could not be reached; the held sign-in is left standing and the next load tries again.</summary>
     Unreachable,
-    Entitled,
+    Granted,
 }

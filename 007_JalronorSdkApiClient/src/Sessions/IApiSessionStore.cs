@@ -10,7 +10,7 @@ namespace Jalronor.Sdk.ApiClient.Sessions;
 /// </summary>
 public interface IApiSessionStore
 {
-    ValueTask<ApiSession> ReadAsync(CancellationToken cancellationToken);
+    ValueTask<ApiSession?> ReadAsync(CancellationToken cancellationToken);
 
     /// <summary>
     /// Callers obtain the credential elsewhere and store it here; reads return what was last
