@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalronor.Sdk.Composition.Options;
 using Jalronor.Sdk.Composition.Settings;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;

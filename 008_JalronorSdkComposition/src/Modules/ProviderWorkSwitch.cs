@@ -4,6 +4,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
+using Jalronor.Sdk.Composition.Validation;
 
 namespace Jalronor.Sdk.Composition.Modules;
 
@@ -53,7 +54,7 @@ internal sealed class ProviderWorkSwitch : IHostedService, IDisposable
     public async Task StartAsync(CancellationToken cancellationToken)
     {
         // A change is followed without waiting for it; the choice is read when the move is made.
-        _listening = _selection.Choice.OnChange((_, name) =>
+        _listening = _selection.Choice.OnChange((choice, name) =>
         {
             if (string.Equals(name, _selection.HostName, StringComparison.Ordinal))
             {

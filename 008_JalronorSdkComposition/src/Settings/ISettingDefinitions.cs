@@ -16,7 +16,7 @@ public interface ISettingDefinitions
     IReadOnlyList<string> Excluded => [];
 
     /// <summary>The definition declared under the given key.</summary>
-    SettingDefinition Find(string key);
+    SettingDefinition? Find(string key);
 
     /// <summary>
     /// Whether the key is excluded, either by name or because it lies beneath an excluded section,
