@@ -25,7 +25,7 @@ public static class ServiceCollectionExtensions
         if (!Enum.IsDefined(onMacCatalyst))
             throw new ArgumentOutOfRangeException(nameof(onMacCatalyst), onMacCatalyst, "Not a folder of data of macOS.");
 
-        services.AddDesktopHostKind(DesktopHostKind.Maui);
+        services.AddDesktopHostKind(DesktopHostKind.Machine);
         // Registered so MauiSecretStore's ISecureStorage dependency resolves through the
         // container.
         services.AddSingleton(SecureStorage.Default);

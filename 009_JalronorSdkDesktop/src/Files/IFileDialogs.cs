@@ -7,7 +7,7 @@ public interface IFileDialogs
 {
   /// <summary>  A file the person working on the machine chooses to be opened; the path to it, or `null` if the person cancels.  </summary>
   /// <param name="kinds">The kinds of the files the person may choose among.</param>
-  Task<string?> OpenAsync(IReadOnlyList<FileKind> kinds, CancellationToken cancellationToken);
+  Task<string?> OpenAsync(IReadOnlyList<FileKind> kinds, CancellationToken cancellationToken = default);
 
   /// <summary>  The path a file is saved at, `null` if the person cancels.  </summary>
   /// <param name="suggestedName">The name offered for the file.</param>

@@ -7,5 +7,5 @@ public interface IExternalLinks
   ///   Hands the link to the machine so it opens it outside the app, in the browser or the mail
   ///   client the machine itself brings.
   /// </summary>
-  Task OpenAsync(Uri address, CancellationToken cancellationToken);
+  Task OpenAsync(Uri address, CancellationToken cancellationToken = default);
 }

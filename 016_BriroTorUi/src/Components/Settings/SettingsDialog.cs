@@ -87,7 +87,7 @@ public sealed class SettingsDialog : ComponentBase, IDisposable {
     [Inject] private DesktopHostKind Host { get; set; }
 
     /// <summary>The reason there is no channel to choose here, or nothing, where there can be one to choose.</summary>
-    private string? UnavailableInTheDemo => Host != DesktopHostKind.Web ? null : Text["Settings_UnavailableInTheDemo"];
+    private string? UnavailableInTheDemo => Host != DesktopHostKind.Browser ? null : Text["Settings_UnavailableInTheDemo"];
 
     private IReadOnlyList<DropdownOption> TheThemes => [
         new DropdownOption { Key = TheSystem, Text = Text["Settings_ThemeSystem"] },

@@ -228,7 +228,7 @@ public sealed partial class ConnectionDialog : ComponentBase
     [Inject] private DesktopHostKind Host { get; set; }
 
     // Why a feature that needs this machine is off in the demo build; null in every other build.
-    private string UnavailableInTheDemo => Host == DesktopHostKind.Demo
+    private string UnavailableInTheDemo => Host == DesktopHostKind.Preview
         ? Text["Connection_UnavailableInTheDemo"].Value
         : null;
 

@@ -169,7 +169,7 @@ public sealed partial class WelcomeScreen : ComponentBase, IAsyncDisposable
 
     /// <summary>Why the demo cannot do this, when it can't.</summary>
     private string? UnavailableInTheDemo =>
-        Host == DesktopHostKind.Demo ? Text["Welcome_UnavailableInTheDemo"].Value : null;
+        Host == DesktopHostKind.Preview ? Text["Welcome_UnavailableInTheDemo"].Value : null;
 
     private ElementReference _screen;
 
