@@ -249,7 +249,7 @@ public sealed record ReadRequest
                 Start.Page + 1,
                 Start.Backward,
                 reached,
-                Start.Ends ?? spans.ToDictionary(span => span.Partition, span => span.To),
+                Start.Kind == ReadStartKind.Continue ? Start.Ends : spans.ToDictionary(span => span.Partition, span => span.To),
                 rests);
     }
 

@@ -228,4 +228,17 @@ public sealed partial record TopicSpec
 
         return null;
     }
+
+    /// <summary>
+    /// Whether <paramref name="name"/> is a setting a field of the form already gave: the retentions,
+    /// the cleanup policy and min.insync.replicas, each only when its field is filled.
+    /// </summary>
+    private static bool FilledByAField(string name, TopicOptions options) => name switch
+    {
+        RetentionMsName => options.RetentionMs is not null,
+        RetentionBytesName => options.RetentionBytes is not null,
+        CleanupPolicyName => options.Cleanup is not null,
+        MinInSyncName => options.MinInSyncReplicas is not null,
+        _ => false,
+    };
 }
