@@ -1,0 +1,64 @@
+using BriroTor.Ui.Primitives.Icons;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace BriroTor.Ui.Primitives.Inputs;
+
+/// <summary>
+/// A search box (DS §1.7): the magnifier and the text searched for, reported on every keystroke.
+/// <see cref="Flat"/> drops the border, for a box inside a toolbar or tool window.
+/// </summary>
+/// <remarks>Captured attributes land on the input (e.g. <c>aria-label</c>).</remarks>
+public sealed class SearchField : ComponentBase
+{
+    private ElementReference _input;
+
+    /// <summary>What is searched for.</summary>
+    [Parameter]
+    public string? Value { get; set; }
+
+    /// <summary>Fires on every keystroke with the whole text.</summary>
+    [Parameter]
+    public EventCallback<string> ValueChanged { get; set; }
+
+    [Parameter]
+    public string? Placeholder { get; set; }
+
+    /// <summary>Borderless, for a box set into a bar.</summary>
+    [Parameter]
+    public bool Flat { get; set; }
+
+    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    [Parameter(CaptureUnmatchedValues = true)]
+    public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
+
+    /// <summary>Moves the keyboard focus into the box; only valid after the first render.</summary>
+    public ValueTask FocusAsync() => _input.FocusAsync();
+
+    private Task TypeAsync(ChangeEventArgs typed) =>
+        ValueChanged.InvokeAsync(typed.Value?.ToString() ?? string.Empty);
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        __builder.OpenElement(0, "div");
+        __builder.AddAttribute(1, "class", "search-field " + (Flat ? "search-field-flat" : null));
+
+        __builder.OpenComponent<Icon>(2);
+        __builder.AddComponentParameter(3, "Name", "general/search");
+        __builder.CloseComponent();
+
+        __builder.OpenElement(4, "input");
+        __builder.AddMultipleAttributes(5, AdditionalAttributes);
+        __builder.AddAttribute(6, "type", "search");
+        __builder.AddAttribute(7, "role", "searchbox");
+        __builder.AddAttribute(8, "class", "search-field-input");
+        __builder.AddAttribute(9, "value", Value);
+        __builder.AddAttribute(10, "placeholder", Placeholder);
+        __builder.AddAttribute(11, "spellcheck", "false");
+        __builder.AddAttribute(12, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
+        __builder.AddElementReferenceCapture(13, input => _input = input);
+        __builder.CloseElement();
+
+        __builder.CloseElement();
+    }
+}
