@@ -12,5 +12,5 @@ public interface IRequestOrigin
     /// The online origin (scheme, host, port) the request targets. Path and
     /// query remain relative and request-owned.
     /// </summary>
-    System.Uri Origin { get; }
+    System.Uri? Origin { get; }
 }
