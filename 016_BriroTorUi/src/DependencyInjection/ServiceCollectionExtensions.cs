@@ -3,7 +3,6 @@ using Jalronor.Sdk.Composition.Time;
 using Jalronor.Sdk.Entitlements.Contracts;
 using BriroTor.Contracts.Entitlements;
 using BriroTor.Ui.Primitives.Icons;
-using BriroTor.Ui.Primitives.Views;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;

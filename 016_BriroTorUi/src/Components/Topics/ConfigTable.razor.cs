@@ -1,6 +1,5 @@
 using BriroTor.Contracts.Topics;
 using BriroTor.Ui.Components.Overlays;
-using BriroTor.Ui.Primitives.Buttons;
 using BriroTor.Ui.Primitives.Feedback;
 using BriroTor.Ui.Primitives.Inputs;
 using BriroTor.Ui.Primitives.Tables;

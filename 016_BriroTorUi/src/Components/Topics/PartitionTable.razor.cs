@@ -9,7 +9,6 @@ using BriroTor.Ui.Components.Overlays;
 using BriroTor.Ui.Primitives.Feedback;
 using BriroTor.Ui.Primitives.Icons;
 using BriroTor.Ui.Primitives.Tables;
-using BriroTor.Ui.Resources;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

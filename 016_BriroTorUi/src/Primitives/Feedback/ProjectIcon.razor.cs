@@ -1,4 +1,3 @@
-using BriroTor.Contracts.Projects;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

@@ -1,12 +1,10 @@
 namespace BriroTor.Ui.Screens.Cluster;
 
 using Jalronor.Sdk.Application.Dispatching;
-using Jalronor.Sdk.Desktop.Ui.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using BriroTor.Application.Topics;
 using BriroTor.Contracts.Clusters;
-using BriroTor.Contracts.Providers;
 using BriroTor.Contracts.Topics;
 using BriroTor.Ui.Components.Connections;
 using BriroTor.Ui.Components.Feedback;

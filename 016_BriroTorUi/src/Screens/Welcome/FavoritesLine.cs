@@ -1,6 +1,3 @@
-using BriroTor.Ui.Compound.VirtualList;
-using BriroTor.Ui.Routing;
-
 namespace BriroTor.Ui.Screens.Welcome;
 
 /// <summary>
