@@ -30,7 +30,7 @@ public static class PageTheme
 
 			// Header-only theme: light CSS variables, with the color-only
 			// .garvotec-header override scoped to this root only.
-			ThemePreference.LightHeader => ["theme-light", "theme-light-header"],
+			ThemePreference.LightWithLightHeader => ["theme-light", "theme-light-header"],
 
 			_ => []
 		};

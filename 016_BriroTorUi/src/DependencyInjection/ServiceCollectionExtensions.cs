@@ -49,7 +49,7 @@ public static class ServiceCollectionExtensions
     }
 
     /// <summary>
-    /// Registers the account surface through the SDK's product access, entitled by the sync feature.
+    /// Registers the account surface through the SDK's product access, entitled by the workbench feature.
     /// </summary>
     /// <param name="services">The service collection.</param>
     /// <param name="configuration">Configuration the product access reads.</param>
@@ -64,12 +64,12 @@ public static class ServiceCollectionExtensions
         ArgumentNullException.ThrowIfNull(configuration);
         ArgumentNullException.ThrowIfNull(sessionStore);
 
-        // The product key and the sync feature's entitlement name decide which access this session
+        // The product key and the workbench feature's entitlement name decide which access this session
         // is checked against.
         return services.AddProductAccess(
             configuration,
             Garvotec,
-            EntitlementNaming.Of(GarvotecFeature.Sync),
+            EntitlementNaming.Of(GarvotecFeature.Workbench),
             sessionStore);
     }
 

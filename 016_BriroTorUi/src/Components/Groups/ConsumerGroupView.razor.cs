@@ -103,5 +103,5 @@ public sealed partial class ConsumerGroupView : ComponentBase
     /// Denied never arrive here because the markup gives them their own banners.
     /// </summary>
     private string Why(ConsumerGroupRefusal refusal) =>
-        refusal.Reason == ConsumerGroupRefusalReason.Timeout ? Text["GroupView_TimedOut"] : Text["GroupView_Failed", refusal.Detail];
+        refusal.Reason == ConsumerGroupRefusalReason.TimedOut ? Text["GroupView_TimedOut"] : Text["GroupView_Failed", refusal.Detail];
 }

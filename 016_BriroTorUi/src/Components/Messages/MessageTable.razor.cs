@@ -329,7 +329,7 @@ public sealed class MessageTable : ComponentBase, IAsyncDisposable
   /// data.
   /// </summary>
   private static string? PayloadClass(PayloadView payload) =>
-    payload.Kind == PayloadViewKind.Value ? null : "message-table-secondary";
+    payload.Kind == PayloadViewKind.Text ? null : "message-table-secondary";
 
   /// <summary>
   /// Row ids use the position and the per-instance prefix, so two tables on one page never share an
@@ -360,8 +360,8 @@ public sealed class MessageTable : ComponentBase, IAsyncDisposable
 
   private string TimestampKindOf(MessageRow message) => message.TimestampKind switch
   {
-    MessageTimestampKind.CreateTime => Text["MessageTable_Created"],
-    MessageTimestampKind.LogAppendTime => Text["MessageTable_Logged"],
+    MessageTimestampKind.Created => Text["MessageTable_Created"],
+    MessageTimestampKind.Logged => Text["MessageTable_Logged"],
     _ => Text["MessageTable_Unavailable"],
   };
 

@@ -84,8 +84,8 @@ public sealed partial class MessageView : ComponentBase
     /// mistaken for the moment it was written.</summary>
     private string TimestampKindOf(MessageTimestampKind kind) => kind switch
     {
-        MessageTimestampKind.CreateTime => Text["MessageView_Created"],
-        MessageTimestampKind.LogAppendTime => Text["MessageView_Logged"],
+        MessageTimestampKind.Created => Text["MessageView_Created"],
+        MessageTimestampKind.Logged => Text["MessageView_Logged"],
         _ => Text["MessageView_Unavailable"],
     };
 

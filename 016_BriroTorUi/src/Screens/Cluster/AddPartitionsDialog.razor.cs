@@ -93,7 +93,7 @@ public sealed class AddPartitionsDialog : ComponentBase
 			{
 				BriroTor.Contracts.Topics.TopicRefusalReason.Internal =>
 					Text!["AddPartitionsDialog_Internal"].Value,
-				BriroTor.Contracts.Topics.TopicRefusalReason.UnknownTopic =>
+				BriroTor.Contracts.Topics.TopicRefusalReason.Gone =>
 					Text!["AddPartitionsDialog_Gone", Topic].Value,
 				BriroTor.Contracts.Topics.TopicRefusalReason.PolicyViolation =>
 					Text!["AddPartitionsDialog_PolicyViolation", _aboutNone.Detail].Value,

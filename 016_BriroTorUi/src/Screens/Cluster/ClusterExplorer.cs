@@ -864,7 +864,7 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
             await ForgetGroupAsync(group);
             await OnGroupDeleted.InvokeAsync(deletion);
         }
-        else if (answer.Refusal is { Reason: ConsumerGroupRefusalReason.NotEmpty })
+        else if (answer.Refusal is { Reason: ConsumerGroupRefusalReason.HasMembers })
         {
             Notifications.Fail(Text["Explorer_GroupHasMembers", group], null);
             await OnGroupChanged.InvokeAsync(deletion);

@@ -96,7 +96,7 @@ public sealed class MessageTab : ComponentBase, IDisposable
 
         // A Stopped refusal without a message keeps the message already shown, while the refusal
         // is still recorded.
-        if (answer.Message is null && answer.Refusal?.Reason is MessageRefusalReason.Stopped)
+        if (answer.Message is null && answer.Refusal?.Reason is MessageRefusalReason.TimedOut)
         {
             return;
         }

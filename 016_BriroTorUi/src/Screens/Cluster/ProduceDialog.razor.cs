@@ -71,9 +71,9 @@ public sealed class ProduceDialog : ComponentBase {
     // The refusal that names no field: the EXACT sentence, no focus move.
     private string? ClusterRefusal => _clusterRefusal is not { } refusal ? null
         : refusal.Reason switch {
-            ProduceRefusalReason.FieldTooLargeForTopic => Text["ProduceDialog_TooLargeForTopic", refusal.Detail].Value,
-            ProduceRefusalReason.TopicNoLongerExists => Text["ProduceDialog_TopicGone", Topic].Value,
-            ProduceRefusalReason.TopicAccessDenied => Text["ProduceDialog_Denied", Topic].Value,
+            ProduceRefusalReason.TooLarge => Text["ProduceDialog_TooLargeForTopic", refusal.Detail].Value,
+            ProduceRefusalReason.TopicGone => Text["ProduceDialog_TopicGone", Topic].Value,
+            ProduceRefusalReason.Denied => Text["ProduceDialog_Denied", Topic].Value,
             ProduceRefusalReason.TimedOut => Text["ProduceDialog_TimedOut"].Value,
             _ => Text["ProduceDialog_Failed", refusal.Detail].Value,
         };

@@ -293,7 +293,7 @@ public sealed partial class PurgeAlert : ComponentBase, IDisposable
     {
         if (refusal is not null)
         {
-            if (refusal.Reason == TopicDescriptionRefusalReason.Gone)
+            if (refusal.Reason == TopicDescriptionRefusalReason.TopicGone)
             {
                 return Text["PurgeAlert_Gone", Topic];
             }

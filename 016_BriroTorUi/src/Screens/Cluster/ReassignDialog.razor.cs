@@ -84,7 +84,7 @@ public sealed class ReassignDialog : ComponentBase
 
     /// <summary>Why this dialog could not reassign the topic in words, if it could not.</summary>
     private string? Refusal => _clusterRefusal is { } cluster ? RefusalMessage.Worded(Refusals, cluster)
-        : _aboutNone?.Reason == TopicRefusalReason.TopicNotFound ? Text["ReassignDialog_Gone", Topic]
+        : _aboutNone?.Reason == TopicRefusalReason.Gone ? Text["ReassignDialog_Gone", Topic]
         : _aboutNone is { } about ? Text["ReassignDialog_Refused", about.Detail]
         : null;
 
@@ -399,9 +399,9 @@ public sealed class ReassignDialog : ComponentBase
         // empty error.
         return refused?.Reason switch
         {
-            TopicRefusalReason.DuplicatedReplica => Text["ReassignDialog_Duplicated", refused.Detail].Value,
-            TopicRefusalReason.UnknownReplica => Text["ReassignDialog_Unknown", refused.Detail].Value,
-            TopicRefusalReason.EmptyReplicaSet => Text["ReassignDialog_Empty"].Value,
+            TopicRefusalReason.ReplicaDuplicated => Text["ReassignDialog_Duplicated", refused.Detail].Value,
+            TopicRefusalReason.BrokerUnknown => Text["ReassignDialog_Unknown", refused.Detail].Value,
+            TopicRefusalReason.ReplicasEmpty => Text["ReassignDialog_Empty"].Value,
             null => null,
             _ => Text["ReassignDialog_Refused", refused.Detail].Value
         };

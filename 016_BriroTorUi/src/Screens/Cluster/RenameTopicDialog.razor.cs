@@ -131,7 +131,7 @@ public sealed partial class RenameTopicDialog : IDisposable
 
     /// <summary>How much of the topic is across, by messages; a topic with no messages is nothing until the copy has ended and all of it after.</summary>
     private static double PartOf(CopyTopicProgress progress) =>
-        progress.Total is 0 ? progress.State is CopyState.Ended ? 1 : 0 : (double)progress.Copied / progress.Total;
+        progress.Total is 0 ? progress.State is CopyState.Copied ? 1 : 0 : (double)progress.Copied / progress.Total;
 
     /// <summary>With the grouping separators of the user's own culture.</summary>
     private static string Counted(long messages) => messages.ToString("N0", System.Globalization.CultureInfo.CurrentCulture);
@@ -151,10 +151,10 @@ public sealed partial class RenameTopicDialog : IDisposable
         null => null,
         TopicRefusalReason.NameRequired => Text["RenameTopicDialog_NameRequired"],
         TopicRefusalReason.NameTooLong => Text["RenameTopicDialog_NameTooLong"],
-        TopicRefusalReason.NameInvalidCharacters => Text["RenameTopicDialog_NameInvalid"],
+        TopicRefusalReason.NameInvalid => Text["RenameTopicDialog_NameInvalid"],
         TopicRefusalReason.NameReserved => Text["RenameTopicDialog_NameReserved"],
-        TopicRefusalReason.NameExists => Text["RenameTopicDialog_AlreadyExists", _name],
-        TopicRefusalReason.NameCollides => Text["RenameTopicDialog_Collides", _name, refusal.Detail],
+        TopicRefusalReason.AlreadyExists => Text["RenameTopicDialog_AlreadyExists", _name],
+        TopicRefusalReason.Collides => Text["RenameTopicDialog_Collides", _name, refusal.Detail],
         _ => refusal.Detail,
     };
 
@@ -170,7 +170,7 @@ public sealed partial class RenameTopicDialog : IDisposable
 
             switch (step.Refused)
             {
-                case { Reason: TopicRefusalReason.FindCancelled }:
+                case { Reason: TopicRefusalReason.Gone }:
                     return Text["RenameTopicDialog_Gone", Topic];
                 case { Reason: TopicRefusalReason.Internal }:
                     return Text["RenameTopicDialog_Internal"];
@@ -187,7 +187,7 @@ public sealed partial class RenameTopicDialog : IDisposable
     /// <summary>Why the topic could not be read, in words: gone, or the record's own detail while it has one.</summary>
     private string Why(TopicDescriptionRefusal? refusal) => refusal switch
     {
-        { Reason: TopicDescriptionRefusalReason.Gone } => Text["RenameTopicDialog_Gone", Topic],
+        { Reason: TopicDescriptionRefusalReason.TopicGone } => Text["RenameTopicDialog_Gone", Topic],
         { Detail: { Length: > 0 } detail } => detail,
         _ => null!,
     };
@@ -245,14 +245,14 @@ public sealed partial class RenameTopicDialog : IDisposable
             {
                 switch (step.State)
                 {
-                    case CopyState.Running:
+                    case CopyState.Copying:
                         _progress = step;
                         StateHasChanged();
                         break;
-                    case CopyState.Ended:
+                    case CopyState.Copied:
                         await EndedAsync(step);
                         return;
-                    case CopyState.Stopped:
+                    case CopyState.Refused:
                         // Refused before a single message had moved — no progress to show, so it is still this dialog's to show, on a field where it can be corrected.
                         if (_progress is null)
                         {

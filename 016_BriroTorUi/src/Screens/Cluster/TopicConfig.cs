@@ -281,24 +281,24 @@ public sealed class TopicConfig : ComponentBase, IDisposable
                 return RefusalMessage.Worded(Refusals, refusal);
             }
 
-            if (answer.Refused is { Reason: TopicRefusalReason.UnknownTopic })
+            if (answer.Refused is { Reason: TopicRefusalReason.Gone })
             {
                 return Text["TopicConfig_TopicGone", Topic];
             }
 
-            if (answer.Refused is { Reason: TopicRefusalReason.TopicIsReadOnly })
+            if (answer.Refused is { Reason: TopicRefusalReason.ConfigReadOnly })
             {
                 return Text["TopicConfig_ReadOnly"];
             }
 
-            if (answer.Refused is { Reason: TopicRefusalReason.TooLarge })
+            if (answer.Refused is { Reason: TopicRefusalReason.ConfigTooLong })
             {
                 return Text["TopicConfig_TooLong"];
             }
 
             // An invalid-config refusal shows the broker's own detail only when it has text. Empty
             // detail falls through to the general wording.
-            if (answer.Refused is { Reason: TopicRefusalReason.InvalidConfig, Detail.Length: > 0 } refused)
+            if (answer.Refused is { Reason: TopicRefusalReason.ConfigInvalid, Detail.Length: > 0 } refused)
             {
                 return refused.Detail;
             }
@@ -359,7 +359,7 @@ public sealed class TopicConfig : ComponentBase, IDisposable
                     banner.AddContent(27, Text["TopicConfig_Denied", Topic].Value)));
                 builder.CloseComponent();
             }
-            else if (refusal.Reason == TopicDescriptionRefusalReason.UnknownTopic)
+            else if (refusal.Reason == TopicDescriptionRefusalReason.TopicGone)
             {
                 builder.OpenComponent<Banner>(28);
                 builder.AddComponentParameter(29, "Kind", BannerKind.Error);

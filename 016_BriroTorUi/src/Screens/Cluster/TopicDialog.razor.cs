@@ -59,13 +59,13 @@ public sealed class TopicDialog : ComponentBase
     /// of a keyed log and both.
     /// </summary>
     private static readonly IReadOnlyList<TopicCleanup?> TheCleanups =
-        [null, TopicCleanup.Delete, TopicCleanup.Compact, TopicCleanup.Both];
+        [null, TopicCleanup.Delete, TopicCleanup.Compact, TopicCleanup.CompactAndDelete];
 
     /// <summary>
     /// The advanced settings, in the order they are shown.
     /// </summary>
     private static readonly TopicField[] TheAdvancedFields =
-        [TopicField.Retention, TopicField.RetentionBytes, TopicField.MinInSyncReplicas, TopicField.OtherConfigs];
+        [TopicField.RetentionMs, TopicField.RetentionBytes, TopicField.MinInSyncReplicas, TopicField.OtherConfigs];
 
     /// <summary>
     /// The prefix keying the controls to an element id unique to this dialog.
@@ -243,7 +243,7 @@ public sealed class TopicDialog : ComponentBase
         {
             TopicCleanup.Delete => Text["TopicDialog_CleanupDelete"],
             TopicCleanup.Compact => Text["TopicDialog_CleanupCompact"],
-            TopicCleanup.Both => Text["TopicDialog_CleanupBoth"],
+            TopicCleanup.CompactAndDelete => Text["TopicDialog_CleanupBoth"],
             _ => string.Empty
         }
         : string.Empty;
@@ -278,11 +278,11 @@ public sealed class TopicDialog : ComponentBase
             TopicRefusalReason.NameTooLong => Text["TopicDialog_NameTooLong"].Value,
             TopicRefusalReason.NameInvalid => Text["TopicDialog_NameInvalid"].Value,
             TopicRefusalReason.NameReserved => Text["TopicDialog_NameReserved"].Value,
-            TopicRefusalReason.NameAlreadyExists => Text["TopicDialog_AlreadyExists", _name].Value,
-            TopicRefusalReason.NameCollides => Text["TopicDialog_Collides", _name, refusal.Detail!].Value,
+            TopicRefusalReason.AlreadyExists => Text["TopicDialog_AlreadyExists", _name].Value,
+            TopicRefusalReason.Collides => Text["TopicDialog_Collides", _name, refusal.Detail!].Value,
             TopicRefusalReason.PartitionsOutOfRange => Text["TopicDialog_PartitionsOutOfRange"].Value,
             TopicRefusalReason.ReplicationOutOfRange => Text["TopicDialog_ReplicationOutOfRange", Brokers].Value,
-            TopicRefusalReason.ReplicationInvalid => Text["TopicDialog_InvalidReplicationFactor", refusal.Detail!].Value,
+            TopicRefusalReason.InvalidReplicationFactor => Text["TopicDialog_InvalidReplicationFactor", refusal.Detail!].Value,
             TopicRefusalReason.RetentionInvalid => Text["TopicDialog_RetentionInvalid"].Value,
             TopicRefusalReason.MinInSyncOutOfRange => Text["TopicDialog_MinInSyncOutOfRange", refusal.Detail!].Value,
             TopicRefusalReason.ConfigLineInvalid => Text["TopicDialog_ConfigLineInvalid", refusal.Detail!].Value,
@@ -321,7 +321,7 @@ public sealed class TopicDialog : ComponentBase
         TopicField.Name => _nameField?.FocusAsync() ?? Task.CompletedTask,
         TopicField.Partitions => _partitionsField?.FocusAsync() ?? Task.CompletedTask,
         TopicField.ReplicationFactor => _factorField?.FocusAsync() ?? Task.CompletedTask,
-        TopicField.Retention => _retentionField?.FocusAsync() ?? Task.CompletedTask,
+        TopicField.RetentionMs => _retentionField?.FocusAsync() ?? Task.CompletedTask,
         TopicField.RetentionBytes => _retentionBytesField?.FocusAsync() ?? Task.CompletedTask,
         TopicField.MinInSyncReplicas => _minInSyncField?.FocusAsync() ?? Task.CompletedTask,
         TopicField.OtherConfigs => _otherConfigsField?.FocusAsync() ?? Task.CompletedTask,
@@ -500,13 +500,13 @@ public sealed class TopicDialog : ComponentBase
                     input.OpenComponent<TextField>(61);
                     input.AddComponentParameter(62, "id", IdOf("retention"));
                     input.AddComponentParameter(63, "Value", _retention);
-                    input.AddComponentParameter(64, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(TopicField.Retention, value, typed => _retention = typed)));
+                    input.AddComponentParameter(64, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(TopicField.RetentionMs, value, typed => _retention = typed)));
                     input.AddComponentParameter(65, "Numeric", true);
                     // The count is disabled under the unlimited unit, whose value does not depend
                     // on it. The text is kept, so choosing a unit again restores it.
                     input.AddComponentParameter(66, "Disabled", _creating || _retentionUnit == Unlimited);
-                    input.AddComponentParameter(67, "Invalid", IsRefused(TopicField.Retention));
-                    input.AddComponentParameter(68, "Error", ErrorOf(TopicField.Retention));
+                    input.AddComponentParameter(67, "Invalid", IsRefused(TopicField.RetentionMs));
+                    input.AddComponentParameter(68, "Error", ErrorOf(TopicField.RetentionMs));
                     input.AddComponentReferenceCapture(69, component => _retentionField = (TextField)component);
                     input.CloseComponent();
 
@@ -516,7 +516,7 @@ public sealed class TopicDialog : ComponentBase
                     input.AddComponentParameter(73, "Value", _retentionUnit);
                     // Changing the unit drops the retention refusal like typing does, because the
                     // refusal was about the bound formed from the old unit.
-                    input.AddComponentParameter(74, "ValueChanged", EventCallback.Factory.Create<string>(this, unit => Type(TopicField.Retention, unit, chosen => _retentionUnit = chosen)));
+                    input.AddComponentParameter(74, "ValueChanged", EventCallback.Factory.Create<string>(this, unit => Type(TopicField.RetentionMs, unit, chosen => _retentionUnit = chosen)));
                     input.AddComponentParameter(75, "Disabled", _creating);
                     input.CloseComponent();
 

@@ -74,8 +74,8 @@ public sealed partial class ComponentSamples : ComponentBase
     /// Both the width and the limits start from the unmeasured explorer sizing. FitResizable
     /// replaces the limits once the splitter reports its area.
     /// </summary>
-    private int _resizableWidth = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Leftside).Default;
-    private ToolWindowLimits _resizableLimits = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Leftside);
+    private int _resizableWidth = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Left).Default;
+    private ToolWindowLimits _resizableLimits = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Left);
     private string ResizableId => Id + "-resizable-tool-window";
     /// <summary>
     /// Math.Clamp throws when its minimum is above its maximum, so the upper bound is raised to at
@@ -231,7 +231,7 @@ public sealed partial class ComponentSamples : ComponentBase
             Partition = 0,
             Offset = offset,
             Timestamp = new DateTimeOffset(2024, 1, 31, 14, 0, 0, TimeSpan.Zero).AddSeconds(offset),
-            TimestampKind = MessageTimestampKind.Producer,
+            TimestampKind = MessageTimestampKind.Created,
             Key = key,
             Headers =
             [
@@ -256,8 +256,8 @@ public sealed partial class ComponentSamples : ComponentBase
             Partition = partition,
             Offset = offset,
             Timestamp = new DateTimeOffset(2024, 1, 31, 14, 0, 0, TimeSpan.Zero).AddSeconds(offset),
-            TimestampKind = MessageTimestampKind.Producer,
-            Key = key.Length == 0 ? new PayloadView { Kind = PayloadViewKind.Absent, Summary = string.Empty } : new PayloadView { Kind = PayloadViewKind.Text, Summary = key },
+            TimestampKind = MessageTimestampKind.Created,
+            Key = key.Length == 0 ? new PayloadView { Kind = PayloadViewKind.Null, Summary = string.Empty } : new PayloadView { Kind = PayloadViewKind.Text, Summary = key },
             Value = new PayloadView { Kind = kind, Summary = value },
             Size = 0,
             SizeShown = size
@@ -353,11 +353,11 @@ public sealed partial class ComponentSamples : ComponentBase
 
     private void FitResizable(int area)
     {
-        var floor = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Leftside).Minimum;
+        var floor = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Left).Minimum;
         // The tool window may take the whole area except SampleRoomBeside, but never less than the
         // explorer minimum. An area of 600 gives a maximum of 440. A very narrow area falls back
         // to the minimum, so the maximum never drops below it.
-        _resizableLimits = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Leftside) with { Maximum = Math.Max(floor, area - SampleRoomBeside) };
+        _resizableLimits = ToolWindowSizing.ClusterExplorerUnmeasured(ExplorerSide.Left) with { Maximum = Math.Max(floor, area - SampleRoomBeside) };
     }
 
     private IReadOnlyList<DropdownOption> RetentionUnits =>
@@ -526,6 +526,6 @@ public sealed partial class ComponentSamples : ComponentBase
     [
         ("json", Detail(149, Body(BodyViewKind.Text, "k-149", "5 B"), Body(BodyViewKind.Json, SampleJson, "96 B"))),
         ("text", Detail(150, Body(BodyViewKind.Json, "{\n  \"id\": 150\n}", "10 B"), Body(BodyViewKind.Text, "pedido recebido\nàs 14:00", "25 B"))),
-        ("binary", Detail(151, Body(BodyViewKind.Absent, string.Empty, "0 B"), Body(BodyViewKind.Binary, "00000000  00 ff 10 4b 61 66 69 71                          ...Garvotec", "8 B")))
+        ("binary", Detail(151, Body(BodyViewKind.Null, string.Empty, "0 B"), Body(BodyViewKind.Binary, "00000000  00 ff 10 4b 61 66 69 71                          ...Garvotec", "8 B")))
     ];
 }

@@ -85,7 +85,7 @@ public sealed partial class ConnectionDialog : ComponentBase
         ConnectionField.SshUsername,
         ConnectionField.SshPassword,
         ConnectionField.SshKey,
-        ConnectionField.SshPassphrase
+        ConnectionField.SshKeyPassphrase
     ];
 
     private static readonly ConnectionProtocol[] TheProtocols =
@@ -495,7 +495,7 @@ public sealed partial class ConnectionDialog : ComponentBase
     {
         _region = string.Empty;
         _profile = string.Empty;
-        _refused.Remove(ConnectionField.AwsIamRegion);
+        _refused.Remove(ConnectionField.Region);
     }
 
     private void ForgetKerberos()
@@ -503,7 +503,7 @@ public sealed partial class ConnectionDialog : ComponentBase
         _serviceName = TheKafkaService;
         _principal = string.Empty;
         _keytab = string.Empty;
-        _refused.Remove(ConnectionField.KerberosKeytab);
+        _refused.Remove(ConnectionField.Keytab);
     }
 
     // The username and password are cast off when a mechanism that does not take them is chosen.
@@ -676,15 +676,15 @@ public sealed partial class ConnectionDialog : ComponentBase
         (ConnectionField.ClientSecret, _clientSecretField),
         (ConnectionField.Scope, _scopeField),
         (ConnectionField.Extensions, _extensionsField),
-        (ConnectionField.AwsIamRegion, _regionField),
-        (ConnectionField.KerberosKeytab, _keytabField),
+        (ConnectionField.Region, _regionField),
+        (ConnectionField.Keytab, _keytabField),
         (ConnectionField.SshHost, _sshHostField),
 
         (ConnectionField.SshPort, _sshPortField),
         (ConnectionField.SshUsername, _sshUsernameField),
         (ConnectionField.SshPassword, _sshPasswordField),
         (ConnectionField.SshKey, _sshKeyField),
-        (ConnectionField.SshPassphrase, _sshPassphraseField)
+        (ConnectionField.SshKeyPassphrase, _sshPassphraseField)
     };
 
     private void Fill()
@@ -922,7 +922,7 @@ public sealed partial class ConnectionDialog : ComponentBase
 
             // An unrecognised host key stops the check before the broker is asked anything, and
             // is asked about rather than pressed past; the check runs again once it is trusted.
-            if (answer.Refusal is { Reason: ClusterRefusalReason.HostKeyUntrusted, HostKey: { } host })
+            if (answer.Refusal is { Reason: ClusterRefusalReason.SshHostUnknown, HostKey: { } host })
             {
                 // An untrusted key returns before _tested is set, so the footer shows no result
                 // while the question is open. Trusting the key runs TestAsync again with the
@@ -1443,10 +1443,10 @@ public sealed partial class ConnectionDialog : ComponentBase
                     box.OpenComponent<TextField>(285);
                     box.AddComponentParameter(286, "id", IdOf("region"));
                     box.AddComponentParameter(287, "Value", _region);
-                    box.AddComponentParameter(288, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(ConnectionField.AwsIamRegion, value, typed => _region = typed)));
+                    box.AddComponentParameter(288, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(ConnectionField.Region, value, typed => _region = typed)));
                     box.AddComponentParameter(289, "Monospace", true);
-                    box.AddComponentParameter(290, "Invalid", IsRefused(ConnectionField.AwsIamRegion));
-                    box.AddComponentParameter(291, "Error", ErrorOf(ConnectionField.AwsIamRegion));
+                    box.AddComponentParameter(290, "Invalid", IsRefused(ConnectionField.Region));
+                    box.AddComponentParameter(291, "Error", ErrorOf(ConnectionField.Region));
                     box.AddComponentReferenceCapture(292, reference => _regionField = (TextField)reference);
                     box.CloseComponent();
                 }));
@@ -1505,14 +1505,14 @@ public sealed partial class ConnectionDialog : ComponentBase
                         box.OpenComponent<TextField>(325);
                         box.AddComponentParameter(326, "id", IdOf("keytab"));
                         box.AddComponentParameter(327, "Value", _keytab);
-                        box.AddComponentParameter(328, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(ConnectionField.KerberosKeytab, value, typed => _keytab = typed)));
+                        box.AddComponentParameter(328, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Type(ConnectionField.Keytab, value, typed => _keytab = typed)));
                         box.AddComponentParameter(329, "Monospace", true);
                         box.AddComponentParameter(330, "InlineIcon", "inline/browse");
                         box.AddComponentParameter(331, "InlineIconLabel", Text["Connection_Browse"].Value);
                         box.AddComponentParameter(332, "InlineIconUnavailable", UnavailableInTheDemo);
-                        box.AddComponentParameter(333, "OnInlineIcon", EventCallback.Factory.Create(this, () => BrowseAsync(ConnectionField.KerberosKeytab, TheKeytabKinds, picked => _keytab = picked)));
-                        box.AddComponentParameter(334, "Invalid", IsRefused(ConnectionField.KerberosKeytab));
-                        box.AddComponentParameter(335, "Error", ErrorOf(ConnectionField.KerberosKeytab));
+                        box.AddComponentParameter(333, "OnInlineIcon", EventCallback.Factory.Create(this, () => BrowseAsync(ConnectionField.Keytab, TheKeytabKinds, picked => _keytab = picked)));
+                        box.AddComponentParameter(334, "Invalid", IsRefused(ConnectionField.Keytab));
+                        box.AddComponentParameter(335, "Error", ErrorOf(ConnectionField.Keytab));
                         box.AddComponentReferenceCapture(336, reference => _keytabField = (TextField)reference);
                         box.CloseComponent();
                     }));

@@ -95,10 +95,10 @@ public sealed partial class FolderDialog : ComponentBase
         // nothing.
         return refusal switch
         {
-            OrganizeRefusalReason.Empty => Text["Folder_Required"].Value,
-            OrganizeRefusalReason.TooLong => Text["Folder_TooLong"].Value,
-            OrganizeRefusalReason.HasSlash => Text["Folder_HasSlash"].Value,
-            OrganizeRefusalReason.Taken => Text["Folder_Taken"].Value,
+            OrganizeRefusalReason.FolderRequired => Text["Folder_Required"].Value,
+            OrganizeRefusalReason.FolderTooLong => Text["Folder_TooLong"].Value,
+            OrganizeRefusalReason.FolderHasSlash => Text["Folder_HasSlash"].Value,
+            OrganizeRefusalReason.FolderTaken => Text["Folder_Taken"].Value,
             null => null,
             _ => throw new ArgumentOutOfRangeException(nameof(refusal), refusal, "The refusal is not one of the name of a folder.")
         };

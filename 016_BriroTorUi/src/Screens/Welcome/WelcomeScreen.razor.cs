@@ -610,7 +610,7 @@ public sealed partial class WelcomeScreen : ComponentBase, IAsyncDisposable
         // the store now holds.
         var answer = await Dispatcher.SendAsync(command, _leaving.Token);
         _listed = await Dispatcher.QueryAsync(new ListSavedConnections(), _leaving.Token);
-        _gone = answer.Refusal == OrganizeRefusalReason.Gone;
+        _gone = answer.Refusal == OrganizeRefusalReason.ConnectionGone;
         Reveal(id);
         _focusList = true;
         _reveal = true;
@@ -659,14 +659,14 @@ public sealed partial class WelcomeScreen : ComponentBase, IAsyncDisposable
             ? await Dispatcher.SendAsync(new MoveConnectionToFolder(id, name), _leaving.Token)
             : await Dispatcher.SendAsync(new RenameFolder(renaming!, name), _leaving.Token);
         // Gone isn't a dialog error. The dialog closes and the list's banner tells it instead.
-        if (answer.Refusal is { } reason and not OrganizeRefusalReason.Gone)
+        if (answer.Refusal is { } reason and not OrganizeRefusalReason.ConnectionGone)
         {
             return reason;
         }
 
         CloseFolderDialog();
         _listed = await Dispatcher.QueryAsync(new ListSavedConnections(), _leaving.Token);
-        _gone = answer.Refusal == OrganizeRefusalReason.Gone;
+        _gone = answer.Refusal == OrganizeRefusalReason.ConnectionGone;
         // The search is cleared so the moved row or renamed folder can't be hidden by a filter.
         _search = string.Empty;
         _focusList = true;
@@ -786,7 +786,7 @@ public sealed partial class WelcomeScreen : ComponentBase, IAsyncDisposable
 
             // An unknown host key is asked about rather than shown as a failure. TrustAsync opens
             // again once the key is trusted.
-            if (opened.Refusal is { Reason: ClusterRefusalReason.UntrustedHost, HostKey: { } key })
+            if (opened.Refusal is { Reason: ClusterRefusalReason.SshHostUnknown, HostKey: { } key })
             {
                 _asked = (id, key);
                 return;
