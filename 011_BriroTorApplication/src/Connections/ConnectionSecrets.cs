@@ -56,7 +56,7 @@ public static class ConnectionSecrets
         {
             ConnectionSecret.Password => PasswordOf(id),
             ConnectionSecret.KeyPassword => KeyPasswordOf(id),
-            ConnectionSecret.OAuthClientSecret => OAuthClientSecretOf(id),
+            ConnectionSecret.ClientSecret => OAuthClientSecretOf(id),
             ConnectionSecret.SshPassword => SshPasswordOf(id),
             ConnectionSecret.SshKeyPassphrase => SshKeyPassphraseOf(id),
             _ => throw new ArgumentOutOfRangeException(nameof(secret), secret, "The secret is not one Garvotec knows."),

@@ -31,9 +31,9 @@ internal static class ConnectionTranslation
             Protocol = connection.Security.Protocol switch
             {
                 SecurityProtocol.Plaintext => ConnectionProtocol.Plaintext,
-                SecurityProtocol.Tls => ConnectionProtocol.Tls,
+                SecurityProtocol.Ssl => ConnectionProtocol.Ssl,
                 SecurityProtocol.SaslPlaintext => ConnectionProtocol.SaslPlaintext,
-                SecurityProtocol.SaslTls => ConnectionProtocol.SaslTls,
+                SecurityProtocol.SaslSsl => ConnectionProtocol.SaslSsl,
                 _ => throw new ArgumentOutOfRangeException(
                     nameof(connection), connection.Security.Protocol,
                     "The protocol is not one Garvotec knows."),
@@ -46,7 +46,7 @@ internal static class ConnectionTranslation
                 SaslMechanism.ScramSha512 => ConnectionMechanism.ScramSha512,
                 SaslMechanism.OAuthBearer => ConnectionMechanism.OAuthBearer,
                 SaslMechanism.AwsMskIam => ConnectionMechanism.AwsMskIam,
-                SaslMechanism.Kerberos => ConnectionMechanism.Kerberos,
+                SaslMechanism.Gssapi => ConnectionMechanism.Gssapi,
                 _ => throw new ArgumentOutOfRangeException(
                     nameof(connection), connection.Security.Mechanism,
                     "The mechanism is not one Garvotec knows."),
@@ -72,8 +72,8 @@ internal static class ConnectionTranslation
         => [.. secrets.Select(secret => secret switch
         {
             ConnectionSecret.Password => ConnectionField.Password,
-            ConnectionSecret.KeystorePassword => ConnectionField.KeyPassword,
-            ConnectionSecret.OAuthClientSecret => ConnectionField.OAuthClientSecret,
+            ConnectionSecret.KeyPassword => ConnectionField.KeyPassword,
+            ConnectionSecret.ClientSecret => ConnectionField.ClientSecret,
             ConnectionSecret.SshPassword => ConnectionField.SshPassword,
             ConnectionSecret.SshKeyPassphrase => ConnectionField.SshKeyPassphrase,
             _ => throw new ArgumentOutOfRangeException(
@@ -90,9 +90,9 @@ internal static class ConnectionTranslation
         => protocol switch
         {
             ConnectionProtocol.Plaintext => SecurityProtocol.Plaintext,
-            ConnectionProtocol.Tls => SecurityProtocol.Tls,
+            ConnectionProtocol.Ssl => SecurityProtocol.Ssl,
             ConnectionProtocol.SaslPlaintext => SecurityProtocol.SaslPlaintext,
-            ConnectionProtocol.SaslTls => SecurityProtocol.SaslTls,
+            ConnectionProtocol.SaslSsl => SecurityProtocol.SaslSsl,
             _ => throw new ArgumentOutOfRangeException(
                 nameof(protocol), protocol,
                 "The protocol is not one Garvotec knows."),
@@ -113,7 +113,7 @@ internal static class ConnectionTranslation
             ConnectionMechanism.ScramSha512 => SaslMechanism.ScramSha512,
             ConnectionMechanism.OAuthBearer => SaslMechanism.OAuthBearer,
             ConnectionMechanism.AwsMskIam => SaslMechanism.AwsMskIam,
-            ConnectionMechanism.Kerberos => SaslMechanism.Kerberos,
+            ConnectionMechanism.Gssapi => SaslMechanism.Gssapi,
             _ => throw new ArgumentOutOfRangeException(
                 nameof(mechanism), mechanism,
                 "The mechanism is not one Garvotec knows."),
@@ -132,7 +132,7 @@ internal static class ConnectionTranslation
             Identity = tls?.Identity switch
             {
                 null or ConnectionIdentity.None => ClientIdentityKind.None,
-                ConnectionIdentity.CertificateAndKey => ClientIdentityKind.CertificateAndKey,
+                ConnectionIdentity.Pem => ClientIdentityKind.Pem,
                 ConnectionIdentity.Pkcs12 => ClientIdentityKind.Pkcs12,
                 _ => throw new ArgumentOutOfRangeException(
                     nameof(tls), tls!.Identity,
@@ -240,7 +240,7 @@ internal static class ConnectionTranslation
             Authentication = tunnel.Authentication switch
             {
                 ConnectionSshAuthentication.Password => SshAuthentication.Password,
-                ConnectionSshAuthentication.Key => SshAuthentication.Key,
+                ConnectionSshAuthentication.PrivateKey => SshAuthentication.PrivateKey,
                 _ => throw new ArgumentOutOfRangeException(
                     nameof(tunnel), tunnel.Authentication,
                     "The authentication is not one Garvotec knows."),
@@ -261,8 +261,8 @@ internal static class ConnectionTranslation
                 Host = tunnel.Host,
                 Port = tunnel.Port.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 Username = tunnel.Username,
-                Authentication = tunnel.Authentication == SshAuthentication.Key
-                    ? ConnectionSshAuthentication.Key
+                Authentication = tunnel.Authentication == SshAuthentication.PrivateKey
+                    ? ConnectionSshAuthentication.PrivateKey
                     : ConnectionSshAuthentication.Password,
                 KeyFile = tunnel.KeyFile,
                 HostKeyFingerprint = tunnel.HostKeyFingerprint,
@@ -278,7 +278,7 @@ internal static class ConnectionTranslation
                 PemClientIdentity pem => new ConnectionTls
                 {
                     CaFile = tls.CaFile,
-                    Identity = ConnectionIdentity.CertificateAndKey,
+                    Identity = ConnectionIdentity.Pem,
                     ClientCertificate = pem.CertificateFile,
                     ClientKey = pem.KeyFile,
                 },
@@ -340,7 +340,7 @@ internal static class ConnectionTranslation
         "garvotec.connections.client_id_required" =>
             On(ConnectionField.ClientId, ConnectionRefusalReason.ClientIdRequired),
         "garvotec.connections.client_secret_required" =>
-            On(ConnectionField.OAuthClientSecret, ConnectionRefusalReason.OAuthClientSecretRequired),
+            On(ConnectionField.ClientSecret, ConnectionRefusalReason.ClientSecretRequired),
         "garvotec.connections.extensions_invalid" =>
             On(ConnectionField.Extensions, ConnectionRefusalReason.ExtensionsInvalid),
         "garvotec.connections.username_not_accepted" =>
@@ -362,9 +362,9 @@ internal static class ConnectionTranslation
         "garvotec.connections.ssh_password_required" =>
             On(ConnectionField.SshPassword, ConnectionRefusalReason.SshPasswordRequired),
         "garvotec.connections.ssh_key_required" =>
-            On(ConnectionField.SshKeyFile, ConnectionRefusalReason.SshKeyRequired),
+            On(ConnectionField.SshKey, ConnectionRefusalReason.SshKeyRequired),
         "garvotec.connections.tunnel_needs_plaintext" =>
-            On(ConnectionField.SshTunnel, ConnectionRefusalReason.TunnelNeedsPlaintext),
+            On(ConnectionField.Protocol, ConnectionRefusalReason.TunnelNeedsPlaintext),
         _ => throw new ArgumentOutOfRangeException(
             nameof(error), error.Code,
             "The error is not a refusal of a connection."),

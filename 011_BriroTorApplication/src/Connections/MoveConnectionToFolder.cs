@@ -35,11 +35,11 @@ internal sealed class MoveConnectionToFolderHandler : ICommandHandler<MoveConnec
 		StoredConnections stored = await _connections.ListAsync(cancellationToken).ConfigureAwait(false);
 
 		// SingleOrDefault throws if two saved connections carry the same id. A missing id is
-		// refused as Unknown.
+		// refused as ConnectionGone.
 		ClusterConnection? current = stored.Connections.SingleOrDefault(saved => saved.Id.Value == command.Id);
 		if (current is null)
 		{
-			return OrganizeAnswer.Refused(OrganizeRefusalReason.Unknown);
+			return OrganizeAnswer.Refused(OrganizeRefusalReason.ConnectionGone);
 		}
 
 		// Moving a connection into a folder that only differed by letter case files it under the folder the

@@ -8,7 +8,7 @@ using BriroTor.Contracts.Connections;
 using BriroTor.Domain.Connections;
 
 /// Reads a connections file and proposes the entries that are not already among the saved connections.
-public sealed record ReadConnectionsFile(string Path, ConnectionsFileKind Kind = ConnectionsFileKind.Any) : IQuery<ConnectionsFileReading>;
+public sealed record ReadConnectionsFile(string Path, ConnectionsFileKind Kind = default) : IQuery<ConnectionsFileReading>;
 
 internal sealed class ReadConnectionsFileHandler : IQueryHandler<ReadConnectionsFile, ConnectionsFileReading>
 {

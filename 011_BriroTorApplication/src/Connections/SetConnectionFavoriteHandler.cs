@@ -29,7 +29,7 @@ internal sealed class SetConnectionFavoriteHandler
             .ConfigureAwait(false);
         if (found is null)
         {
-            return OrganizeAnswer.Refused(OrganizeRefusalReason.NotFound);
+            return OrganizeAnswer.Refused(OrganizeRefusalReason.ConnectionGone);
         }
 
         // The result of MarkedFavorite replaces the stored connection. The flag is applied without

@@ -15,11 +15,11 @@ internal static class GroupTranslation
     {
         Reason = error.Code switch
         {
-            "garvotec.groups.gone" => ConsumerGroupRefusalReason.Gone,
-            "garvotec.groups.not-empty" => ConsumerGroupRefusalReason.NotEmpty,
+            "garvotec.groups.gone" => ConsumerGroupRefusalReason.GroupGone,
+            "garvotec.groups.not-empty" => ConsumerGroupRefusalReason.HasMembers,
             "garvotec.clusters.denied" => ConsumerGroupRefusalReason.Denied,
             "garvotec.clusters.timed_out" => ConsumerGroupRefusalReason.TimedOut,
-            _ => ConsumerGroupRefusalReason.Other
+            _ => ConsumerGroupRefusalReason.Failed
         },
         Detail = error.Message
     };
@@ -31,7 +31,7 @@ internal static class GroupTranslation
         ConsumerGroupState.Empty => ConsumerGroupStateView.Empty,
         ConsumerGroupState.Dead => ConsumerGroupStateView.Dead,
         ConsumerGroupState.Unknown => ConsumerGroupStateView.Unknown,
-        _ => ConsumerGroupStateView.Other
+        _ => ConsumerGroupStateView.Unknown
     };
 
     /// <summary>One group, in full.</summary>

@@ -22,9 +22,9 @@ public interface IWindowLayoutRepository
     /// </summary>
     Task RemoveAsync(ConnectionId id, CancellationToken cancellationToken);
 
-    /// <summary>The size a dialog was last left at, by whichever dialog asks under this key; zero where none was
+    /// <summary>The size a dialog was last left at, by whichever dialog asks under this key; null where none was
     /// saved.</summary>
-    Task<DialogSize> GetDialogSizeAsync(string key, CancellationToken cancellationToken);
+    Task<DialogSize?> GetDialogSizeAsync(string key, CancellationToken cancellationToken);
 
     /// <summary>Keeps the size under the key, overwriting what it replaces. The place is never kept — a dialog is told
     /// where to be each time it opens.</summary>

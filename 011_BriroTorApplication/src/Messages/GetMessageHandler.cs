@@ -56,9 +56,9 @@ internal sealed class GetMessageHandler : IQueryHandler<GetMessage, MessageAnswe
         Timestamp = message.Timestamp,
         TimestampKind = message.TimestampKind switch
         {
-            TimestampKind.CreateTime => MessageTimestampKind.CreateTime,
-            TimestampKind.LogAppendTime => MessageTimestampKind.LogAppendTime,
-            _ => MessageTimestampKind.Unknown,
+            TimestampKind.Created => MessageTimestampKind.Created,
+            TimestampKind.Logged => MessageTimestampKind.Logged,
+            _ => MessageTimestampKind.Unavailable,
         },
         Key = Viewed(message.Key),
         Headers = [.. message.Headers.Select(header => new HeaderView { Name = header.Name, Value = Viewed(header.Value) })],
@@ -68,17 +68,17 @@ internal sealed class GetMessageHandler : IQueryHandler<GetMessage, MessageAnswe
     };
 
     /// <summary>
-    /// Any body kind not listed here shows as Absent.
+    /// Any body kind not listed here shows as Null.
     /// </summary>
     private static BodyView Viewed(MessageBody body) => new()
     {
         Kind = body.Kind switch
         {
-            BodyKind.PlainText => BodyViewKind.PlainText,
+            BodyKind.Text => BodyViewKind.Text,
             BodyKind.Binary => BodyViewKind.Binary,
             BodyKind.Json => BodyViewKind.Json,
-            BodyKind.Formatted => BodyViewKind.Formatted,
-            _ => BodyViewKind.Absent,
+            BodyKind.Empty => BodyViewKind.Empty,
+            _ => BodyViewKind.Null,
         },
         Text = body.Text,
         Size = body.Size.Bytes,

@@ -17,16 +17,16 @@ internal static class ProduceTranslation
             _ => null,
         };
 
-        // Any code not listed falls to Unreachable, so a new code needs its own arm to show a
+        // Any code not listed falls to Failed, so a new code needs its own arm to show a
         // different reason.
         var reason = error.Code switch
         {
             "garvotec.messages.partition_out_of_range" => ProduceRefusalReason.PartitionOutOfRange,
             "garvotec.messages.too_large" => ProduceRefusalReason.TooLarge,
             "garvotec.messages.topic_gone" => ProduceRefusalReason.TopicGone,
-            "garvotec.clusters.denied" => ProduceRefusalReason.AccessDenied,
+            "garvotec.clusters.denied" => ProduceRefusalReason.Denied,
             "garvotec.clusters.timed_out" => ProduceRefusalReason.TimedOut,
-            _ => ProduceRefusalReason.Unreachable,
+            _ => ProduceRefusalReason.Failed,
         };
 
         return new ProduceRefusal { Field = field, Reason = reason, Detail = error.Message };

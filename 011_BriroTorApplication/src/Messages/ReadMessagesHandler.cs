@@ -74,7 +74,7 @@ internal sealed class ReadMessagesHandler : IQueryHandler<ReadMessages, Messages
     });
 
     /// <summary>
-    /// Timestamp kinds this mapping does not list are shown as Unknown.
+    /// Timestamp kinds this mapping does not list are shown as Unavailable.
     /// </summary>
     private static MessageRow Viewed(Message message) => new()
     {
@@ -83,9 +83,9 @@ internal sealed class ReadMessagesHandler : IQueryHandler<ReadMessages, Messages
         Timestamp = message.Timestamp,
         TimestampKind = message.TimestampKind switch
         {
-            Domain.Messages.TimestampKind.ProducerCreate => Contracts.Messages.MessageTimestampKind.ProducerCreate,
-            Domain.Messages.TimestampKind.LogAppend => Contracts.Messages.MessageTimestampKind.LogAppend,
-            _ => Contracts.Messages.MessageTimestampKind.Unknown,
+            Domain.Messages.TimestampKind.Created => Contracts.Messages.MessageTimestampKind.Created,
+            Domain.Messages.TimestampKind.Logged => Contracts.Messages.MessageTimestampKind.Logged,
+            _ => Contracts.Messages.MessageTimestampKind.Unavailable,
         },
         Key = Viewed(message.Key),
         Value = Viewed(message.Value),
@@ -101,9 +101,9 @@ internal sealed class ReadMessagesHandler : IQueryHandler<ReadMessages, Messages
     {
         Kind = payload.Kind switch
         {
-            PayloadKind.Absent => PayloadViewKind.Absent,
+            PayloadKind.Null => PayloadViewKind.Null,
             PayloadKind.Text => PayloadViewKind.Text,
-            PayloadKind.Encoded => PayloadViewKind.Encoded,
+            PayloadKind.Empty => PayloadViewKind.Empty,
             _ => PayloadViewKind.Binary,
         },
         Summary = payload.Summary,

@@ -37,7 +37,7 @@ public static class ReadStartText
         }
     }
 
-    // The refusal is named by the error's code; any code not listed here is reported as unavailable.
+    // The refusal is named by the error's code; any code not listed here is reported as failed.
     internal static MessageRefusalReason Reason(Error error) => error.Code switch
     {
         "garvotec.messages.offset_invalid" => MessageRefusalReason.OffsetInvalid,
@@ -47,6 +47,6 @@ public static class ReadStartText
         "garvotec.messages.message_gone" => MessageRefusalReason.MessageGone,
         "garvotec.clusters.denied" => MessageRefusalReason.Denied,
         "garvotec.clusters.timed_out" => MessageRefusalReason.TimedOut,
-        _ => MessageRefusalReason.Unavailable,
+        _ => MessageRefusalReason.Failed,
     };
 }

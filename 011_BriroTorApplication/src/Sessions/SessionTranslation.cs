@@ -68,7 +68,7 @@ internal static class SessionTranslation
     }
 
     /// <summary>
-    /// An unlisted topic section shows as Inspector.
+    /// An unlisted topic section shows as Configuration.
     /// </summary>
     private static SessionTabView ViewOf(SessionTab tab) => tab switch
     {
@@ -79,8 +79,8 @@ internal static class SessionTranslation
             Section = topic.Section switch
             {
                 TopicSessionSection.Messages => SessionSection.Messages,
-                TopicSessionSection.Analytics => SessionSection.Analytics,
-                _ => SessionSection.Inspector
+                TopicSessionSection.Partitions => SessionSection.Partitions,
+                _ => SessionSection.Configuration
             }
         },
         GroupSessionTab group => new SessionTabView { Kind = SessionTabKind.Group, Group = group.Group },
@@ -112,9 +112,9 @@ internal static class SessionTranslation
                 Topic = tab.Topic,
                 Section = tab.Section switch
                 {
-                    SessionSection.Inspector => TopicSessionSection.Inspector,
+                    SessionSection.Configuration => TopicSessionSection.Configuration,
                     SessionSection.Messages => TopicSessionSection.Messages,
-                    SessionSection.Analytics => TopicSessionSection.Analytics,
+                    SessionSection.Partitions => TopicSessionSection.Partitions,
                     _ => throw new ArgumentOutOfRangeException(nameof(tab), tab.Section,
                         "The view is none of the tab of a topic.")
                 }

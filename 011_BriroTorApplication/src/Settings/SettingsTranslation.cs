@@ -6,8 +6,8 @@ namespace BriroTor.Application.Settings;
 internal static class SettingsTranslation
 {
     /// <summary>
-    /// Reading is lenient: an unlisted theme shows as Default, any density but Compact as
-    /// Comfortable, and any channel but Preview as Stable.
+    /// Reading is lenient: an unlisted theme shows as System, any density but Compact as
+    /// Comfortable, and any channel but Beta as Stable.
     /// </summary>
     public static SettingsView View(AppSettings settings) => new()
     {
@@ -16,12 +16,13 @@ internal static class SettingsTranslation
             AppTheme.System => ThemePreference.System,
             AppTheme.Light => ThemePreference.Light,
             AppTheme.Dark => ThemePreference.Dark,
-            _ => ThemePreference.Default
+            AppTheme.LightWithLightHeader => ThemePreference.LightWithLightHeader,
+            _ => ThemePreference.System
         },
         Density = settings.Density == AppDensity.Compact ? DensityPreference.Compact : DensityPreference.Comfortable,
         Culture = settings.Culture,
-        UpdateChannel = settings.UpdateChannel == AppUpdateChannel.Preview
-            ? UpdateChannelPreference.Preview
+        UpdateChannel = settings.UpdateChannel == AppUpdateChannel.Beta
+            ? UpdateChannelPreference.Beta
             : UpdateChannelPreference.Stable
     };
 
@@ -33,7 +34,7 @@ internal static class SettingsTranslation
     {
         var theme = view.Theme switch
         {
-            ThemePreference.Default => AppTheme.Default,
+            ThemePreference.LightWithLightHeader => AppTheme.LightWithLightHeader,
             ThemePreference.System => AppTheme.System,
             ThemePreference.Light => AppTheme.Light,
             ThemePreference.Dark => AppTheme.Dark,
@@ -49,7 +50,7 @@ internal static class SettingsTranslation
         var channel = view.UpdateChannel switch
         {
             UpdateChannelPreference.Stable => AppUpdateChannel.Stable,
-            UpdateChannelPreference.Preview => AppUpdateChannel.Preview,
+            UpdateChannelPreference.Beta => AppUpdateChannel.Beta,
             _ => throw new ArgumentOutOfRangeException(nameof(view), view.UpdateChannel,
                 "The channel is none of the channels of the updates of Garvotec.")
         };

@@ -134,7 +134,7 @@ namespace BriroTor.Application.Topics
                 null                          => (CleanupPolicy?) null,
                 TopicCleanup.Delete           => CleanupPolicy.Delete,
                 TopicCleanup.Compact          => CleanupPolicy.Compact,
-                TopicCleanup.DeleteAndCompact => CleanupPolicy.DeleteAndCompact,
+                TopicCleanup.CompactAndDelete => CleanupPolicy.CompactAndDelete,
                 _                             => throw new System.ArgumentOutOfRangeException(nameof(command), policy, "The policy of cleanup is not one Kafka has."),
             };
 

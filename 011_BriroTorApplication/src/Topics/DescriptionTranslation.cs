@@ -15,8 +15,8 @@ internal static class DescriptionTranslation
     {
         Reason = error.Code switch
         {
-            "garvotec.topics.gone" => TopicDescriptionRefusalReason.Unknown,
-            "garvotec.clusters.denied" => TopicDescriptionRefusalReason.Forbidden,
+            "garvotec.topics.gone" => TopicDescriptionRefusalReason.TopicGone,
+            "garvotec.clusters.denied" => TopicDescriptionRefusalReason.Denied,
             "garvotec.clusters.timed_out" => TopicDescriptionRefusalReason.TimedOut,
             _ => TopicDescriptionRefusalReason.Failed,
         },
@@ -45,7 +45,7 @@ internal static class DescriptionTranslation
     };
 
     /// <summary>
-    /// Origins other than Override and Broker are shown as Default.
+    /// Origins other than Topic and Broker are shown as Default.
     /// </summary>
     public static ConfigEntryView Viewed(TopicConfigEntry entry) => new()
     {
@@ -53,7 +53,7 @@ internal static class DescriptionTranslation
         Value = entry.Value,
         Origin = entry.Origin switch
         {
-            ConfigOrigin.Override => ConfigEntryOrigin.Override,
+            ConfigOrigin.Topic => ConfigEntryOrigin.Topic,
             ConfigOrigin.Broker => ConfigEntryOrigin.Broker,
             _ => ConfigEntryOrigin.Default,
         },

@@ -90,7 +90,7 @@ internal sealed class ElectLeadersHandler : ICommandHandler<ElectLeaders, ElectL
     }
 
     /// <summary>
-    /// Any state other than Elected or NotPossible is shown as Failed.
+    /// Any state other than Elected or NotNeeded is shown as Refused.
     /// </summary>
     private static ElectionOutcome Outcome(PartitionElection election) => new()
     {
@@ -98,8 +98,8 @@ internal sealed class ElectLeadersHandler : ICommandHandler<ElectLeaders, ElectL
         State = election.State switch
         {
             PartitionElectionState.Elected => ElectionOutcomeState.Elected,
-            PartitionElectionState.NotPossible => ElectionOutcomeState.NotPossible,
-            _ => ElectionOutcomeState.Failed
+            PartitionElectionState.NotNeeded => ElectionOutcomeState.AlreadyPreferred,
+            _ => ElectionOutcomeState.Refused
         },
         Detail = election.Detail
     };

@@ -19,6 +19,26 @@ public sealed record ElectionReport
         Result = result;
     }
 
+    /// <summary>
+    /// The election was considered for <paramref name="requested"/>, and <paramref name="answered"/> is the
+    /// decision the cluster reached for each partition it answered, once the wait for the new leaders
+    /// ended as <paramref name="status"/> says.
+    /// </summary>
+    public ElectionReport(IReadOnlyList<int> requested, IEnumerable<PartitionElection> answered, ElectionStatus status)
+        : this([.. answered], Result.Success())
+    {
+        ArgumentNullException.ThrowIfNull(requested);
+
+        Requested = requested;
+        Status = status;
+    }
+
+    /// <summary>The partitions the election was asked for; empty for a report built by a factory.</summary>
+    public IReadOnlyList<int> Requested { get; } = [];
+
+    /// <summary>How the wait for the elected leaders ended.</summary>
+    public ElectionStatus Status { get; }
+
     /// <summary>The decision reached for each partition that needed one, or null when the election could not conclude.</summary>
     public IReadOnlyList<PartitionElection>? Elections { get; }
 

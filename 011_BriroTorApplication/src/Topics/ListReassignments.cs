@@ -35,7 +35,7 @@ internal sealed class ListReassignmentsHandler : IQueryHandler<ListReassignments
     {
         ArgumentNullException.ThrowIfNull(query);
 
-        // A malformed topic name never reaches the cluster. It is answered as ChangeRefused with
+        // A malformed topic name never reaches the cluster. It is answered as Failed with
         // the parse message, not through the cluster translation.
         if (!TopicName.TryParse(query.Topic, out var topic, out var refused))
         {
@@ -43,7 +43,7 @@ internal sealed class ListReassignmentsHandler : IQueryHandler<ListReassignments
             {
                 Refusal = new ClusterRefusal
                 {
-                    Reason = ClusterRefusalReason.ChangeRefused,
+                    Reason = ClusterRefusalReason.Failed,
                     Detail = refused!.Message
                 }
             };

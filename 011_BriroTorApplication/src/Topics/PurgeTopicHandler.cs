@@ -100,13 +100,13 @@ internal sealed class PurgeTopicHandler : ICommandHandler<PurgeTopic, PurgeTopic
     }
 
     /// <summary>
-    /// Every state other than Emptied is reported as Refused.
+    /// Every state other than Purged is reported as Refused.
     /// </summary>
     private static PurgeOutcome Outcome(PartitionPurge purge) => new()
     {
         Partition = purge.Partition,
-        State = purge.State == PartitionPurgeState.Emptied
-            ? PurgeOutcomeState.Emptied
+        State = purge.State == PartitionPurgeState.Purged
+            ? PurgeOutcomeState.Purged
             : PurgeOutcomeState.Refused,
         Start = purge.Start,
         Deleted = purge.Deleted,

@@ -40,8 +40,8 @@ internal static class ReassignmentTranslation
                     Partition = partition.Partition,
                     Refusal = new TopicRefusal
                     {
-                        Field = TopicField.Assignments,
-                        Reason = TopicRefusalReason.AssignmentNotApplied,
+                        Field = TopicField.Replicas,
+                        Reason = TopicRefusalReason.ReassignmentRefused,
                         Detail = partition.Refusal!
                     }
                 })
@@ -75,10 +75,10 @@ internal static class ReassignmentTranslation
             // Only a message of exactly "GSSAPI" counts; any other unsupported mechanism gives no
             // reason.
             case "garvotec.protocol.mechanism_unsupported" when error.Message == Kerberos:
-                return ReassignmentUnavailableReason.UnusableDeployment;
+                return ReassignmentUnavailableReason.Kerberos;
             // The message is not looked at for an unsupported API.
             case "garvotec.protocol.api_unsupported":
-                return ReassignmentUnavailableReason.UnsupportedVersion;
+                return ReassignmentUnavailableReason.Unsupported;
             default:
                 return null;
         }

@@ -20,8 +20,8 @@ internal static class SizeTranslation
     /// </summary>
     private const short NoError = 0;
     /// <summary>
-    /// Only a mechanism refusal whose message is exactly this name becomes NotSupportedMechanism.
-    /// Any other mechanism falls through to Endpoint.
+    /// Only a mechanism refusal whose message is exactly this name becomes Kerberos.
+    /// Any other mechanism falls through to Failed.
     /// </summary>
     private const string Kerberos = "GSSAPI";
 
@@ -92,11 +92,11 @@ internal static class SizeTranslation
         {
             Reason = error.Code switch
             {
-                "garvotec.protocol.api_unsupported" => SizeUnavailableReason.BrokersWithoutSupport,
+                "garvotec.protocol.api_unsupported" => SizeUnavailableReason.Unsupported,
                 "garvotec.protocol.mechanism_unsupported"
-                    when error.Message == Kerberos => SizeUnavailableReason.NotSupportedMechanism,
-                "garvotec.clusters.denied" => SizeUnavailableReason.CallDenied,
-                _ => SizeUnavailableReason.Endpoint,
+                    when error.Message == Kerberos => SizeUnavailableReason.Kerberos,
+                "garvotec.clusters.denied" => SizeUnavailableReason.Denied,
+                _ => SizeUnavailableReason.Failed,
             },
             Detail = error.Message,
         };

@@ -24,7 +24,7 @@ internal static class TopicTranslation
             "garvotec.topics.name_reserved" =>
                 On(TopicField.Name, TopicRefusalReason.NameReserved),
             "garvotec.topics.already_exists" =>
-                On(TopicField.Name, TopicRefusalReason.Exists, error.Message),
+                On(TopicField.Name, TopicRefusalReason.AlreadyExists, error.Message),
             "garvotec.topics.collides" =>
                 On(TopicField.Name, TopicRefusalReason.Collides, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
             "garvotec.topics.partitions_out_of_range" =>
@@ -34,17 +34,17 @@ internal static class TopicTranslation
             "garvotec.topics.partitions_invalid" =>
                 On(TopicField.Partitions, TopicRefusalReason.PartitionsInvalid, error.Message),
             "garvotec.topics.replication_out_of_range" =>
-                On(TopicField.Replication, TopicRefusalReason.ReplicationOutOfRange),
+                On(TopicField.ReplicationFactor, TopicRefusalReason.ReplicationOutOfRange),
             "garvotec.topics.invalid_replication_factor" =>
-                On(TopicField.Replication, TopicRefusalReason.ReplicationInvalid, error.Message),
+                On(TopicField.ReplicationFactor, TopicRefusalReason.InvalidReplicationFactor, error.Message),
             "garvotec.topics.retention_invalid" =>
                 On(RetentionField(error), TopicRefusalReason.RetentionInvalid),
             "garvotec.topics.min_insync_out_of_range" =>
                 On(TopicField.MinInSyncReplicas, TopicRefusalReason.MinInSyncOutOfRange, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
             "garvotec.topics.config_line_invalid" =>
-                On(TopicField.Configuration, TopicRefusalReason.ConfigLineInvalid, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
+                On(TopicField.OtherConfigs, TopicRefusalReason.ConfigLineInvalid, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
             "garvotec.topics.config_duplicated" =>
-                On(TopicField.Configuration, TopicRefusalReason.ConfigDuplicated, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
+                On(TopicField.OtherConfigs, TopicRefusalReason.ConfigDuplicated, error.Subjects.Skip(1).FirstOrDefault() ?? string.Empty),
             "garvotec.topics.policy_violation" =>
                 On(null, TopicRefusalReason.PolicyViolation, error.Message),
             "garvotec.topics.internal" =>

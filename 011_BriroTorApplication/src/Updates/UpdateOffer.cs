@@ -141,7 +141,7 @@ public sealed class UpdateOffer : IDisposable
 
          // Only an update of the applied mode that is not already downloading. A second call
          // during a download returns without effect.
-         if ( current is not { Downloading: false, Update: { Mode: DesktopUpdateMode.Applied } } ) return;
+         if ( current is not { Downloading: false, Update: { Mode: DesktopUpdateMode.ApplyInPlace } } ) return;
 
          offered = current;
 
@@ -178,7 +178,7 @@ public sealed class UpdateOffer : IDisposable
    public async Task DownloadAsync ( CancellationToken cancellationToken )
    {
       // Only an update that comes as a package of its own can be opened this way.
-      if ( Offered?.Update is not { Mode: DesktopUpdateMode.External, PackageUri: { } package } ) return;
+      if ( Offered?.Update is not { Mode: DesktopUpdateMode.Download, PackageUri: { } package } ) return;
 
       try { await _links.OpenAsync ( package, cancellationToken ); }
       catch ( Exception error ) when ( error is not OperationCanceledException || !cancellationToken.IsCancellationRequested )
