@@ -94,6 +94,10 @@ internal sealed class Connection(BrokerListener listener, TcpClient client, IRea
         {
             // The client went away or broke the protocol: the connection ends, as a broker ends it.
         }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine($"Broker {Listener.BrokerId} dropped a connection: {e}");
+        }
     }
 
     /// <summary>The answer frame (header and body) to one request frame, null where none is due.</summary>
@@ -121,8 +125,8 @@ internal sealed class Connection(BrokerListener listener, TcpClient client, IRea
             throw new InvalidOperationException($"{api} v{version} is not served.");
         else
         {
-            if (flexible) header.Tags();
             header.Flexible = flexible;
+            header.Tags();
             body = await handler(new Request(this, api, version, header)).ConfigureAwait(false);
         }
         if (body is null) return null;
