@@ -39,7 +39,7 @@ public sealed class MauiFileDialogs : IFileDialogs
         return picked.FullPath;
     }
 
-    public async Task<string> SaveAsync(string suggestedName, Func<Stream, CancellationToken, Task> write, CancellationToken cancellationToken)
+    public async Task<string?> SaveAsync(string suggestedName, Func<Stream, CancellationToken, Task> write, CancellationToken cancellationToken)
     {
         FileName.ThrowIfNotAFileName(suggestedName, nameof(suggestedName));
         ArgumentNullException.ThrowIfNull(write);
