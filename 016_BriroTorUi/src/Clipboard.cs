@@ -15,6 +15,6 @@ public sealed class Clipboard
     }
 
     /// <summary>Puts the text on the clipboard in place of what it held.</summary>
-    public Task WriteTextAsync(string text, CancellationToken cancellationToken) =>
+    public Task WriteTextAsync(string text, CancellationToken cancellationToken = default) =>
         _script.InvokeVoidAsync("navigator.clipboard.writeText", cancellationToken, text).AsTask();
 }

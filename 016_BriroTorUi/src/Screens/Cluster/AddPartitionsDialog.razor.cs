@@ -145,11 +145,11 @@ public sealed class AddPartitionsDialog : ComponentBase
 	private string? ErrorOf(BriroTor.Contracts.Topics.TopicRefusal? refusal) =>
 		refusal?.Reason switch
 		{
-			BriroTor.Contracts.Topics.TopicRefusalReason.NotIncreased =>
+			BriroTor.Contracts.Topics.TopicRefusalReason.PartitionsNotIncreased =>
 				Text!["AddPartitionsDialog_NotIncreased", refusal.Detail].Value,
-			BriroTor.Contracts.Topics.TopicRefusalReason.OutOfRange =>
+			BriroTor.Contracts.Topics.TopicRefusalReason.PartitionsOutOfRange =>
 				Text!["AddPartitionsDialog_OutOfRange"].Value,
-			BriroTor.Contracts.Topics.TopicRefusalReason.DoesNotParse =>
+			BriroTor.Contracts.Topics.TopicRefusalReason.PartitionsInvalid =>
 				Text!["AddPartitionsDialog_Invalid", refusal.Detail].Value,
 			_ => null
 		};

@@ -383,7 +383,7 @@ public sealed partial class TopicMessages : ComponentBase, IDisposable
         // _next is null.
         if (!_reading && _shown is not null && _next is not null)
         {
-            return RunAsync(_shown.Value with { Continue = _next }, null);
+            return RunAsync(_shown with { Continue = _next }, null);
         }
 
         return Task.CompletedTask;
