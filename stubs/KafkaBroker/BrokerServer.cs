@@ -89,7 +89,7 @@ internal sealed class Connection(BrokerListener listener, TcpClient client, IRea
                 await stream.WriteAsync(framed).ConfigureAwait(false);
             }
         }
-        catch (Exception e) when (e is IOException or EndOfStreamException or ObjectDisposedException or InvalidOperationException
+        catch (Exception e) when (e is IOException or InvalidDataException or ObjectDisposedException
                                       or System.Security.Authentication.AuthenticationException or SocketException)
         {
             // The client went away or broke the protocol: the connection ends, as a broker ends it.
@@ -109,9 +109,9 @@ internal sealed class Connection(BrokerListener listener, TcpClient client, IRea
         var correlation = header.Int32();
         ClientId = header.NullableString(classic: true);
         if (!ApiKeys.Ranges.TryGetValue(api, out var range) || !handlers.TryGetValue(api, out var handler))
-            throw new InvalidOperationException($"The request kind {(short)api} is not served.");
+            throw new InvalidDataException($"The request kind {(short)api} is not served.");
         if (!Authenticated && api is not (ApiKey.ApiVersions or ApiKey.SaslHandshake or ApiKey.SaslAuthenticate))
-            throw new InvalidOperationException($"{api} before SASL authentication.");
+            throw new InvalidDataException($"{api} before SASL authentication.");
 
         byte[]? body;
         var flexible = ApiKeys.IsFlexible(api, version);
@@ -122,7 +122,7 @@ internal sealed class Connection(BrokerListener listener, TcpClient client, IRea
             flexible = false;
         }
         else if (version < range.Min || version > range.Max)
-            throw new InvalidOperationException($"{api} v{version} is not served.");
+            throw new InvalidDataException($"{api} v{version} is not served.");
         else
         {
             header.Flexible = flexible;
