@@ -59,6 +59,50 @@ internal static class ConnectionRecords
         return record;
     }
 
+    // Reads a stored record back into a domain connection, through the same checks a connection
+    // typed into the dialog passes; an entry they refuse, or without an id, name, servers or
+    // protocol, yields none.
+    public static bool TryRead(ConnectionRecord record, [NotNullWhen(true)] out ClusterConnection? connection)
+    {
+        connection = null;
+        if (!ConnectionId.TryParse(record.Id, null, out var id)
+            || !ConnectionName.TryParse(record.Name, out var name, out _)
+            || !BootstrapServers.TryParse(record.BootstrapServers ?? string.Empty, out var servers, out _)
+            || record.SecurityProtocol is not { } protocol || !Enum.IsDefined(protocol))
+        {
+            return false;
+        }
+
+        // A secret still missing was given as far as the checks go: the connection keeps it as a
+        // slot to prompt for, as the record that was written said.
+        var missing = record.MissingSecrets ?? [];
+        if (!ConnectionSecurity.TryCreate(
+                protocol, record.SaslMechanism, record.Username,
+                record.HasPassword || missing.Contains(ConnectionSecret.Password),
+                TlsOf(record, missing), OAuthOf(record), AwsIamOf(record), KerberosOf(record),
+                out var security, out _))
+        {
+            return false;
+        }
+
+        // A blank folder is un-filed, as the record's comment has it.
+        FolderName.TryParse(record.Folder, out var folder, out _);
+        TryReadTunnel(record.SshTunnel, protocol, missing, out var tunnel);
+        connection = new ClusterConnection
+        {
+            Id = id,
+            Name = name,
+            Servers = servers,
+            Security = security,
+            HasPassword = record.HasPassword,
+            Tunnel = tunnel,
+            Folder = folder,
+            Favorite = record.Favorite,
+            MissingSecrets = missing,
+        };
+        return true;
+    }
+
     // Builds the domain's `TlsChoice` from a record; a record naming both a PEM
     // identity and a keystore yields no choice.
     private static TlsChoice? TlsOf(ConnectionRecord record, IReadOnlyList<ConnectionSecret> missing)
@@ -77,13 +121,13 @@ internal static class ConnectionRecords
         return new TlsChoice
         {
             CaFile = record.CaFile,
-            Identity = pemIdentity ? ClientIdentityKind.PemFiles
-                : keystoreIdentity ? ClientIdentityKind.Keystore
+            Identity = pemIdentity ? ClientIdentityKind.Pem
+                : keystoreIdentity ? ClientIdentityKind.Pkcs12
                 : ClientIdentityKind.None,
             CertificateFile = record.ClientCertificate,
             KeyFile = record.ClientKey,
             KeystoreFile = record.Keystore,
-            KeyPasswordGiven = record.HasKeyPassword || missing.Contains(ConnectionSecret.ClientKeyPassword),
+            KeyPasswordGiven = record.HasKeyPassword || missing.Contains(ConnectionSecret.KeyPassword),
         };
     }
 
@@ -110,7 +154,7 @@ internal static class ConnectionRecords
             Authentication = authentication,
             PasswordGiven = true,
             KeyFile = kept.KeyFile,
-            PassphraseGiven = kept.KeyHasPassphrase || missing.Contains(ConnectionSecret.SshSecret),
+            PassphraseGiven = kept.KeyHasPassphrase || missing.Contains(ConnectionSecret.SshKeyPassphrase),
             HostKeyFingerprint = kept.HostKeyFingerprint,
         }, protocol, out tunnel, out _);
     }

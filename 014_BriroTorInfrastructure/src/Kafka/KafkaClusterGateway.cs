@@ -619,7 +619,7 @@ public sealed partial class KafkaClusterGateway : IKafkaClusterGateway, IOpenClu
         var configs = string.Join(
             '\n',
             entries
-                .Where(entry => entry is { Origin: ConfigOrigin.DynamicTopic, IsHidden: false, Value: not null })
+                .Where(entry => entry is { Origin: ConfigOrigin.Topic, IsHidden: false, Value: not null })
                 .Select(entry => $"{entry.Name}={entry.Value}"));
 
         var source_ = TopicSpec.TryCreate(
@@ -1453,10 +1453,6 @@ public sealed partial class KafkaClusterGateway : IKafkaClusterGateway, IOpenClu
     /// <summary>Reduces librdkafka's answer to the model of an open cluster.</summary>
     private static ClusterOverview Overview(DescribeClusterResult described)
     {
-        // A missing cluster id becomes an empty string, so the overview always carries a non-null
-        // id.
-        var overview = new ClusterOverview { ClusterId = described.ClusterId ?? string.Empty };
-
         var brokers = new List<Broker>();
         brokers.AddRange(described.Nodes.Select(node => new Broker
         {
@@ -1465,11 +1461,15 @@ public sealed partial class KafkaClusterGateway : IKafkaClusterGateway, IOpenClu
             Port = node.Port,
             Rack = string.IsNullOrEmpty(node.Rack) ? null : node.Rack,
         }));
-        overview.Brokers = brokers;
-        // A description naming no controller leaves ControllerId null; ControllerAsync turns that
-        // into a refusal.
-        overview.ControllerId = described.Controller?.Id;
-        return overview;
+        // A missing cluster id becomes an empty string, so the overview always carries a non-null
+        // id. A description naming no controller leaves ControllerId null; ControllerAsync turns
+        // that into a refusal.
+        return new ClusterOverview
+        {
+            ClusterId = described.ClusterId ?? string.Empty,
+            Brokers = brokers,
+            ControllerId = described.Controller?.Id,
+        };
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ internal sealed partial class KafkaMessageReader(ILogger log, TimeSpan limit, Ms
 
             // Offsets are looked up by time only for a start at a moment. Other starts use the
             // watermarks alone.
-            var found = request.Start.Kind == ReadStartKind.AtTimestamp
+            var found = request.Start.Kind == ReadStartKind.Timestamp
                 ? FoundAt(consumer, request, bounds, Left())
                 : null;
 
@@ -282,14 +282,14 @@ internal sealed partial class KafkaMessageReader(ILogger log, TimeSpan limit, Ms
     {
         var kind = timestamp.Type switch
         {
-            TimestampType.CreateTime => TimestampKind.CreateTime,
-            TimestampType.LogAppendTime => TimestampKind.LogAppendTime,
+            TimestampType.CreateTime => TimestampKind.Created,
+            TimestampType.LogAppendTime => TimestampKind.Logged,
             _ => TimestampKind.Unavailable,
         };
 
         // The Unix milliseconds are used only when the type is known. Otherwise the moment is left
         // null.
-        return (kind is TimestampKind.CreateTime or TimestampKind.LogAppendTime
+        return (kind is TimestampKind.Created or TimestampKind.Logged
                 ? DateTimeOffset.FromUnixTimeMilliseconds(timestamp.UnixTimestampMs)
                 : null, kind);
     }

@@ -206,7 +206,7 @@ internal static class KafkaTopicDescriber
     {
         ConfigSource.DynamicTopicConfig => ConfigOrigin.Topic,
         ConfigSource.DynamicBrokerConfig or ConfigSource.DynamicDefaultBrokerConfig or ConfigSource.StaticBrokerConfig => ConfigOrigin.Broker,
-        _ => ConfigOrigin.BuiltIn,
+        _ => ConfigOrigin.Default,
     };
 
     /// <summary>

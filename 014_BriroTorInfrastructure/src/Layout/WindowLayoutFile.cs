@@ -238,14 +238,14 @@ public sealed partial class WindowLayoutFile : IWindowLayoutRepository
             : null;
         // A dock side written as none is rejected outright, while a missing one takes the enum's
         // default.
-        if (record.DockSide == ToolWindowSide.None)
+        if (record.DockSide == ToolWindowSide.Floating)
         {
             throw new JsonException("The tool window docks on no side.");
         }
 
         // An explorer side of none means the window floats, and a floating window must carry
         // bounds or the whole file is treated as unreadable.
-        return side != ToolWindowSide.None
+        return side != ToolWindowSide.Floating
             ? WindowLayout.Of(explorer, height, side, floating)
             : WindowLayout.FloatingAt(explorer, height, record.DockSide ?? default, floating ?? throw new JsonException("The tool window floats nowhere."));
     }

@@ -93,7 +93,7 @@ internal static class AlterPartitionReassignmentsMessage
                 {
                     Topic = topic,
                     Partition = partition,
-                    Refusal = code == KafkaErrors.None ? null : KafkaErrorCodes.Said(code, detail),
+                    Refusal = code == KafkaErrorCodes.None ? null : KafkaErrorCodes.Said(code, detail),
                 });
             }
             KafkaWire.SkipTaggedFields(ref reader);

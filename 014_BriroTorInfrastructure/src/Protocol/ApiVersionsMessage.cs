@@ -37,7 +37,7 @@ internal static class ApiVersionsMessage
             Latest, brokerId);
         // Only UNSUPPORTED_VERSION leads to the retry at version 0; every other error goes
         // straight to the check below.
-        if (answered.Error == KafkaErrors.UnsupportedVersion)
+        if (answered.Error == KafkaErrorCodes.UnsupportedVersion)
         {
             answered = Read(
                 await connection.SendAsync(KafkaApi.ApiVersions, 0, _ => { }, cancellationToken)
@@ -46,7 +46,7 @@ internal static class ApiVersionsMessage
         }
 
         // Versions is non-null here because Read returns ranges whenever the code is None.
-        return answered.Error == KafkaErrors.None
+        return answered.Error == KafkaErrorCodes.None
             ? answered.Versions!
             : throw new ProtocolRefusal(ClusterErrors.Failed(
                 $"The broker answered ApiVersions with {KafkaErrorCodes.NameOf(answered.Error)}."));
@@ -90,7 +90,7 @@ internal static class ApiVersionsMessage
         var errorCode = KafkaWire.ReadInt16(ref reader);
         // An error answer returns before the ranges are read, so nothing past the error code is
         // parsed in that case.
-        if (errorCode != KafkaErrors.None)
+        if (errorCode != KafkaErrorCodes.None)
         {
             return (errorCode, null);
         }

@@ -18,7 +18,7 @@ internal static class ListPartitionReassignmentsMessage
         // Throws ProtocolRefusal before anything is sent if no version is shared with the broker.
         short version = ProtocolVersions.Choose(session.Versions, KafkaApi.ListPartitionReassignments);
 
-        byte[] answer = await session.Connection.SendAsync(
+        ReadOnlyMemory<byte> answer = await session.Connection.SendAsync(
             KafkaApi.ListPartitionReassignments,
             version,
             body => Write(body, topic, partitions, timeout),

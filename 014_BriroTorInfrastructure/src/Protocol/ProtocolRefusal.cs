@@ -12,6 +12,14 @@ namespace BriroTor.Infrastructure.Protocol;
 /// </remarks>
 internal sealed class ProtocolRefusal : Exception
 {
+    /// <summary>Carries the error; its message is the exception's own.</summary>
+    public ProtocolRefusal(Error error)
+        : base(error?.Message)
+    {
+        ArgumentNullException.ThrowIfNull(error);
+        Error = error;
+    }
+
     /// <summary>The Jalronor error to answer the call with.</summary>
     public Error Error { get; }
 }

@@ -102,7 +102,7 @@ public sealed partial class AppSettingsFile : IAppSettingsRepository
     {
         AppTheme.Light => "light",
         AppTheme.Dark => "dark",
-        AppTheme.LightHeader => "light-header",
+        AppTheme.LightWithLightHeader => "light-header",
         _ => "system",
     };
 
@@ -128,7 +128,7 @@ public sealed partial class AppSettingsFile : IAppSettingsRepository
         null or "system" => AppTheme.System,
         "light" => AppTheme.Light,
         "dark" => AppTheme.Dark,
-        "light-header" => AppTheme.LightHeader,
+        "light-header" => AppTheme.LightWithLightHeader,
         _ => null,
     };
 

@@ -59,9 +59,9 @@ public sealed class ClientPropertiesImport : IConnectionImport
     /// <summary>security.protocol as a tool prints it; an unknown one is plaintext.</summary>
     private static SecurityProtocol ProtocolOf(string? written) => written?.ToUpperInvariant() switch
     {
-        "SSL" => SecurityProtocol.Tls,
-        "SASL_PLAINTEXT" => SecurityProtocol.Sasl,
-        "SASL_SSL" => SecurityProtocol.SaslTls,
+        "SSL" => SecurityProtocol.Ssl,
+        "SASL_PLAINTEXT" => SecurityProtocol.SaslPlaintext,
+        "SASL_SSL" => SecurityProtocol.SaslSsl,
         _ => SecurityProtocol.Plaintext,
     };
 
@@ -128,7 +128,7 @@ public sealed class ClientPropertiesImport : IConnectionImport
             // Only a truststore declared as PEM becomes the CA file; an absent or JKS type is
             // warned and the connection keeps no CA file.
             if (IsType(properties, "ssl.truststore.type", Pem)) draft.CaFile = truststore;
-            else draft.Warn(ImportWarningKind.Keystore, truststore);
+            else draft.Warn(ImportWarningKind.UnreadableStore, truststore);
         }
 
         if (Value(properties, "ssl.keystore.location") is { } keystore)
@@ -136,7 +136,7 @@ public sealed class ClientPropertiesImport : IConnectionImport
             if (IsType(properties, "ssl.keystore.type", Pem))
             {
                 // Certificate and key in one PEM file: the single-file case.
-                draft.Identity = ClientIdentityKind.PemFiles;
+                draft.Identity = ClientIdentityKind.Pem;
                 draft.CertificateFile = keystore;
                 // The same path fills both certificate and key, since a PEM keystore holds both.
                 draft.KeyFile = keystore;
@@ -149,13 +149,13 @@ public sealed class ClientPropertiesImport : IConnectionImport
                 // For PKCS12 the keystore password is the one kept, not ssl.key.password.
                 draft.KeyPassword = Value(properties, "ssl.keystore.password");
             }
-            else draft.Warn(ImportWarningKind.Keystore, keystore);
+            else draft.Warn(ImportWarningKind.UnreadableStore, keystore);
         }
 
         // The warning fires only when the key is present and blank, which is how the tools switch
         // off host name checking; an absent key leaves the check on.
         if (properties.TryGetValue("ssl.endpoint.identification.algorithm", out var algorithm) && string.IsNullOrWhiteSpace(algorithm))
-            draft.Warn(ImportWarningKind.HostNameCheckDisabled);
+            draft.Warn(ImportWarningKind.HostnameVerificationOff);
     }
 
     /// <summary>The lines the catalog writes for the dialog's own choice.</summary>
@@ -252,14 +252,14 @@ internal sealed partial class ConnectionDraft
             // b-1.demo.kafka.eu-west-1.amazonaws.com:9098 gives eu-west-1; otherwise the fixed
             // first region.
             AwsRegion = RegionOf(bootstrapServers) ?? FirstRegion;
-            Warn(ImportWarningKind.AwsMskRegion, AwsRegion);
+            Warn(ImportWarningKind.RegionRequired, AwsRegion);
         }
 
         if (!TrySecurity(protocol, mechanism, out var security))
         {
             // A combination this program cannot store: the connection is stored without SASL,
             // and that is said.
-            Warn(ImportWarningKind.UnsupportedSecurity, written);
+            Warn(ImportWarningKind.UnknownMechanism, written);
             // The second attempt drops SASL entirely; if even that combination is refused, the
             // whole import yields nothing, with the warnings gathered so far discarded.
             if (!TrySecurity(WithoutSasl(protocol), null, out security)) return null;
@@ -305,8 +305,8 @@ internal sealed partial class ConnectionDraft
     };
     private static SecurityProtocol WithoutSasl(SecurityProtocol protocol) => protocol switch
     {
-        SecurityProtocol.Sasl => SecurityProtocol.Plaintext,
-        SecurityProtocol.SaslTls => SecurityProtocol.Tls,
+        SecurityProtocol.SaslPlaintext => SecurityProtocol.Plaintext,
+        SecurityProtocol.SaslSsl => SecurityProtocol.Ssl,
         _ => protocol,
     };
 

@@ -28,7 +28,7 @@ public sealed class KafConfigImport : IConnectionImport
     }
 
     /// <inheritdoc />
-    public ConnectionsFileKind Kind => ConnectionsFileKind.KafConfig;
+    public ConnectionsFileKind Kind => ConnectionsFileKind.Kaf;
 
     /// <inheritdoc />
     public string? DefaultPath => File.Exists(_options.TheConfigFile) ? _options.TheConfigFile : null;
@@ -124,19 +124,19 @@ public sealed class KafConfigImport : IConnectionImport
             // ignored.
             if (certificate is not null && key is not null)
             {
-                draft.Identity = ClientIdentityKind.Files;
+                draft.Identity = ClientIdentityKind.Pem;
                 draft.CertificateFile = certificate;
                 draft.KeyFile = key;
             }
 
             // Only the text "true", in any case, counts.
             if (string.Equals(Scalar(tls, "insecure"), "true", StringComparison.OrdinalIgnoreCase))
-                draft.Warn(ImportWarningKind.VerificationWeakened, null);
+                draft.Warn(ImportWarningKind.InsecureTls, null);
         }
 
         // The registry URL is not imported, only flagged.
         if (Scalar(cluster, "schema-registry-url") is not null)
-            draft.Warn(ImportWarningKind.RegistryNotConfigured, null);
+            draft.Warn(ImportWarningKind.SchemaRegistryNotImported, null);
         return draft;
     }
 
