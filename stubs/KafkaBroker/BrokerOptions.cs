@@ -11,7 +11,8 @@ internal enum ListenerKind { Plaintext, Ssl, SaslPlaintext, SaslSsl }
 /// <c>--plaintext 19092,19093,19094 --sasl-ssl 0,0,0</c>, or <c>--ports P1,P2,P3</c> followed by a bare kind option;
 /// <c>--user NAME:PASSWORD</c> (PLAIN, SCRAM), <c>--oauth-client ID:SECRET</c> and <c>--token-port P</c> (the
 /// client-credentials token endpoint), <c>--ca-file PATH</c> (where the CA of a TLS listener's certificate is written),
-/// <c>--controller ID</c>, <c>--reassignment-seconds N</c>, <c>--log-dir-bytes N</c>, <c>--cluster-id ID</c>.
+/// <c>--controller ID</c>, <c>--reassignment-seconds N</c> (how long a move that adds replicas stays ongoing),
+/// <c>--log-dir-bytes N</c>, <c>--cluster-id ID</c>.
 /// </summary>
 internal sealed class BrokerOptions
 {

@@ -14,7 +14,7 @@ internal sealed class Partition(int index, int[] replicas)
     public Reassignment? Moving { get; set; }
 }
 
-/// <summary>An ongoing reassignment: the replicas before, the ones asked for and when it completes.</summary>
+/// <summary>An ongoing reassignment: the replicas before, the ones asked for and when the added ones have caught up.</summary>
 internal sealed record Reassignment(int[] Original, int[] Target, DateTimeOffset Completes)
 {
     public int[] Replicas => Target.Concat(Original.Except(Target)).ToArray();
@@ -146,9 +146,12 @@ internal sealed partial class Cluster(BrokerOptions options)
         if (target.Count == 0 || target.Distinct().Count() != target.Count || target.Any(b => !Brokers.Contains(b)))
             return (Errors.InvalidReplicaAssignment, "The replica assignment names unknown or repeated brokers.");
         var original = partition.Moving?.Original ?? partition.Replicas;
-        partition.Moving = new Reassignment(original, target.ToArray(), DateTimeOffset.UtcNow + Options.ReassignmentTime);
+        // Replicas that are in sync already need no copying: a move that adds none completes at once.
+        var copying = target.Except(original).Any();
+        partition.Moving = new Reassignment(original, target.ToArray(), DateTimeOffset.UtcNow + (copying ? Options.ReassignmentTime : TimeSpan.Zero));
         partition.Replicas = partition.Moving.Replicas;
         partition.Isr = original;
+        Settle();
         return (Errors.None, null);
     }
 
