@@ -47,8 +47,7 @@ public sealed class Dropdown : ComponentBase
             __builder.AddAttribute(7, "value", option.Key);
             __builder.AddAttribute(8, "disabled", option.Disabled);
             __builder.AddAttribute(9, "title", option.Hint);
-            __builder.AddAttribute(10, "selected", option.Key == Value);
-            __builder.AddContent(11, option.Text);
+            __builder.AddContent(10, option.Text);
             __builder.CloseElement();
         }
 
