@@ -21,4 +21,16 @@ public sealed class App : Microsoft.Maui.Controls.Application
     {
         welcomeTexts = texts;
     }
+
+    /// <summary>
+    /// The app's one window opens at the desktop size and does not shrink below the smallest.
+    /// </summary>
+    protected override Window CreateWindow(IActivationState? activationState) =>
+        new(new MainPage())
+        {
+            Width = TheOpening.Width,
+            Height = TheOpening.Height,
+            MinimumWidth = TheSmallest.Width,
+            MinimumHeight = TheSmallest.Height,
+        };
 }

@@ -38,8 +38,11 @@ public static class MauiProgram
     /// </summary>
     public static MauiApp CreateMauiApp()
     {
+#if MACCATALYST
         // The client of Kafka looks for its native library at any other place but next to the code running.
+        // Elsewhere the package's own loader finds librdkafka.
         NativeClientOfKafka.Load();
+#endif
 
         var builder = MauiApp.CreateBuilder();
         builder.UseMauiApp<App>().UseMauiCommunityToolkit();
@@ -63,9 +66,9 @@ public static class MauiProgram
             }));
 
         builder.Services.AddMauiBlazorWebView();
-        builder.Services.AddDesktopMauiMachine(MacCatalystAppDataFolder.Application);
+        builder.Services.AddDesktopMauiMachine(MacCatalystAppDataFolder.ApplicationSupport);
         builder.Services.AddGarvotecApplication().AddGarvotecUpdates().AddGarvotecInfrastructure()
-            .AddJalronorLocalization().AddJalronorStoredCulture().AddGarvotecUi(builder.Configuration);
+            .AddJalronorLocalization().AddJalronorStoredCulture().AddGarvotecUi();
         builder.Services.AddSingleton<IDesktopUpdateChannelSource, SettingsUpdateChannelSource>().AddDesktopUpdates(builder.Configuration);
         builder.Services.AddGarvotecAccount(builder.Configuration,
             s => s.AddSecretApiSessionStore("brirotor.session"));
