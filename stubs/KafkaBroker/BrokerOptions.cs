@@ -12,7 +12,8 @@ internal enum ListenerKind { Plaintext, Ssl, SaslPlaintext, SaslSsl }
 /// <c>--user NAME:PASSWORD</c> (PLAIN, SCRAM), <c>--oauth-client ID:SECRET</c> and <c>--token-port P</c> (the
 /// client-credentials token endpoint), <c>--ca-file PATH</c> (where the CA of a TLS listener's certificate is written),
 /// <c>--controller ID</c>, <c>--reassignment-seconds N</c> (how long a move that adds replicas stays ongoing),
-/// <c>--log-dir-bytes N</c>, <c>--cluster-id ID</c>.
+/// <c>--log-dir-bytes N</c>, <c>--cluster-id ID</c>; <c>--exit-with-stdin</c> ends the process when its standard input
+/// closes, so a test fixture that dies takes its brokers with it.
 /// </summary>
 internal sealed class BrokerOptions
 {
@@ -21,6 +22,7 @@ internal sealed class BrokerOptions
     public Dictionary<string, string> OAuthClients { get; } = new(StringComparer.Ordinal);
     public int? TokenPort { get; private set; }
     public string? CaFile { get; private set; }
+    public bool ExitWithStdin { get; private set; }
     public int Controller { get; private set; } = 1;
     public TimeSpan ReassignmentTime { get; private set; } = TimeSpan.FromSeconds(10);
     public long LogDirBytes { get; private set; } = 100L * 1024 * 1024 * 1024;
@@ -51,6 +53,7 @@ internal sealed class BrokerOptions
                 case "--reassignment-seconds": options.ReassignmentTime = TimeSpan.FromSeconds(double.Parse(Value(), CultureInfo.InvariantCulture)); break;
                 case "--log-dir-bytes": options.LogDirBytes = long.Parse(Value(), CultureInfo.InvariantCulture); break;
                 case "--cluster-id": options.ClusterId = Value(); break;
+                case "--exit-with-stdin": options.ExitWithStdin = true; break;
                 default: throw new ArgumentException($"Unknown option {name}.");
             }
         }

@@ -40,5 +40,7 @@ var ready = listeners.GroupBy(l => l.Kind)
 if (options.TokenPort is not null) ready.Add($"token=http://127.0.0.1:{tokens.Port}/token");
 Console.WriteLine($"KafkaBroker ready cluster={cluster.Id} controller={options.Controller} {string.Join(' ', ready)}");
 
-await Task.WhenAll(listeners.Select(l => l.RunAsync(handlers)));
+var serving = Task.WhenAll(listeners.Select(l => l.RunAsync(handlers)));
+if (options.ExitWithStdin) await Task.WhenAny(serving, Console.In.ReadToEndAsync());
+else await serving;
 return 0;
