@@ -53,20 +53,30 @@ internal static class KafkaLeaderElector
 
         try
         {
-            var result = await client
-                .ElectLeadersAsync(kind.ToProtocol(), set, new ElectLeadersOptions { RequestTimeout = timeout })
-                .WaitAsync(timeout, cancellationToken)
-                .ConfigureAwait(false);
+            List<TopicPartitionError> answers;
+            try
+            {
+                answers = (await client
+                    .ElectLeadersAsync(kind.ToProtocol(), set, new ElectLeadersOptions { RequestTimeout = timeout })
+                    .WaitAsync(timeout, cancellationToken)
+                    .ConfigureAwait(false)).TopicPartitions;
+            }
+            catch (ElectLeadersException partly)
+            {
+                // The client throws once any partition answers an error, ElectionNotNeeded among them; the
+                // answer of each partition is still in its report.
+                answers = partly.Results.TopicPartitions;
+            }
 
             // An unknown topic or partition is turned into one failure for the whole request, so
             // every requested partition is reported as refused instead of only the partitions the
             // broker named.
-            if (result.TopicPartitions.Any(result => result.Error.Code == ErrorCode.UnknownTopicOrPart))
+            if (answers.Any(result => result.Error.Code == ErrorCode.UnknownTopicOrPart))
                 throw new KafkaException(ErrorCode.UnknownTopicOrPart);
 
             // Answers for other topics are dropped. A partition the broker never answered has no
             // entry here, though it stays in the requested list.
-            var answered = result.TopicPartitions
+            var answered = answers
                 .Where(result => result.Topic == topic.Value)
                 .Select(result => result.Error.Code switch
                 {
