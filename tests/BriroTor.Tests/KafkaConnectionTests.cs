@@ -1,5 +1,7 @@
 using BriroTor.Application.Clusters;
 using BriroTor.Application.Connections;
+using BriroTor.Application.Messages;
+using BriroTor.Application.Topics;
 using BriroTor.Contracts.Clusters;
 using BriroTor.Contracts.Connections;
 
@@ -36,13 +38,16 @@ public sealed class KafkaConnectionTests(StandInCluster kafka) : IClassFixture<S
     [Fact]
     public async Task The_cluster_is_described_with_each_brokers_log_dir_size()
     {
+        await kafka.Dispatcher.SendAsync(new CreateTopic(kafka.Connection, "sized", 1, 3));
+        await kafka.Dispatcher.SendAsync(new ProduceMessage(kafka.Connection, "sized", 1, 0, "key", "value"));
+
         var described = await kafka.Dispatcher.QueryAsync(new DescribeCluster(kafka.Connection));
 
         Assert.Null(described.Refusal);
         Assert.All(described.Cluster!.Brokers, broker =>
         {
             Assert.Equal("127.0.0.1", broker.Host);
-            Assert.NotNull(broker.Size);
+            Assert.True(broker.Size > 0);
             Assert.True(broker.DiskTotal > 0);
         });
     }
