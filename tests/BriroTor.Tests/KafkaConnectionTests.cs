@@ -31,8 +31,12 @@ public sealed class KafkaConnectionTests(StandInCluster kafka) : IClassFixture<S
 
         var scramId = await kafka.SaveAsync(new SaveNewConnection("scram", scram.Servers, scram.Protocol, scram.Mechanism, scram.Username, scram.Password) { Tls = tls });
         var oauthId = await kafka.SaveAsync(new SaveNewConnection("oauth", oauth.Servers, oauth.Protocol, oauth.Mechanism, "", "") { OAuth = oauth.OAuth, ClientSecret = StandInCluster.OAuthSecret });
-        Assert.True((await kafka.Dispatcher.SendAsync(new OpenConnection(scramId))).IsOpen);
-        Assert.True((await kafka.Dispatcher.SendAsync(new OpenConnection(oauthId))).IsOpen);
+        foreach (var id in new[] { scramId, oauthId })
+        {
+            Assert.True((await kafka.Dispatcher.SendAsync(new OpenConnection(id))).IsOpen);
+            // The log-dir sizes come over the app's own wire code, signed in the same way.
+            Assert.All((await kafka.Dispatcher.QueryAsync(new DescribeCluster(id))).Cluster!.Brokers, broker => Assert.NotNull(broker.Size));
+        }
     }
 
     [Fact]
