@@ -366,6 +366,11 @@ internal sealed partial class BrokerAddressProxy : IDisposable, IAsyncDisposable
             rewrite.Skip(4); // broker id
             rewrite.Broker();
             rewrite.SkipText(); // rack
+            if (version >= 2)
+            {
+                rewrite.Skip(1); // fenced
+            }
+
             rewrite.SkipTags();
         }
 
