@@ -114,7 +114,8 @@ public sealed class KafkaTopicTests(StandInCluster kafka) : IClassFixture<StandI
     [Fact]
     public async Task A_reassignment_is_planned_applied_listed_and_cancelled_and_preferred_leaders_are_elected()
     {
-        await CreateAsync("moves", 1, 2);
+        // The second partition keeps its preferred leader, so electing every partition finds it needs none.
+        await CreateAsync("moves", 2, 2);
         var brokers = (await kafka.Dispatcher.QueryAsync(new DescribeCluster(kafka.Connection))).Cluster!.Brokers;
         var current = (await PartitionsAsync("moves"))[0].Replicas;
         // The second replica leads the move to the third broker, so the first no longer is the preferred leader.
@@ -139,6 +140,7 @@ public sealed class KafkaTopicTests(StandInCluster kafka) : IClassFixture<StandI
         Assert.Equal(current, afterCancel.Replicas);
         Assert.Equal((current[1], false), (afterCancel.Leader, afterCancel.IsLeaderPreferred));
         Assert.Equal(1, reelected.Elected);
+        Assert.Equal([ElectionOutcomeState.Elected, ElectionOutcomeState.AlreadyPreferred], reelected.Outcomes!.OrderBy(outcome => outcome.Partition).Select(outcome => outcome.State));
         Assert.Equal(current[0], (await PartitionsAsync("moves"))[0].Leader);
     }
 }
