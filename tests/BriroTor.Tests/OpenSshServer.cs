@@ -87,6 +87,9 @@ public sealed class OpenSshServer : IAsyncLifetime
         Directory.Delete(_folder, recursive: true);
     }
 
+    /// <summary>Hashes the host names of a known_hosts file, as Debian's ssh client writes them.</summary>
+    public Task HashNamesAsync(string knownHosts) => RunAsync("ssh-keygen", null, "-H", "-f", knownHosts);
+
     /// <summary>Runs a tool to its end and answers what it printed; a failing tool fails the fixture.</summary>
     private static async Task<string> RunAsync(string tool, string? input, params string[] arguments)
     {

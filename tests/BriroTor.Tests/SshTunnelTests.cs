@@ -45,6 +45,7 @@ public sealed class SshTunnelTests : IClassFixture<OpenSshServer>, IClassFixture
     public async Task A_tunnel_signed_in_with_a_password_or_a_key_carries_the_client_library_and_the_own_wire_code_to_the_brokers()
     {
         await File.WriteAllTextAsync(_knownHosts, $"[127.0.0.1]:{_ssh.Port} {_ssh.HostKey}\n");
+        await _ssh.HashNamesAsync(_knownHosts);
         var byPassword = await SavedAsync("by password", ConnectionSshAuthentication.Password);
         var byKey = await SavedAsync("by key", ConnectionSshAuthentication.PrivateKey);
 
