@@ -168,9 +168,10 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
             Popup = true,
             OnClick = EventCallback.Factory.Create(this, () => OnConnections.InvokeAsync(ConnectionsLevel)),
         },
-        .. _path.Select(level => new StatusBarEntry
+        // Keyed by depth, not by node: a group's name may carry what an element id cannot.
+        .. _path.Select((level, depth) => new StatusBarEntry
         {
-            Key = $"{WindowId}-level-{level.Node}",
+            Key = $"{WindowId}-level-{depth}",
             Text = level.Text,
             OnClick = EventCallback.Factory.Create(this, () => GoToAsync(level.Node)),
         }),
