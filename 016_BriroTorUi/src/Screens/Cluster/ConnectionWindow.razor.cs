@@ -7,8 +7,6 @@ using BriroTor.Contracts.Layout;
 using BriroTor.Contracts.Messages;
 using BriroTor.Contracts.Sessions;
 using BriroTor.Contracts.Topics;
-using BriroTor.Ui.Components.Feedback;
-using BriroTor.Ui.Components.Groups;
 using BriroTor.Ui.Components.Overlays;
 using BriroTor.Ui.Components.Shell;
 using BriroTor.Ui.Primitives.Tables;
