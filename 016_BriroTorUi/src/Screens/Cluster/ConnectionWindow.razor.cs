@@ -1,4 +1,5 @@
 using Jalronor.Sdk.Application.Dispatching;
+using BriroTor.Application.Layout;
 using BriroTor.Application.Sessions;
 using BriroTor.Application.Topics;
 using BriroTor.Contracts.Clusters;
@@ -18,11 +19,11 @@ namespace BriroTor.Ui.Screens.Cluster;
 /// <summary>
 /// The window of one open connection: the cluster explorer in its tool window, the editor groups
 /// with their tabs, the stripe that shows and hides the explorer, and the status bar. It puts the
-/// connection's tabs and split back the way they were left, and keeps them as they change.
+/// connection's tabs, split and layout back the way they were left, and keeps them as they change.
 /// </summary>
 public sealed partial class ConnectionWindow : ComponentBase, IDisposable
 {
-    /// <summary>How often the tabs and split are written, at most; changes in between go out together.</summary>
+    /// <summary>How often the tabs and the layout are each written, at most; changes in between go out together.</summary>
     public static readonly TimeSpan SaveInterval = TimeSpan.FromSeconds(1);
 
     // What the explorer leaves the editor when docked at a side, so a drag never hides it.
@@ -49,6 +50,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     private readonly Dictionary<string, Production> _produced = new(StringComparer.Ordinal);
 
     private SpacedSave _saving = null!;
+    private SpacedSave _layoutSaving = null!;
     private ClusterExplorer? _explorer;
     private StatusBar? _statusBar;
     private ClusterView? _cluster;
@@ -191,7 +193,11 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     }
 
     /// <summary>Saves what is waiting now, before the window is replaced by another connection.</summary>
-    public void Flush() => _saving.Flush();
+    public void Flush()
+    {
+        _saving.Flush();
+        _layoutSaving.Flush();
+    }
 
     /// <summary>Puts the focus on the connections level once the window has rendered.</summary>
     public void FocusConnectionsLevel()
@@ -205,6 +211,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     {
         // Flushed first, so the last change is saved before the window's reads are cancelled.
         _saving.Dispose();
+        _layoutSaving.Dispose();
         _leaving.Cancel();
         _leaving.Dispose();
     }
@@ -213,6 +220,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     protected override async Task OnInitializedAsync()
     {
         _saving = new SpacedSave(Clock, SaveInterval, work => InvokeAsync(work), SaveAsync);
+        _layoutSaving = new SpacedSave(Clock, SaveInterval, work => InvokeAsync(work), SaveLayoutAsync);
         try
         {
             await RestoreAsync();
@@ -244,6 +252,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     private async Task RestoreAsync()
     {
         var id = Session.Connection.Id;
+        Lay(await Dispatcher.QueryAsync(new GetWindowLayout(id), _leaving.Token));
         var saved = await Dispatcher.QueryAsync(new GetConnectionSession(id), _leaving.Token);
         var groups = saved.Second is { } second
             ? new[] { (saved.Tabs, saved.Selected), (second.Tabs, second.Selected) }
@@ -266,6 +275,22 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         _groups.Reopen(reopened, saved.FocusedGroup, saved.Orientation);
         _explorerOpen = saved.ToolWindowOpen;
         _restored = true;
+    }
+
+    // The explorer's place and sizes, the editor's split, the internal topics and the columns as left.
+    private void Lay(WindowLayoutView layout)
+    {
+        _placement = (ToolWindowPlacement)(int)layout.ExplorerSide;
+        _dockSide = (ToolWindowPlacement)(int)layout.DockSide;
+        _width = layout.ExplorerWidth;
+        _height = layout.ExplorerHeight;
+        _floating = layout.Floating ?? _floating;
+        _split = layout.EditorSplit;
+        _showInternal = layout.ShowInternalTopics;
+        foreach (var (table, widths) in layout.Columns)
+        {
+            _columns[table] = widths;
+        }
     }
 
     private static OpenTab? TabOf(SessionTabView tab, IReadOnlyList<TopicView>? topics)
@@ -350,8 +375,24 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     private Task SaveAsync(CancellationToken cancellationToken) =>
         Dispatcher.SendAsync(new SaveConnectionSession(Session.Connection.Id, Snapshot()), cancellationToken);
 
+    private Task SaveLayoutAsync(CancellationToken cancellationToken) =>
+        Dispatcher.SendAsync(new SaveWindowLayout(Session.Connection.Id, new WindowLayoutView
+        {
+            ExplorerWidth = _width,
+            ExplorerHeight = _height,
+            ExplorerSide = (ExplorerSide)(int)_placement,
+            DockSide = (ExplorerSide)(int)_dockSide,
+            Floating = _floating,
+            EditorSplit = _split,
+            ShowInternalTopics = _showInternal,
+            Columns = new Dictionary<string, IReadOnlyDictionary<string, int>>(_columns, StringComparer.Ordinal),
+        }), cancellationToken);
+
     /// <summary>Asks for the tabs and split to be saved; nothing is saved before they were put back.</summary>
     private Task KeepAsync() => _restored ? _saving.AskAsync(_leaving.Token) : Task.CompletedTask;
+
+    /// <summary>Asks for the layout to be saved, once it was put back.</summary>
+    private Task KeepLayoutAsync() => _restored ? _layoutSaving.AskAsync(_leaving.Token) : Task.CompletedTask;
 
     private Task GoToAsync(string node) => _explorer?.GoToAsync(node) ?? Task.CompletedTask;
 
@@ -393,8 +434,10 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
 
             case HideKey:
                 await ToggleExplorerAsync();
-                break;
+                return;
         }
+
+        await KeepLayoutAsync();
     }
 
     private void Dock(ToolWindowPlacement side)
@@ -410,15 +453,16 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     }
 
     // A double-click on the header maximises the docked explorer or docks a floating one back.
-    private void ToggleMaximized()
+    private Task ToggleMaximizedAsync()
     {
         if (Floating)
         {
             Dock(_dockSide);
-            return;
+            return KeepLayoutAsync();
         }
 
         _maximized = !_maximized;
+        return Task.CompletedTask;
     }
 
     // Escape gives the editor its room back and the focus to its tabs.
@@ -431,7 +475,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         }
     }
 
-    private void Resize(int size)
+    private Task ResizeAsync(int size)
     {
         if (Bottom)
         {
@@ -441,15 +485,25 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         {
             _width = size;
         }
+
+        return KeepLayoutAsync();
     }
 
     private void Measure(int area) => _area = area;
 
-    private void Place(FloatingBoundsView bounds) => _floating = bounds;
+    private Task PlaceAsync(FloatingBoundsView bounds)
+    {
+        _floating = bounds;
+        return KeepLayoutAsync();
+    }
 
     private void MeasureFloating(AreaSize area) => _floatingArea = area;
 
-    private void ShowInternal(bool shown) => _showInternal = shown;
+    private Task ShowInternalAsync(bool shown)
+    {
+        _showInternal = shown;
+        return KeepLayoutAsync();
+    }
 
     // ---- what the explorer asks of the editor ----
 
@@ -547,10 +601,11 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
 
     private void DeleteGroup(string group) => _explorer?.AskToDeleteGroup(group);
 
-    private void ChangeColumn(ColumnWidth width)
+    private Task ChangeColumnAsync(ColumnWidth width)
     {
         var table = _columns.GetValueOrDefault(width.Table) ?? new Dictionary<string, int>(StringComparer.Ordinal);
         _columns[width.Table] = new Dictionary<string, int>(table, StringComparer.Ordinal) { [width.Column] = width.Width };
+        return KeepLayoutAsync();
     }
 
     // ---- the editor groups ----
@@ -608,8 +663,11 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         return KeepAsync();
     }
 
-    private void ResizeGroups(int size) =>
+    private Task ResizeGroupsAsync(int size)
+    {
         _split = _editorArea is > 0 and var area ? Math.Clamp((double)size / area, 0, 1) : _split;
+        return KeepLayoutAsync();
+    }
 
     private void MeasureEditor(int area) => _editorArea = area;
 
