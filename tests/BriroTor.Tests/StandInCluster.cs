@@ -44,9 +44,11 @@ public sealed class StandInCluster : IAsyncLifetime
                 {
                     BrokerDll(), "--plaintext", "0,0,0", "--sasl-plaintext", "0,0,0", "--sasl-ssl", "0,0,0", "--ca-file", CaFile,
                     "--user", $"{User}:{Password}", "--oauth-client", $"{OAuthClient}:{OAuthSecret}", "--token-port", "0",
-                    "--controller", "2", "--reassignment-seconds", "60",
+                    "--controller", "2", "--reassignment-seconds", "60", "--exit-with-stdin",
                 },
                 RedirectStandardOutput = true,
+                // Its standard input closes with this process, so a test run that dies takes the brokers with it.
+                RedirectStandardInput = true,
             },
         };
         _broker.OutputDataReceived += (_, line) =>
