@@ -141,6 +141,7 @@ internal sealed partial class Cluster(BrokerOptions options)
             partition.Replicas = partition.Moving.Original;
             partition.Isr = partition.Replicas;
             partition.Moving = null;
+            if (!partition.Replicas.Contains(partition.Leader)) partition.Leader = partition.Replicas[0];
             return (Errors.None, null);
         }
         if (target.Count == 0 || target.Distinct().Count() != target.Count || target.Any(b => !Brokers.Contains(b)))
