@@ -1,4 +1,5 @@
 using BriroTor.Application.Settings;
+using BriroTor.Ui.Components.Settings;
 using BriroTor.Ui.Screens.Account;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -6,8 +7,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui;
 
 /// <summary>
-/// The root component the host mounts: the account gate around the routes, in a root that wears the
-/// saved theme and density (<see cref="PageTheme"/>).
+/// The root component the host mounts: the account gate around the routes and the offered update
+/// (<see cref="UpdateNotice"/>), in a root that wears the saved theme and density (<see cref="PageTheme"/>).
 /// </summary>
 public sealed class App : ComponentBase, IDisposable
 {
@@ -43,6 +44,9 @@ public sealed class App : ComponentBase, IDisposable
         __builder.AddAttribute(3, "ChildContent", (RenderFragment)(gate =>
         {
             gate.OpenComponent<Routes>(4);
+            gate.CloseComponent();
+            // Behind the gate, so the releases are asked only once the account lets the content through.
+            gate.OpenComponent<UpdateNotice>(5);
             gate.CloseComponent();
         }));
         __builder.CloseComponent();
