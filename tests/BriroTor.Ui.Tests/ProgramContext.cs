@@ -21,13 +21,14 @@ public abstract class ProgramContext : BunitContext
     /// <summary>The version the program says it runs.</summary>
     public const string Running = "1.4.2";
 
-    protected ProgramContext(string account = "http://127.0.0.1:1/")
+    protected ProgramContext(string account = "http://127.0.0.1:1/", string? feed = null)
     {
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["ApiClient:BaseAddress"] = account,
             ["ApiClient:Resilience:RetryDelay"] = "00:00:00.010",
             ["Site:BaseAddress"] = "http://127.0.0.1/",
+            ["DesktopUpdates:Feed"] = feed,
             ["DesktopUpdates:Channel"] = "Stable",
             ["DesktopUpdates:CurrentVersion"] = Running,
         }).Build();
