@@ -1,17 +1,27 @@
 using System.Globalization;
+using BriroTor.Application.DependencyInjection;
+using BriroTor.Infrastructure.DependencyInjection;
+using Jalronor.Sdk.Desktop.DependencyInjection;
 using Jalronor.Sdk.Localization.Cultures;
 using Jalronor.Sdk.Localization.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace Jalronor.Sdk.Tests;
+namespace BriroTor.Tests;
 
+/// <summary>It changes the process's default culture, so it runs apart from the tests that format text.</summary>
+[CollectionDefinition(nameof(StoredCultureTests), DisableParallelization = true)]
+[Collection(nameof(StoredCultureTests))]
 public sealed class StoredCultureTests
 {
     [Fact]
-    public async Task A_culture_written_through_the_store_is_applied_at_start()
+    public async Task A_culture_written_through_the_settings_store_is_applied_at_start()
     {
-        var services = new ServiceCollection()
-            .AddSingleton<ICultureStore, KeptCulture>()
+        await using var services = new ServiceCollection()
+            .AddLogging()
+            .AddDesktopPreviewMachine("BriroTor.Tests")
+            .AddGarvotecApplication()
+            .AddGarvotecInfrastructure()
+            .AddJalronorLocalization()
             .AddJalronorStoredCulture()
             .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true });
         await services.GetRequiredService<ICultureStore>().WriteAsync("pt-BR");
@@ -26,19 +36,6 @@ public sealed class StoredCultureTests
         finally
         {
             (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (culture, uiCulture);
-        }
-    }
-
-    private sealed class KeptCulture : ICultureStore
-    {
-        private string? _culture;
-
-        public ValueTask<string?> ReadAsync(CancellationToken cancellationToken = default) => ValueTask.FromResult(_culture);
-
-        public ValueTask WriteAsync(string culture, CancellationToken cancellationToken = default)
-        {
-            _culture = culture;
-            return ValueTask.CompletedTask;
         }
     }
 }
