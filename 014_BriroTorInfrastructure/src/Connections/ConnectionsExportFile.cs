@@ -1,5 +1,4 @@
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using BriroTor.Application.Connections;
 using BriroTor.Domain.Connections;
 
@@ -22,12 +21,7 @@ public sealed class ConnectionsExportFile : IConnectionExchange
     public const long MaximumLength = 16 * 1024 * 1024;
 
     /// <summary>The same shape as <see cref="ConnectionsFile"/>: camel-cased, enums by name, nulls left out.</summary>
-    private static readonly JsonSerializerOptions Format = new(JsonSerializerDefaults.Web)
-    {
-        WriteIndented = true,
-        DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
-        Converters = { new JsonStringEnumConverter(JsonNamingPolicy.CamelCase) },
-    };
+    private static readonly JsonSerializerOptions Format = ConnectionsFile.Format;
 
     /// <inheritdoc />
     public async Task WriteAsync(Stream stream, IReadOnlyList<ClusterConnection> connections,

@@ -24,7 +24,7 @@ public sealed partial class ConnectionsFile : IConnectionRepository
     /// by eye and reordering an enum does not change what a stored file means. Null members are
     /// left out, so a plain connection writes no tunnel and no TLS files.
     /// </summary>
-    private static readonly JsonSerializerOptions Format = new(JsonSerializerDefaults.Web)
+    internal static readonly JsonSerializerOptions Format = new(JsonSerializerDefaults.Web)
     {
         WriteIndented = true,
         DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
