@@ -1,5 +1,7 @@
 // The connection tabs' page keys, Ctrl+PageDown and Ctrl+PageUp, anywhere in the window, and the
-// focus put on the selected tab.
+// focus put on the selected tab (as the header tabs put it).
+
+export { focusSelected } from './HeaderTabs.razor.js';
 
 const listening = new Map();
 
@@ -17,11 +19,6 @@ function press(pressed) {
 export function listen(id, self) {
     if (listening.size === 0) document.addEventListener('keydown', press);
     listening.set(id, self);
-}
-
-/** Focuses the selected tab of the list. */
-export function focusSelected(list) {
-    list?.querySelector('[role="tab"][aria-selected="true"]')?.focus();
 }
 
 /** Forgets the strip; the last one gone takes the listener with it. */

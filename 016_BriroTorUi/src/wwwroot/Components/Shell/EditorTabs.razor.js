@@ -1,6 +1,3 @@
-// Puts the focus on the selected tab, once the keyboard has moved the selection.
+// Puts the focus on the selected tab, once the keyboard has moved the selection, as the header tabs do.
 
-/** Focuses the selected tab of the list. */
-export function focusSelected(list) {
-    list?.querySelector('[role="tab"][aria-selected="true"]')?.focus();
-}
+export { focusSelected } from './HeaderTabs.razor.js';
