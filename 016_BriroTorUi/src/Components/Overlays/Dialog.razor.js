@@ -1,6 +1,8 @@
 // The dialog panel: its grips resize it within the window, the window's size is reported when it
 // changes, and a modal one holds the focus inside itself until it is released.
 
+import { drag } from '../../drag.js';
+
 const attached = new WeakMap();
 const held = new Map();
 
@@ -39,17 +41,9 @@ export function attach(panel, self, options) {
             panel.style.width = `${size[0]}px`;
             panel.style.minHeight = `${size[1]}px`;
         };
-        const drop = () => {
-            grip.removeEventListener('pointermove', move);
-            grip.removeEventListener('pointerup', drop);
-            grip.removeEventListener('pointercancel', drop);
-            self.invokeMethodAsync('Resized', Math.round(size[0]), Math.round(size[1])).catch(() => { });
-        };
 
-        grip.setPointerCapture(pressed.pointerId);
-        grip.addEventListener('pointermove', move);
-        grip.addEventListener('pointerup', drop);
-        grip.addEventListener('pointercancel', drop);
+        drag(grip, pressed, move,
+            () => self.invokeMethodAsync('Resized', Math.round(size[0]), Math.round(size[1])).catch(() => { }));
     };
 
     let frame = 0;

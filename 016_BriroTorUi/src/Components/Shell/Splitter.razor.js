@@ -2,6 +2,8 @@
 // property, each move is reported back clamped into the range, and the area around the splitter
 // is measured whenever it changes size.
 
+import { drag } from '../../drag.js';
+
 const attached = new WeakMap();
 
 /** Wires the drag and the area's measuring. */
@@ -26,18 +28,9 @@ export function attach(element, self, options) {
             cancelAnimationFrame(frame);
             frame = requestAnimationFrame(() => self.invokeMethodAsync('Dragged', size).catch(() => { }));
         };
-        const drop = () => {
-            element.classList.remove('splitter-dragging');
-            element.removeEventListener('pointermove', move);
-            element.removeEventListener('pointerup', drop);
-            element.removeEventListener('pointercancel', drop);
-        };
 
         element.classList.add('splitter-dragging');
-        element.setPointerCapture(pressed.pointerId);
-        element.addEventListener('pointermove', move);
-        element.addEventListener('pointerup', drop);
-        element.addEventListener('pointercancel', drop);
+        drag(element, pressed, move, () => element.classList.remove('splitter-dragging'));
     };
 
     // The area is the splitter's parent, measured along the axis the splitter moves on.

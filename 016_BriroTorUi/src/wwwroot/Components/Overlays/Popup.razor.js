@@ -1,6 +1,8 @@
 // The floating popup: measured and focused on opening, resized by its grip, and on release the
 // focus goes back where it was before the popup took it.
 
+import { drag } from '../../drag.js';
+
 const opened = new Map();
 
 /** Measures the popup at its natural size, with the viewport and the origin element's box. */
@@ -51,17 +53,9 @@ export function resizable(element, self, options) {
             element.style.width = `${size[0]}px`;
             element.style.height = `${size[1]}px`;
         };
-        const drop = () => {
-            grip.removeEventListener('pointermove', move);
-            grip.removeEventListener('pointerup', drop);
-            grip.removeEventListener('pointercancel', drop);
-            self.invokeMethodAsync('Resized', Math.round(size[0]), Math.round(size[1])).catch(() => { });
-        };
 
-        grip.setPointerCapture(pressed.pointerId);
-        grip.addEventListener('pointermove', move);
-        grip.addEventListener('pointerup', drop);
-        grip.addEventListener('pointercancel', drop);
+        drag(grip, pressed, move,
+            () => self.invokeMethodAsync('Resized', Math.round(size[0]), Math.round(size[1])).catch(() => { }));
     };
 
     grip.addEventListener('pointerdown', press);

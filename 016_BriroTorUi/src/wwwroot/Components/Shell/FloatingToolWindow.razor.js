@@ -1,6 +1,8 @@
 // The floating tool window: dragged by its header, resized by its grips within the area it floats
 // in, and that area measured whenever it changes size. A move or resize is reported once dropped.
 
+import { drag } from '../../drag.js';
+
 const attached = new WeakMap();
 
 /** Wires the dragging, resizing and area measuring. */
@@ -49,18 +51,9 @@ export function attach(element, self, options) {
                 left: `${next.x}px`, top: `${next.y}px`, width: `${next.width}px`, height: `${next.height}px`,
             });
         };
-        const drop = () => {
-            handle.removeEventListener('pointermove', move);
-            handle.removeEventListener('pointerup', drop);
-            handle.removeEventListener('pointercancel', drop);
-            self.invokeMethodAsync('Placed',
-                Math.round(placed.x), Math.round(placed.y), Math.round(placed.width), Math.round(placed.height)).catch(() => { });
-        };
 
-        handle.setPointerCapture(pressed.pointerId);
-        handle.addEventListener('pointermove', move);
-        handle.addEventListener('pointerup', drop);
-        handle.addEventListener('pointercancel', drop);
+        drag(handle, pressed, move, () => self.invokeMethodAsync('Placed',
+            Math.round(placed.x), Math.round(placed.y), Math.round(placed.width), Math.round(placed.height)).catch(() => { }));
     };
 
     const observer = new ResizeObserver(() => {

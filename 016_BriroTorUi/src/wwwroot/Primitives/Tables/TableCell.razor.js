@@ -1,6 +1,8 @@
 // A header cell's grip: dragging it reports the column's new width, never below the floor, and a
 // double click asks for the width that fits the widest cell of the column.
 
+import { drag } from '../../drag.js';
+
 const kept = new WeakMap();
 
 /** Wires the grip's drag. */
@@ -18,16 +20,8 @@ export function keep(grip, self, minimumWidth) {
             cancelAnimationFrame(frame);
             frame = requestAnimationFrame(() => self.invokeMethodAsync('Dragged', width).catch(() => { }));
         };
-        const drop = () => {
-            grip.removeEventListener('pointermove', move);
-            grip.removeEventListener('pointerup', drop);
-            grip.removeEventListener('pointercancel', drop);
-        };
 
-        grip.setPointerCapture(pressed.pointerId);
-        grip.addEventListener('pointermove', move);
-        grip.addEventListener('pointerup', drop);
-        grip.addEventListener('pointercancel', drop);
+        drag(grip, pressed, move);
     };
 
     grip.addEventListener('pointerdown', press);
