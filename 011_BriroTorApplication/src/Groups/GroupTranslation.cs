@@ -29,6 +29,7 @@ internal static class GroupTranslation
     {
         ConsumerGroupState.Stable => ConsumerGroupStateView.Stable,
         ConsumerGroupState.Empty => ConsumerGroupStateView.Empty,
+        ConsumerGroupState.Rebalancing => ConsumerGroupStateView.Rebalancing,
         ConsumerGroupState.Dead => ConsumerGroupStateView.Dead,
         ConsumerGroupState.Unknown => ConsumerGroupStateView.Unknown,
         _ => ConsumerGroupStateView.Unknown
