@@ -1,5 +1,8 @@
 // The welcome screen keeps to the window's height, its list scrolling inside it, and the option
-// the keyboard is on (aria-activedescendant) is scrolled into view within the list.
+// the keyboard is on (aria-activedescendant) is scrolled into view within the list as the tree
+// scrolls its active row (the list has no header row to keep clear of).
+
+export { reveal } from '../../Components/Trees/Tree.razor.js';
 
 const kept = new WeakMap();
 
@@ -10,23 +13,6 @@ export function keep(screen) {
     size();
     window.addEventListener('resize', size);
     kept.set(screen, () => window.removeEventListener('resize', size));
-}
-
-/** Scrolls the active option into view within the list. */
-export function reveal(list) {
-    const id = list?.getAttribute('aria-activedescendant');
-    const option = id ? document.getElementById(id) : null;
-    if (!option || !list.contains(option)) return;
-
-    if (list.scrollHeight <= list.clientHeight) {
-        option.scrollIntoView({ block: 'nearest' });
-        return;
-    }
-
-    const frame = list.getBoundingClientRect();
-    const box = option.getBoundingClientRect();
-    if (box.top < frame.top) list.scrollTop -= frame.top - box.top;
-    else if (box.bottom > frame.bottom) list.scrollTop += box.bottom - frame.bottom;
 }
 
 /** Lets go of the screen. */
