@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Maui.Controls;
 
@@ -11,6 +12,9 @@ public sealed class MainPage : ContentPage
         // The selector must match an element with the id app in the host page.
         web.RootComponents.Add(
             new RootComponent { Selector = "#app", ComponentType = typeof(Ui.App) });
+        // The screens' PageTitle reaches the page's title through the head outlet.
+        web.RootComponents.Add(
+            new RootComponent { Selector = "head::after", ComponentType = typeof(HeadOutlet) });
 
         Content = web;
     }
