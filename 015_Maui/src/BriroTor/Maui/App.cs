@@ -28,6 +28,7 @@ public sealed class App : Microsoft.Maui.Controls.Application
     protected override Window CreateWindow(IActivationState? activationState) =>
         new(new MainPage())
         {
+            Title = welcomeTexts["Welcome_Title"],
             Width = TheOpening.Width,
             Height = TheOpening.Height,
             MinimumWidth = TheSmallest.Width,
