@@ -255,7 +255,7 @@ public sealed class TopicPartitions : ComponentBase, IDisposable
             {
                 toolbar.OpenElement(16, "span");
                 toolbar.AddAttribute(17, "class", "topic-partitions-summary");
-                toolbar.AddContent(18, Text["TopicPartitions_Summary", summary.Partitions.Count, summary.Messages, summary.UnderReplicated, summary.Leaderless].Value);
+                toolbar.AddContent(18, Text["TopicPartitions_Summary", summary.Partitions.Count, summary.Messages, summary.UnderReplicated, summary.Leaderless, summary.TotalSizeShown ?? "—", summary.Reassigning].Value);
                 toolbar.CloseElement();
             }
         }));
