@@ -59,7 +59,8 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     private bool _explorerOpen = true;
     private bool _maximized;
     private bool _showInternal = true;
-    private bool _options;
+    // Where the placement menu opens: beside the explorer's options button, or at the pointer on the stripe.
+    private PopupOrigin? _options;
     private bool _focusConnections;
     private bool _focusExplorer;
     private ToolWindowPlacement _placement = ToolWindowPlacement.Left;
@@ -406,13 +407,13 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         return KeepAsync();
     }
 
-    private void OpenOptions() => _options = true;
+    private void OpenOptions() => _options = PopupOrigin.Beside(ToolWindow.OptionsIdOf(ExplorerId));
 
-    private void CloseOptions() => _options = false;
+    private void CloseOptions() => _options = null;
 
     private async Task ChooseOptionAsync(PopupLine chosen)
     {
-        _options = false;
+        _options = null;
         switch (chosen.Key)
         {
             case LeftKey:
