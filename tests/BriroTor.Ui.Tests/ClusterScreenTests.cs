@@ -10,7 +10,7 @@ namespace BriroTor.Ui.Tests;
 
 /// <summary>
 /// The cluster screen on a connection to the Kafka broker stand-in: the explorer's topics, a topic's tab and its
-/// sections, and a message produced through the produce dialog.
+/// sections, a message produced through the produce dialog, and a topic copied through the rename dialog.
 /// </summary>
 public sealed class ClusterScreenTests(StandInCluster kafka) : ProgramContext, IClassFixture<StandInCluster>
 {
@@ -56,6 +56,22 @@ public sealed class ClusterScreenTests(StandInCluster kafka) : ProgramContext, I
         var read = await kafka.Dispatcher.QueryAsync(new ReadMessages(kafka.Connection, "produced", null, ReadFrom.Earliest, ""));
         Assert.Equal("{\"said\": \"hello\"}", Assert.Single(read.Messages).Value.Summary);
         screen.WaitForAssertion(() => Assert.Contains("hello", tab().TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task A_topic_copied_through_the_rename_dialog_is_listed_beside_its_source()
+    {
+        await CreateAsync("renamed");
+        var screen = await OpenAsync();
+        screen.WaitForAssertion(() => Assert.Contains(screen.FindAll(".tree-node-text"), node => node.TextContent == "renamed"), Wait);
+
+        await screen.InvokeAsync(() => screen.FindAll(".tree-node").First(node => node.TextContent.Contains("renamed")).ContextMenu());
+        await screen.InvokeAsync(() => screen.FindAll("[role=menuitem]").First(line => line.TextContent.Contains("Rename")).Click());
+        screen.WaitForElement("section.dialog input", Wait).Input("renamed-copy");
+        screen.Find("section.dialog form").Submit();
+
+        screen.WaitForAssertion(() => Assert.Empty(screen.FindAll("section.dialog")), Wait);
+        screen.WaitForAssertion(() => Assert.Equal(["renamed", "renamed-copy"], screen.FindAll(".tree-node-text").Select(node => node.TextContent).Where(name => name.StartsWith("renamed"))), Wait);
     }
 
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);

@@ -24,7 +24,7 @@ public sealed partial class RenameTopicDialog : IDisposable
     private const string TimestampTypeEntry = "message.timestamp.type";
     private const string LogAppendTime = "LogAppendTime";
 
-    /// <summary>Exactly two choices, shown with a <see cref="SegmentedControl{TItem}"/>: keep the source, or delete it.</summary>
+    /// <summary>Exactly two choices, shown with a <see cref="SegmentedControl{TValue}"/>: keep the source, or delete it.</summary>
     private static readonly IReadOnlyList<bool> TheChoices = [false, true];
 
     /// <summary>
