@@ -5,15 +5,21 @@ using System.Text;
 using System.Threading.Channels;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.JSInterop;
 
 namespace Microsoft.AspNetCore.Components.WebView.Maui;
 
 /// <summary>
-/// Serves one page at a time: a page that connects replaces the one before it.
+/// Serves one page at a time: a page that connects replaces the one before it, which is gone from then on.
 /// </summary>
 internal sealed class LoopbackWebViewManager : WebViewManager
 {
     private const string SocketPath = "/_webview/socket";
+
+    // A call into the page's script, as Blazor's web view writes it, and the first call of a page's components:
+    // their renderer's, made as the page is attached, that connects it to the page's script.
+    private const string BeginInvokeJS = "__bwv:[\"BeginInvokeJS\"";
+    private const string AttachRenderer = "\"Blazor._internal.attachWebRendererInterop\"";
 
     // Gives blazor.webview.js the window.external it talks through, over the WebSocket.
     private const string Bridge = """
@@ -34,7 +40,10 @@ internal sealed class LoopbackWebViewManager : WebViewManager
 
     private readonly Uri _appBaseUri;
     private readonly HttpListener _listener = new();
-    private volatile Page? _page;
+    private readonly Lock _pages = new();
+    // The page the messages go to, and the page that connected after it and has yet to be attached.
+    private Page? _page;
+    private Page? _next;
 
     public LoopbackWebViewManager(IServiceProvider services, Dispatcher dispatcher, Uri appBaseUri, IFileProvider files, JSComponentConfigurationStore jsComponents, string hostPage)
         : base(services, dispatcher, appBaseUri, files, jsComponents, hostPage)
@@ -51,12 +60,34 @@ internal sealed class LoopbackWebViewManager : WebViewManager
     /// </summary>
     protected override void NavigateCore(Uri absoluteUri) => Console.WriteLine($"BlazorWebView: {absoluteUri.AbsoluteUri}");
 
-    protected override void SendMessage(string message) => _page?.Outbox.Writer.TryWrite(message);
+    /// <summary>
+    /// A page that connected takes the messages from the first call of its components on, which comes once
+    /// the components of the page before it are disposed. A call into the script of a page that is gone ends
+    /// at once as disconnected, as in a browser that went away; other messages for it are dropped.
+    /// </summary>
+    protected override void SendMessage(string message)
+    {
+        var call = message.StartsWith(BeginInvokeJS, StringComparison.Ordinal);
+        Page? page;
+        lock (_pages)
+        {
+            if (_next is not null && call && message.Contains(AttachRenderer, StringComparison.Ordinal))
+                (_page, _next) = (_next, null);
+            page = _page;
+        }
+        if (page?.Outbox.Writer.TryWrite(message) != true && call)
+            throw new JSDisconnectedException("The page is gone: its script can no longer be called.");
+    }
 
+    // The page goes first, so the components' disposal does not wait on its script.
     protected override async ValueTask DisposeAsyncCore()
     {
         _listener.Close();
-        _page?.Close();
+        lock (_pages)
+        {
+            _page?.Close();
+            _next?.Close();
+        }
         await base.DisposeAsyncCore();
     }
 
@@ -122,7 +153,12 @@ internal sealed class LoopbackWebViewManager : WebViewManager
     private async Task ConnectAsync(HttpListenerContext context)
     {
         var page = new Page((await context.AcceptWebSocketAsync(subProtocol: null)).WebSocket);
-        Interlocked.Exchange(ref _page, page)?.Close();
+        lock (_pages)
+        {
+            _page?.Close();
+            _next?.Close();
+            _next = page;
+        }
         _ = page.SendAllAsync();
 
         var buffer = new byte[16 * 1024];

@@ -1,5 +1,6 @@
 // Stands in for the BlazorWebView's dispatcher of Microsoft.AspNetCore.Components.WebView.Maui: Blazor's work runs on MAUI's main thread.
 using IMauiDispatcher = Microsoft.Maui.Dispatching.IDispatcher;
+using Microsoft.JSInterop;
 using Microsoft.Maui.Dispatching;
 
 namespace Microsoft.AspNetCore.Components.WebView.Maui;
@@ -33,7 +34,9 @@ internal sealed class MauiDispatcher : Dispatcher
         InvokeAsync(() => Task.FromResult(workItem()));
 
     /// <summary>
-    /// On the main thread the work runs at once; from any other it is queued there.
+    /// On the main thread the work runs at once; from any other it is queued there. Run at once, a call
+    /// into the script of a page that is gone is thrown to the caller, the JS runtime, which ends the call
+    /// as disconnected; carried in the task, it would leave the call waiting for an answer.
     /// </summary>
     public override Task<TResult> InvokeAsync<TResult>(Func<Task<TResult>> workItem)
     {
@@ -43,7 +46,7 @@ internal sealed class MauiDispatcher : Dispatcher
         {
             return workItem();
         }
-        catch (Exception error)
+        catch (Exception error) when (error is not JSDisconnectedException)
         {
             return Task.FromException<TResult>(error);
         }
