@@ -14,6 +14,14 @@ public sealed record SetPasswordRequest
 
     /// <summary>When true, any prior password credential for the subject is superseded.</summary>
     public bool Supersede { get; init; }
+
+    private bool PrintMembers(System.Text.StringBuilder builder)
+    {
+        builder.Append("Kind = ").Append(Kind);
+        builder.Append(", Password = ").Append(SecretMask.Value);
+        builder.Append(", Supersede = ").Append(Supersede);
+        return true;
+    }
 }
 
 /// <summary>
