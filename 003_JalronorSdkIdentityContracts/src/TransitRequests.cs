@@ -36,4 +36,7 @@ public sealed record ConfirmResetRequest
 
     /// <summary>The new password.</summary>
     public required string NewPassword { get; init; }
+
+    /// <summary>Returns a representation with the secret values masked.</summary>
+    public override string ToString() => $"{nameof(ConfirmResetRequest)} {{ {nameof(Credential)} = {SecretMask.Value}, {nameof(NewPassword)} = {SecretMask.Value} }}";
 }
