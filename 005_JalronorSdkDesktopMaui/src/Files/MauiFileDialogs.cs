@@ -96,8 +96,12 @@ public sealed class MauiFileDialogs : IFileDialogs
     // extension with no registered identifier falls back to the data type.
     private static string UniformTypeOf(string extension)
     {
+#if MACCATALYST
         // Drops the leading dot, so extensions are expected as ".ext".
         var type = UniformTypeIdentifiers.UTType.CreateFromExtension(extension[1..]);
         return type is null || type.Dynamic ? "public.data" : type.Identifier;
+#else
+        return "public.data";
+#endif
     }
 }
