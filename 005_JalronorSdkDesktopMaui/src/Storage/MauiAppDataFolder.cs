@@ -27,7 +27,11 @@ public sealed class MauiAppDataFolder : IAppDataFolder
     /// system folder don't collide.
     /// </summary>
     private static string OfTheApp(string system, MacCatalystAppDataFolder onMacCatalyst) =>
+#if MACCATALYST
         onMacCatalyst == MacCatalystAppDataFolder.ApplicationSupport
             ? System.IO.Path.Combine(system, "Application Support", AppInfo.Current.PackageName)
             : system;
+#else
+        system;
+#endif
 }
