@@ -381,7 +381,7 @@ public static class ServiceCollectionExtensions
         var options = provider.GetRequiredService<IOptions<ApiClientOptions>>().Value;
 
         // Registered clients get the root with no prefix; their paths are taken as relative to it.
-        client.BaseAddress = RootOf(options);
+        client.BaseAddress = WithTrailingSlash(RootOf(options));
         client.Timeout = options.Timeout;
     }
 
