@@ -171,7 +171,10 @@ public sealed class ProductAccess
         Func<Task>? handlers = SignedOut;
         if (handlers is not null)
         {
-            await handlers().ConfigureAwait(false);
+            foreach (Func<Task> handler in handlers.GetInvocationList().Cast<Func<Task>>())
+            {
+                await handler().ConfigureAwait(false);
+            }
         }
     }
 
