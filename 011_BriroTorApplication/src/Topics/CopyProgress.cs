@@ -15,9 +15,8 @@ namespace BriroTor.Application.Topics
     {
         /// <summary>
         /// Only the factories build progress, giving three states. Copying has Current set and is
-        /// not done. Done has no Current and IsDone true. Refused has no Current, IsDone false and
-        /// a failed Result, so a consumer that waits only for IsDone never sees a failure end the
-        /// iteration.
+        /// not done. Done has no Current and IsDone true. Refused has no Current, IsDone true and
+        /// a failed Result, so a failure also ends the iteration.
         /// </summary>
         private CopyProgress(
             IReadOnlyList<PartitionCopy> partitions,
@@ -70,7 +69,7 @@ namespace BriroTor.Application.Topics
         {
             // Missing partitions become an empty list, so Partitions is never null, even for a
             // failure before any partition finished.
-            return new CopyProgress(partitions ?? [], current: null, isDone: false, Result.Failure(error));
+            return new CopyProgress(partitions ?? [], current: null, isDone: true, Result.Failure(error));
         }
     }
 }
