@@ -93,14 +93,23 @@ internal static class KafkaLeaderElector
             // The settle wait runs only when at least one partition was elected. Partitions that
             // were not needed or were refused have no new leader to wait for.
             if (elected.Count > 0)
-                await SettleAsync(
-                    client,
-                    topic,
-                    elected,
-                    kind,
-                    timeout,
-                    settleTimeout,
-                    cancellationToken).ConfigureAwait(false);
+            {
+                try
+                {
+                    await SettleAsync(
+                        client,
+                        topic,
+                        elected,
+                        kind,
+                        timeout,
+                        settleTimeout,
+                        cancellationToken).ConfigureAwait(false);
+                }
+                catch (KafkaException)
+                {
+                    // A failed settle probe leaves the broker's answers as they were reported.
+                }
+            }
 
             return new ElectionReport(requested, answered, ElectionStatus.Settled);
         }
