@@ -160,7 +160,7 @@ internal sealed partial class KafkaMessageReader(ILogger log, TimeSpan limit, Ms
             // A missing topic or partition is treated as a vanished message, the same as the error
             // codes in `LookupRefusal`.
             if (topic is null
-                || !topic.Partitions.Any(partition => partition.PartitionId == address.Partition))
+                || (!topic.Error.IsError && !topic.Partitions.Any(partition => partition.PartitionId == address.Partition)))
             {
                 return MessageLookup.Refused(MessageErrors.MessageGone(string.Empty));
             }
