@@ -36,12 +36,13 @@ internal static class SaslAuthentication
         // Throws before anything is sent when no mechanism is set or it is unknown, so the broker
         // never sees a handshake for a method the client cannot carry out.
         var mechanism = MechanismOf(access.Security);
+        if (access.Security.Mechanism is SaslMechanism.Gssapi)
+            throw new ProtocolRefusal(ProtocolErrors.MechanismUnsupported(mechanism));
         await HandshakeAsync(connection, versions, mechanism, cancellationToken).ConfigureAwait(false);
         var version = ProtocolVersions.Choose(versions, KafkaApi.SaslAuthenticate);
         var exchange = new Exchange(connection, version);
         // This switches on the domain mechanism and not the wire name, so AWS_MSK_IAM and
-        // OAUTHBEARER both fall to the token branch, and so does GSSAPI, which the handshake names
-        // as itself.
+        // OAUTHBEARER both fall to the token branch; GSSAPI is refused before the handshake.
         switch (access.Security.Mechanism)
         {
             case SaslMechanism.Plain:
