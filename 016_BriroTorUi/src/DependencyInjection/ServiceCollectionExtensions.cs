@@ -28,7 +28,7 @@ public static class ServiceCollectionExtensions
         Resource names carry the namespace their type sits in (BriroTor.Ui...), so without this
         the resources never load and every string shows its key.
         */
-        services.Configure<LocalizationOptions>(options => options.ResourcesPath = TheResources);
+        services.AddLocalization(options => options.ResourcesPath = TheResources);
 
         // The SDK's storable system clock, unless the host registered a TimeProvider first.
         services.TryAddSingleton<TimeProvider>(StorableTimeProvider.System);
