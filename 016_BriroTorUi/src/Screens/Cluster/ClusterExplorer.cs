@@ -500,6 +500,10 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
         _refusal = null;
         _expanded = Opened(TopicsKey);
         _selected = null;
+        _deleting = null;
+        _purging = null;
+        _renaming = null;
+        _deletingGroup = null;
         // Bumping the groups ticket orphans any groups read still out for the previous cluster.
         _groupsReading++;
         _groupsAsked = false;
