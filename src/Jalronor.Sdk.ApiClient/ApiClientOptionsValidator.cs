@@ -15,9 +15,9 @@ public sealed class ApiClientOptionsValidator : IValidateOptions<ApiClientOption
     /// <summary>The span an attempt must be given more than.</summary>
     private static readonly TimeSpan ShortestSpanACallCanBeGiven = TimeSpan.FromMilliseconds(10);
 
-    /// <summary>The least a border can be left alone for: a span any shorter opens the
-    /// border again before a reply has had any chance to come back.</summary>
-    private static readonly TimeSpan ShortestBreakABorderCanBeGiven =
+    /// <summary>The least a circuit breaker can stay open for: a span any shorter lets calls
+    /// through again before a reply has had any chance to come back.</summary>
+    private static readonly TimeSpan ShortestBreakABreakerCanBeGiven =
         TimeSpan.FromMilliseconds(500);
 
     /// <inheritdoc />
@@ -32,7 +32,7 @@ public sealed class ApiClientOptionsValidator : IValidateOptions<ApiClientOption
         var failures = new List<string>();
 
         if (!string.IsNullOrWhiteSpace(options.BaseAddress) &&
-            !IsReachableAddress(options.BaseAddress))
+            !IsHttpAddress(options.BaseAddress))
         {
             failures.Add($"The {nameof(options.BaseAddress)} field must be an absolute URI of scheme 'http' or " +
                          $"'https': '{options.BaseAddress}' is not a root a client can call.");
@@ -95,10 +95,10 @@ public sealed class ApiClientOptionsValidator : IValidateOptions<ApiClientOption
         }
 
         // Unlike the attempt floor, this one is inclusive, so exactly 500 ms passes.
-        if (resilience.BreakDuration < ShortestBreakABorderCanBeGiven)
+        if (resilience.BreakDuration < ShortestBreakABreakerCanBeGiven)
         {
             failures.Add($"The {nameof(resilience.BreakDuration)} field must be at least " +
-                         $"{ShortestBreakABorderCanBeGiven.TotalMilliseconds} milliseconds: a border left alone for " +
+                         $"{ShortestBreakABreakerCanBeGiven.TotalMilliseconds} milliseconds: a border left alone for " +
                          "less than that is a border that was never left alone.");
         }
 
@@ -108,7 +108,7 @@ public sealed class ApiClientOptionsValidator : IValidateOptions<ApiClientOption
 
     /// <summary>Whether <paramref name="baseAddress"/> is an absolute URI whose scheme
     /// names the reach of HTTP.</summary>
-    private static bool IsReachableAddress(string baseAddress) =>
+    private static bool IsHttpAddress(string baseAddress) =>
         Uri.TryCreate(baseAddress, UriKind.Absolute, out var uri) &&
         (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
 }

@@ -14,5 +14,5 @@ public sealed record SignInRequest
     /// <summary>
     /// The mask is a constant, so no value of Password can ever appear in the printed form.
     /// </summary>
-    public override string ToString() => $"{nameof(SignInRequest)} {{ {nameof(Email)} = {Email}, {nameof(Password)} = {"********"} }}";
+    public override string ToString() => $"{nameof(SignInRequest)} {{ {nameof(Email)} = {Email}, {nameof(Password)} = {SecretMask.Value} }}";
 }

@@ -11,5 +11,5 @@ public sealed record SignUpRequest
     /// <summary>
     /// Password is masked and placed last; every other field, Email included, prints in clear.
     /// </summary>
-    public override string ToString() => $"{nameof(SignUpRequest)} {{ {nameof(Email)} = {Email}, {nameof(DisplayName)} = {DisplayName}, {nameof(TenantName)} = {TenantName}, {nameof(Password)} = {"********"} }}";
+    public override string ToString() => $"{nameof(SignUpRequest)} {{ {nameof(Email)} = {Email}, {nameof(DisplayName)} = {DisplayName}, {nameof(TenantName)} = {TenantName}, {nameof(Password)} = {SecretMask.Value} }}";
 }

@@ -43,7 +43,7 @@ public sealed record WriteFederationRequest
         // The client secret always renders as the mask, never its value; any new secret member
         // needs the same treatment.
         builder.Append(", ").Append(nameof(ClientSecret)).Append(" = ").Append(SecretMask.Value);
-        builder.Append(", ").Append(nameof(Scopes)).Append(" = ").Append((object?)Scopes);
+        builder.Append(", ").Append(nameof(Scopes)).Append(" = ").Append(Scopes);
         builder.Append(", ").Append(nameof(Enabled)).Append(" = ").Append(Enabled);
         builder.Append(", ").Append(nameof(Provisioning)).Append(" = ").Append(Provisioning);
         builder.Append(", ").Append(nameof(DefaultRoleId)).Append(" = ").Append(DefaultRoleId);

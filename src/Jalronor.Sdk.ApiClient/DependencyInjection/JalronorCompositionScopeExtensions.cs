@@ -5,8 +5,7 @@ using Jalronor.Sdk.Composition.Modules;
 namespace Jalronor.Sdk.ApiClient.DependencyInjection;
 
 /// <summary>
-/// The extensions on <see cref="IJalronorCompositionScope"/> that declare the API client
-/// (ADR-0015).
+/// The extensions on <see cref="IJalronorCompositionScope"/> that declare the API client.
 /// </summary>
 public static class JalronorCompositionScopeExtensions
 {

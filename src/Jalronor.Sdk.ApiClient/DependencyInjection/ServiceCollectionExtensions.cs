@@ -27,7 +27,7 @@ using Refit;
 namespace Jalronor.Sdk.ApiClient.DependencyInjection;
 
 /// <summary>
-/// Adds the Jalronor API client to the composition (FEAT-021 T-021-A-11).
+/// Adds the Jalronor API client to the composition.
 /// </summary>
 /// <remarks>
 /// <para>
@@ -113,62 +113,62 @@ public static class ServiceCollectionExtensions
         services.AddTransient<TenantHeaderHandler>();
         services.AddTransient<AccessTokenHandler>();
 
-        var settingsOfThem = RefitSettings();
+        var refitSettings = RefitSettings();
 
         if (entitlements)
         {
             // Every section passes the identity flag through. When identity is on, each client
             // also carries the session-renewing handler.
-            AddEntitlements(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddEntitlements(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (identity)
         {
             // Identity always carries the renewing handler itself, whatever the flag passed to the
             // other clients.
-            AddIdentity(services, settingsOfThem, sendAcceptLanguage, resilience);
+            AddIdentity(services, refitSettings, sendAcceptLanguage, resilience);
         }
 
         if (billing)
         {
-            AddBilling(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddBilling(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (members)
         {
-            AddMembers(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddMembers(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (federation)
         {
-            AddFederation(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddFederation(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (settings)
         {
-            AddSettings(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddSettings(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (storage)
         {
-            AddStorage(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddStorage(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (tenants)
         {
-            AddTenants(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddTenants(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         if (apps)
         {
-            AddApps(services, settingsOfThem, sendAcceptLanguage, identity, resilience);
+            AddApps(services, refitSettings, sendAcceptLanguage, identity, resilience);
         }
 
         // Only the first registration per Api is kept, so the same contract is never registered
         // twice.
         foreach (var client in clients.DistinctBy(client => client.Api))
         {
-            client.Register(services, settingsOfThem)
+            client.Register(services, refitSettings)
                 .ConfigureHttpClient(ConfigureFromOptions)
                 .HangHandlers(sendAcceptLanguage, identity, resilience);
         }
@@ -178,7 +178,7 @@ public static class ServiceCollectionExtensions
 
     /// <summary>
     /// Adds the secure-storage session store – the one that survives a restart – keyed per application, instead of
-    /// the default in-memory one (FEAT-024).
+    /// the default in-memory one.
     /// </summary>
     public static IServiceCollection AddSecretApiSessionStore(this IServiceCollection services, string key)
     {

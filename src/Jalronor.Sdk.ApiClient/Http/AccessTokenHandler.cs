@@ -39,7 +39,7 @@ public sealed class AccessTokenHandler : DelegatingHandler
 
         // The mark is read before the header is touched, because this attempt may replace or
         // remove the header.
-        var writtenHere = request.Options.TryGetValue(WrittenHere, out var mine);
+        var writtenHere = request.Options.TryGetValue(WrittenHere, out _);
         // An anonymous request is skipped even when it carries this handler's mark.
         if ((request.Headers.Authorization is null || writtenHere) && !request.IsAnonymous())
         {

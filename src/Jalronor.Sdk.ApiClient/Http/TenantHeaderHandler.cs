@@ -34,7 +34,7 @@ public sealed class TenantHeaderHandler : DelegatingHandler
 
         // Read on every send so a changed header name takes effect without rebuilding the handler.
         var header = _settings.CurrentValue.TenantHeader;
-        var alreadyWritten = request.Options.TryGetValue(WrittenHere, out var written);
+        var alreadyWritten = request.Options.TryGetValue(WrittenHere, out _);
         // A header the caller set is left alone. One this handler wrote is rewritten, so a request
         // sent through again picks up the current session.
         if (!request.Headers.Contains(header) || alreadyWritten)

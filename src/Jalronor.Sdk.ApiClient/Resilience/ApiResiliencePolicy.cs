@@ -33,7 +33,7 @@ internal static class ApiResiliencePolicy
     /// The statuses worth another attempt: request timeout, throttling and the
     /// temporary server errors.
     /// </summary>
-    private static readonly HttpStatusCode[] Passing =
+    private static readonly HttpStatusCode[] TransientStatuses =
         [
             HttpStatusCode.RequestTimeout,
             HttpStatusCode.TooManyRequests,
@@ -96,7 +96,7 @@ internal static class ApiResiliencePolicy
         pipeline.AddCircuitBreaker(new HttpCircuitBreakerStrategyOptions
         {
             ShouldHandle = arguments =>
-                ValueTask.FromResult(IsPassingFailure(arguments.Outcome)),
+                ValueTask.FromResult(IsTransientFailure(arguments.Outcome)),
             FailureRatio = settings.BreakFailureRatio,
             BreakDuration = settings.BreakDuration,
         });
@@ -116,21 +116,21 @@ internal static class ApiResiliencePolicy
         if (request?.Method is not { } method || !SafeToMakeAgain.Contains(method))
             return ValueTask.FromResult(false);
 
-        return ValueTask.FromResult(IsPassingFailure(arguments.Outcome));
+        return ValueTask.FromResult(IsTransientFailure(arguments.Outcome));
     }
 
     /// <summary>
     /// Whether an outcome says the exchange itself failed – a transport failure, an
     /// attempt's timeout, or one of the passing statuses – as opposed to a cancellation.
     /// </summary>
-    private static bool IsPassingFailure(Outcome<HttpResponseMessage> outcome) =>
+    private static bool IsTransientFailure(Outcome<HttpResponseMessage> outcome) =>
         outcome.Exception switch
         {
             OperationCanceledException => false,
             HttpRequestException or TimeoutRejectedException => true,
             not null => false,
             null when outcome.Result is { } response =>
-                Passing.Contains(response.StatusCode),
+                TransientStatuses.Contains(response.StatusCode),
             _ => false,
         };
 }

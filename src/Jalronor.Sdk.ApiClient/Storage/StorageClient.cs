@@ -90,11 +90,10 @@ internal sealed class StorageClient : IStorageClient
             // Nothing is handed back on failure that could own the answer, so it is disposed here.
             using (answer)
             {
-                var statusCode = answer.StatusCode;
                 // The whole body is read as text for the problem reader, under the caller's token.
                 var body = await answer.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
                 return ApiResult<StoredFileContent>.Failure(
-                    ApiProblemReader.Read(statusCode, body, answer.ReasonPhrase));
+                    ApiProblemReader.Read(answer.StatusCode, body, answer.ReasonPhrase));
             }
         }
 
@@ -106,7 +105,7 @@ internal sealed class StorageClient : IStorageClient
                 answer)
             {
                 ContentType = answer.Content.Headers.ContentType?.MediaType,
-                FileName = Named(answer),
+                FileName = ProposedFileName(answer),
                 SizeInBytes = answer.Content.Headers.ContentLength,
             });
     }
@@ -114,7 +113,7 @@ internal sealed class StorageClient : IStorageClient
     /// <summary>
     /// The answer's proposed file name, or <see langword="null"/> when it has none.
     /// </summary>
-    private static string? Named(HttpResponseMessage answer)
+    private static string? ProposedFileName(HttpResponseMessage answer)
     {
         var disposition = answer.Content.Headers.ContentDisposition;
         // Without a Content-Disposition header there is no proposed name.
@@ -123,7 +122,6 @@ internal sealed class StorageClient : IStorageClient
 
         // The encoded filename* value wins when both are given. Quotes are trimmed, so
         // "\"report.pdf\"" becomes report.pdf.
-        var named = disposition.FileNameStar ?? disposition.FileName;
-        return named?.Trim('"');
+        return (disposition.FileNameStar ?? disposition.FileName)?.Trim('"');
     }
 }

@@ -48,11 +48,11 @@ public static class UnitOfWorkCompletion
         catch
         {
             // Read after the work ran, since the work may be what opened the current unit of work.
-            var throwing = accessor?.Current;
-            if (throwing is not null)
+            var rolledBack = accessor?.Current;
+            if (rolledBack is not null)
             {
                 // On cancellation too: someone who cancels a command is not owed its changes.
-                await throwing.RollbackAsync(CancellationToken.None);
+                await rolledBack.RollbackAsync(CancellationToken.None);
             }
 
             effects?.Discard();

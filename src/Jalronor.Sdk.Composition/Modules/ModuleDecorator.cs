@@ -27,5 +27,5 @@ internal abstract class ModuleDecorator : IModule
     /// Strips every layer, so a HostedModule around a ProvidedModule yields the module CreateModule
     /// built.
     /// </summary>
-    public static IModule Unwrap(IModule module) => module is ModuleDecorator unwrap ? Unwrap(unwrap.Inner) : module;
+    public static IModule Unwrap(IModule module) => module is ModuleDecorator decorator ? Unwrap(decorator.Inner) : module;
 }

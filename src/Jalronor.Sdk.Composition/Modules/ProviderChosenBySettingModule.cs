@@ -154,7 +154,7 @@ internal sealed class ProviderChosenBySettingModule : ModuleDecorator
         services.AddOptions<ProviderChoiceOptions>(HostName).Bind(configuration.GetSection(HostName));
 
         var implementations = new Dictionary<Type, ServiceLifetime>();
-        var dispatchesThisModule = false;
+        var registersHostedServices = false;
         foreach (var candidate in Candidates)
         {
             // Reference equality, because descriptors that are equal in value must still count as
@@ -186,7 +186,7 @@ internal sealed class ProviderChosenBySettingModule : ModuleDecorator
                     // Only singleton hosted services are accepted; Stoppable throws for any other
                     // lifetime before the descriptor is keyed.
                     services[i] = Keyed(Stoppable(descriptor, candidate), candidate.Name);
-                    dispatchesThisModule = true;
+                    registersHostedServices = true;
                 }
                 else if (Ports.Contains(descriptor.ServiceType))
                 {
@@ -212,7 +212,7 @@ internal sealed class ProviderChosenBySettingModule : ModuleDecorator
         }
 
         // The work is switched only when a candidate registered hosted services.
-        if (dispatchesThisModule)
+        if (registersHostedServices)
         {
             // One switch per module starts and stops the keyed hosted services, which no longer
             // start on their own once they are keyed.

@@ -37,30 +37,30 @@ public sealed class ProviderClients<TClient> : IDisposable
     /// <summary>
     /// Returns the active client, changing provider first when the name changes.
     /// </summary>
-    /// <param name="value">The provider name.</param>
+    /// <param name="provider">The provider name.</param>
     /// <param name="build">Builds the client when a provider with no client is needed.</param>
     /// <returns>A kept ticket.</returns>
-    public ProviderClientLease<TClient> Borrow(string value, Func<TClient> build)
+    public ProviderClientLease<TClient> Borrow(string provider, Func<TClient> build)
     {
-        ArgumentNullException.ThrowIfNull(value);
+        ArgumentNullException.ThrowIfNull(provider);
         ArgumentNullException.ThrowIfNull(build);
 
         Entry entry;
-        Entry? change = null;
+        Entry? retired = null;
         using (_gate.EnterScope())
         {
             ObjectDisposedException.ThrowIf(_disposed, this);
-            Entry? empty = _inEffect;
-            change = empty is not null && !string.Equals(empty.Key, value, StringComparison.Ordinal) ? empty : null;
+            Entry? current = _inEffect;
+            retired = current is not null && !string.Equals(current.Key, provider, StringComparison.Ordinal) ? current : null;
             // A new entry is made on the first borrow, after a name change, or after a failed
             // build has cleared the active entry.
-            if (change is not null || _inEffect is null)
+            if (retired is not null || _inEffect is null)
             {
                 // The Lazy puts off building until the first read outside the lock, and it runs
                 // build at most once per entry.
                 entry = new Entry
                 {
-                    Key = value,
+                    Key = provider,
                     Client = new Lazy<TClient>(build, LazyThreadSafetyMode.ExecutionAndPublication),
                 };
                 _inEffect = entry;
@@ -71,9 +71,9 @@ public sealed class ProviderClients<TClient> : IDisposable
                 entry = _inEffect;
             }
 
-            if (change is not null)
+            if (retired is not null)
             {
-                change.Left = true;
+                retired.Left = true;
             }
 
             // The reader is counted inside the lock, so a concurrent Return or name change cannot
@@ -83,10 +83,10 @@ public sealed class ProviderClients<TClient> : IDisposable
 
         // Example: two leases on "a", then Borrow("b"). "a" is retired with two readers and closes
         // only when both leases return, so Count stays 2 until then.
-        if (change is not null)
+        if (retired is not null)
         {
-            // The change client leaves once the last ticket on it is returned.
-            CloseWhenNobodyReads(change);
+            // The retired client leaves once the last ticket on it is returned.
+            CloseWhenNobodyReads(retired);
         }
 
         return new ProviderClientLease<TClient>(this, entry);

@@ -24,10 +24,10 @@ public static class ModuleCompositionReportExtensions
             ArgumentNullException.ThrowIfNull(report);
 
             var migratingModules = report.Modules.Where(module => module.Migrations is not null).ToList();
-            var translationsLast = new List<Assembly>();
+            var assemblies = new List<Assembly>();
             // The persistence module's assembly is placed first, and the others keep report order.
             // Distinct drops repeats, so an assembly shared by several modules appears once.
-            translationsLast.AddRange(
+            assemblies.AddRange(
                 migratingModules
                    .Where(module => string.Equals(module.Name, ThePersistence, StringComparison.Ordinal))
                    .Concat(migratingModules.Where(module => !string.Equals(
@@ -37,7 +37,7 @@ public static class ModuleCompositionReportExtensions
                    .Select(module => module.Migrations!)
                    .Distinct());
 
-            return translationsLast;
+            return assemblies;
         }
     }
 }

@@ -22,8 +22,8 @@ public static class SettingListRefusal
     /// This is built once from Format, so rewording Format also changes what ItemIn reads back. A
     /// match that runs past 100 ms throws RegexMatchTimeoutException instead of hanging.
     /// </summary>
-    private static readonly Regex ThePosition = new(
-        $@"{ReadingOf(Format)}",
+    private static readonly Regex ItemRefusalPattern = new(
+        ReadingOf(Format),
         RegexOptions.CultureInvariant,
         TimeSpan.FromMilliseconds(100));
 
@@ -54,7 +54,7 @@ public static class SettingListRefusal
             return null;
         }
 
-        var match = ThePosition.Match(refused);
+        var match = ItemRefusalPattern.Match(refused);
 
         // A refusal about anything but an item yields null, not position zero.
         if (match is not { Success: true })

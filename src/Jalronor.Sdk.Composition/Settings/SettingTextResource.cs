@@ -58,14 +58,14 @@ public sealed record SettingTextResource
 
         // The assembly name stands in for the root namespace, so the compiled .resx must carry a
         // name that begins with it.
-        var assembly = package.GetName().Name!;
+        var assemblyName = package.GetName().Name!;
 
         // Example: an assembly named "Jalronor.Sdk" gives Name "Jalronor.Sdk.Resources.Settings" and
         // AssemblyName "Jalronor.Sdk".
         return new()
         {
-            Name = $"{assembly}.{ResourceFolder}.{ResourceFile}",
-            AssemblyName = assembly,
+            Name = $"{assemblyName}.{ResourceFolder}.{ResourceFile}",
+            AssemblyName = assemblyName,
         };
     }
 

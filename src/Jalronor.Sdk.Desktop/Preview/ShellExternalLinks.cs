@@ -14,12 +14,12 @@ namespace Jalronor.Sdk.Desktop.Preview
 
             // UseShellExecute hands the address to the program that the shell links it with; on
             // .NET it defaults to false and would try to run the address as a program.
-            ProcessStartInfo started = new ProcessStartInfo(address.AbsoluteUri)
+            ProcessStartInfo startInfo = new ProcessStartInfo(address.AbsoluteUri)
             {
                 UseShellExecute = true,
             };
 
-            using Process? process = Process.Start(started);
+            using Process? process = Process.Start(startInfo);
 
             return Task.CompletedTask;
         }

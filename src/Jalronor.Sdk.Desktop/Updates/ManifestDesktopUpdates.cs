@@ -77,11 +77,11 @@ namespace Jalronor.Sdk.Desktop.Updates
 
             // Both manifest paths are relative, so they resolve against the feed; the feed needs a
             // trailing slash for the path to land beneath it rather than replace its last segment.
-            Uri manifests = new Uri(
+            Uri manifestAddress = new Uri(
                 feed,
                 channel == DesktopUpdateChannel.Beta ? BetaManifestPath : ManifestPath);
 
-            Manifest? manifest = await this.ReadAsync(manifests, cancellationToken);
+            Manifest? manifest = await this.ReadAsync(manifestAddress, cancellationToken);
 
             // A manifest that could not be read has already been logged by ReadAsync, so this only
             // stops the check.
@@ -97,7 +97,7 @@ namespace Jalronor.Sdk.Desktop.Updates
             {
                 this._logger.LogWarning(
                     "The manifest of updates at {Manifest} names no semantic version and absolute package address, so the desktop app is not offered an update.",
-                    manifests);
+                    manifestAddress);
 
                 return null;
             }
@@ -112,7 +112,7 @@ namespace Jalronor.Sdk.Desktop.Updates
 
             // The policy is asked only after a newer version is known, so its call is made only
             // when there is something to offer.
-            DesktopUpdate update = new DesktopUpdate
+            return new DesktopUpdate
             {
                 Version = manifest.Version,
                 Mode = DesktopUpdateMode.Download,
@@ -120,8 +120,6 @@ namespace Jalronor.Sdk.Desktop.Updates
                 Notes = ReleaseNotes.Of(manifest.Notes),
                 Mandatory = await this._policy.RequiresUpdateAsync(cancellationToken),
             };
-
-            return update;
         }
 
         /// <inheritdoc />
@@ -156,10 +154,8 @@ namespace Jalronor.Sdk.Desktop.Updates
 
                 // A body of JSON null gives no manifest, and it is turned into a JsonException so
                 // it is logged as invalid JSON like any other bad body.
-                Manifest manifest = await response.Content.ReadFromJsonAsync<Manifest>(cancellationToken)
+                return await response.Content.ReadFromJsonAsync<Manifest>(cancellationToken)
                     ?? throw new JsonException("The manifest is empty.");
-
-                return manifest;
             }
             catch (JsonException refused)
             {

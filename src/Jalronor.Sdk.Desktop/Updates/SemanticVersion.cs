@@ -68,16 +68,16 @@ namespace Jalronor.Sdk.Desktop.Updates
 
             if (dash >= 0)
             {
-                string text1 = core[(dash + 1) ..];
+                string prereleaseText = core[(dash + 1) ..];
 
                 // Numeric pre-release identifiers may not lead with zero: "-rc.01" is refused,
                 // while "-rc.0" and "-0a" are accepted.
-                if (!AreIdentifiers(text1, numericMayLeadWithZero: false))
+                if (!AreIdentifiers(prereleaseText, numericMayLeadWithZero: false))
                 {
                     return false;
                 }
 
-                prerelease = text1.Split('.');
+                prerelease = prereleaseText.Split('.');
                 core = core[..dash];
             }
 
@@ -125,11 +125,11 @@ namespace Jalronor.Sdk.Desktop.Updates
 
             for (int i = 0; i < Math.Min(this.Prerelease.Count, other.Prerelease.Count); i++)
             {
-                int identifier = CompareIdentifiers(this.Prerelease[i], other.Prerelease[i]);
+                int comparison = CompareIdentifiers(this.Prerelease[i], other.Prerelease[i]);
 
-                if (identifier != 0)
+                if (comparison != 0)
                 {
-                    return identifier;
+                    return comparison;
                 }
             }
 
