@@ -1,7 +1,7 @@
 namespace BriroTor.Application.Clusters;
 
 /// <summary>The broker-advertised version window for one API — the baseline of version negotiation. The
-/// real preferred call picks within it; nothing on the first-contact path does (UX-DR26).</summary>
+/// real preferred call picks within it; nothing on the first-contact path does.</summary>
 /// <param name="Api">The Kafka API.</param>
 /// <param name="Min">The lowest version the broker will take.</param>
 /// <param name="Max">The highest version the broker will take.</param>

@@ -4,7 +4,7 @@ namespace BriroTor.Application.Clusters;
 
 /// <summary>What one contact's version baseline came back as: either a typed read of <see
 /// cref="Versions"/>, or a refusal mid-flight (the transport inside, the deadline outer). Never a
-/// thrown exception (NFR-11).</summary>
+/// thrown exception.</summary>
 public sealed record ApiVersionsReading
 {
     /// <summary>

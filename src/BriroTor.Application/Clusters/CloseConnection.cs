@@ -5,7 +5,7 @@ using BriroTor.Domain.Connections;
 namespace BriroTor.Application.Clusters;
 
 /// <summary>Tears down a connection's live state: its bastion tunnel too — the tunnelled ports belong
-/// to that connection alone (FR-7).</summary>
+/// to that connection alone.</summary>
 public sealed record CloseConnection(Guid Id) : ICommand;
 
 internal sealed class CloseConnectionHandler : ICommandHandler<CloseConnection>

@@ -17,7 +17,7 @@ public sealed record ClusterAccess
 
     public string? ClientSecret { get; init; }
 
-    /// <summary>The resolved route to the brokers — populated by first contact (FR-6).</summary>
+    /// <summary>The resolved route to the brokers — populated by first contact.</summary>
     public BrokerRoute? Route { get; init; }
 
     /// <summary>

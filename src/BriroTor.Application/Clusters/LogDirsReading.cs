@@ -13,7 +13,7 @@ public sealed record LogDirsReading
     public static LogDirsReading Read(IReadOnlyList<BrokerLogDirs> brokers)
     {
         // An empty list is still a successful read; only null is rejected.
-        ArgumentNullException.ThrowIfNull((object)brokers, "brokers");
+        ArgumentNullException.ThrowIfNull(brokers);
         return new LogDirsReading(brokers, Result.Success());
     }
 

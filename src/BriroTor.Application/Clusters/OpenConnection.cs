@@ -33,11 +33,11 @@ internal sealed class OpenConnectionHandler : ICommandHandler<OpenConnection, Op
 
     public OpenConnectionHandler(IConnectionRepository connections, ISecretStore secrets, IKafkaClusterGateway clusters, IKafkaFeatures features, ISshTunnels tunnels)
     {
-        ArgumentNullException.ThrowIfNull((object)features, "features");
-        ArgumentNullException.ThrowIfNull((object)tunnels, "tunnels");
-        ArgumentNullException.ThrowIfNull((object)connections, "connections");
-        ArgumentNullException.ThrowIfNull((object)secrets, "secrets");
-        ArgumentNullException.ThrowIfNull((object)clusters, "clusters");
+        ArgumentNullException.ThrowIfNull(features);
+        ArgumentNullException.ThrowIfNull(tunnels);
+        ArgumentNullException.ThrowIfNull(connections);
+        ArgumentNullException.ThrowIfNull(secrets);
+        ArgumentNullException.ThrowIfNull(clusters);
         _connections = connections;
         _secrets = secrets;
         _clusters = clusters;
@@ -47,7 +47,7 @@ internal sealed class OpenConnectionHandler : ICommandHandler<OpenConnection, Op
 
     public async Task<OpenConnectionAnswer> HandleAsync(OpenConnection command, CancellationToken cancellationToken)
     {
-        ArgumentNullException.ThrowIfNull((object)command, "command");
+        ArgumentNullException.ThrowIfNull(command);
         var id = new ConnectionId(command.Id);
         var connection = await _connections.GetAsync(id, cancellationToken).ConfigureAwait(false);
         // The connection went away between the UI reading the collection

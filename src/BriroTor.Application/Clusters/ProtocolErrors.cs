@@ -27,7 +27,7 @@ public static class ProtocolErrors
     public static Error MechanismUnsupported(string mechanism)
     {
         // A null name throws rather than producing an error with a null subject.
-        ArgumentNullException.ThrowIfNull((object)mechanism, "mechanism");
+        ArgumentNullException.ThrowIfNull(mechanism);
         return new Error
         {
             Code = MechanismUnsupportedCode,

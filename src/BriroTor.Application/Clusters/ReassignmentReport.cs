@@ -13,7 +13,7 @@ public sealed record ReassignmentReport
     public static ReassignmentReport Answered(IReadOnlyList<ReplicaChangeAnswered> partitions)
     {
         // An empty list is a success in which the cluster answered for no partitions.
-        ArgumentNullException.ThrowIfNull((object)partitions, "partitions");
+        ArgumentNullException.ThrowIfNull(partitions);
         return new ReassignmentReport(partitions, Result.Success());
     }
 

@@ -127,11 +127,11 @@ internal sealed class TestConnectionHandler : ICommandHandler<TestConnection, Te
         var reaching = await TunnelledReach.ReachAsync(
             _tunnels, tunnel, sshCredentials, access, _clusters.TestAsync, cancellationToken).ConfigureAwait(false);
 
-        BriroTor.Domain.Clusters.ClusterOverview? viewed;
+        BriroTor.Domain.Clusters.ClusterOverview? overview;
         // Without an overview, the error in Result is reported as the refusal.
-        if (reaching is not null && (viewed = reaching.Overview) is not null)
+        if (reaching is not null && (overview = reaching.Overview) is not null)
         {
-            return TestConnectionAnswer.Reached(ClusterTranslation.Viewed(viewed));
+            return TestConnectionAnswer.Reached(ClusterTranslation.Viewed(overview));
         }
 
         var cause = reaching!.Result.Error!;

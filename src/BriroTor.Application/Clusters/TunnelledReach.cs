@@ -29,16 +29,16 @@ internal static class TunnelledReach
         var opening = await tunnels.OpenAsync(tunnel, credentials, cancellationToken).ConfigureAwait(false);
         // A TunnelOpening's tunnel is null exactly when it was refused, so when there is no tunnel
         // the refusal is the reason to report and reach never runs.
-        if (opening is not { Tunnel: { } captured })
+        if (opening is not { Tunnel: { } openedTunnel })
             return ClusterReach.Refused(opening!.Refusal!);
 
         // The with-expression copies the access, so the caller's access keeps its own route; only
         // the copy routes brokers through the opened tunnel.
-        var reaching = await reach(access with { Route = new BrokerRoute { Connector = captured } }, cancellationToken)
+        var reaching = await reach(access with { Route = new BrokerRoute { Connector = openedTunnel } }, cancellationToken)
                                .ConfigureAwait(false);
         // An overview outranks a tunnel failure; a reach is replaced by the tunnel's failure only
         // when it yields no overview and the tunnel reports a failure.
-        return reaching.Overview is not null || captured.Failure is null ? reaching : ClusterReach.Refused(captured.Failure);
+        return reaching.Overview is not null || openedTunnel.Failure is null ? reaching : ClusterReach.Refused(openedTunnel.Failure);
     }
 }
 

@@ -90,7 +90,7 @@ internal static class ConnectionArrivals
         // original. For example, an overhead of 6 leaves room for 94, so a 120-character original
         // is cut to 94 before the number is added.
         var overhead = string.Format(culture, format, string.Empty, number).Length;
-        var room = 100 - overhead;
+        var room = ConnectionName.MaximumLength - overhead;
         ConnectionName.TryParse(string.Format(culture, format,
             original.Length <= room ? original : Cut(original, room), number), out var numbered, out _);
         return numbered;

@@ -57,7 +57,7 @@ internal static class ConnectionCopyName
         var overhead = string.Format(culture, format, string.Empty, number).Length;
         // Measured again for each number, since the format changes after the first copy and longer
         // numbers leave less room.
-        var room = 100 - overhead;
+        var room = ConnectionName.MaximumLength - overhead;
 
         ConnectionName.TryParse(string.Format(culture, format,
             original.Length <= room ? original : Cut(original, room), number), out var numbered, out _);

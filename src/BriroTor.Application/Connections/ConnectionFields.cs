@@ -85,7 +85,7 @@ internal static class ConnectionFields
                 refused.Add(ConnectionErrors.NameTaken());
         }
 
-        if (!BootstrapServers.TryParse(servers, out var read, out var serversError))
+        if (!BootstrapServers.TryParse(servers, out var readServers, out var serversError))
             refused.Add(serversError);
 
         // Only whether a password was given is passed, and an empty one counts as none.
@@ -103,7 +103,7 @@ internal static class ConnectionFields
 
         // Every group is read even after an earlier one is refused, so the form gets all of its
         // refusals at once.
-        var read_tunnel = ReadTunnel(
+        var readTunnel = ReadTunnel(
             protocol, tunnel, sshPassword, sshKeyPassphrase, refused);
 
         // A value that was refused is left at its default, so Refusals must be checked before any
@@ -111,9 +111,9 @@ internal static class ConnectionFields
         return new ReadFields
         {
             Name = readName,
-            Servers = read,
+            Servers = readServers,
             Security = security,
-            Tunnel = read_tunnel,
+            Tunnel = readTunnel,
             Refusals = [.. refused.Select(ConnectionTranslation.Refusal)],
         };
     }

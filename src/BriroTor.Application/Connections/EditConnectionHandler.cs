@@ -56,10 +56,10 @@ internal sealed class EditConnectionHandler(IConnectionRepository connections, I
 
         // Every secret is written before the record is replaced, so a failing write leaves the
         // stored record as it was.
-        var accountKey = ConnectionSecrets.PasswordOf(id);
+        var passwordKey = ConnectionSecrets.PasswordOf(id);
         if (fields.Security.UsesPassword)
         {
-            await _secrets.WriteAsync(accountKey, command.Password, cancellationToken).ConfigureAwait(false);
+            await _secrets.WriteAsync(passwordKey, command.Password, cancellationToken).ConfigureAwait(false);
         }
 
         // A client key and its passphrase live together, so the secret is written exactly when the
@@ -116,7 +116,7 @@ internal sealed class EditConnectionHandler(IConnectionRepository connections, I
         // use are stranded secrets, so each of them is deleted once the record is replaced.
         if (!fields.Security.UsesPassword)
         {
-            await _secrets.DeleteAsync(accountKey, cancellationToken).ConfigureAwait(false);
+            await _secrets.DeleteAsync(passwordKey, cancellationToken).ConfigureAwait(false);
         }
 
         // True when there is no TLS, no identity, or an identity without a password.

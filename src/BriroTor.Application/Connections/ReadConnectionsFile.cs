@@ -40,7 +40,7 @@ internal sealed class ReadConnectionsFileHandler : IQueryHandler<ReadConnections
 		// Every entry from the file gets a fresh id. Only the names of its secrets go along, never
 		// their values.
 		IReadOnlyList<ClusterConnection> arrivals = ConnectionArrivals.Of(stored.Connections,
-			exchanged.Select(exchanged => (exchanged.Connection, Identifier.New<ConnectionId>(), (IReadOnlyCollection<ConnectionSecret>)Kept(exchanged))));
+			exchanged.Select(entry => (entry.Connection, Identifier.New<ConnectionId>(), Kept(entry))));
 
 		List<ImportCandidate> candidates = [];
 		candidates.AddRange(arrivals.Select((connection, index) =>

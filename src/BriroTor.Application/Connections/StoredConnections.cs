@@ -3,7 +3,7 @@ using BriroTor.Domain.Connections;
 namespace BriroTor.Application.Connections;
 
 /// <summary>What sits in connections.json: every connection, and — when the file could not be trusted
-/// — the reason it was moved aside (NFR-12).</summary>
+/// — the reason it was moved aside.</summary>
 public sealed record StoredConnections
 {
     /// <summary>

@@ -5,7 +5,7 @@ using BriroTor.Domain.Connections;
 namespace BriroTor.Application.Connections;
 
 /// <summary>Records that a tunnelled connection's host key has been seen and accepted — the second
-/// contact verifies against what was accepted then (UX-DR30). Only a tunnelled connection carries
+/// contact verifies against what was accepted then. Only a tunnelled connection carries
 /// one; cold on a direct one.</summary>
 public sealed record TrustHostKey(Guid Id, string Fingerprint) : ICommand;
 

@@ -6,9 +6,9 @@ namespace BriroTor.Application.Layout;
 public static class DialogSizing
 {
     // Ninety percent, not the whole work area: a dialog that fills the screen exactly is a window the user cannot reach past to drag out of itself.
-    public const int MaximumPercent = 90;
+    public const int MaximumPercent = DialogSize.MaximumPercent;
 
-    // The presentation asks with the size it wants, its own floor, and the work area it knows, because the work area is Avalonia's to report and the bulk of this cap is arithmetic Garvotec can already test without it.
+    // The presentation asks with the size it wants, its own floor, and the work area it knows, because the work area is the presentation's to report and the bulk of this cap is arithmetic Garvotec can already test without it.
     public static DialogSizeView Within(DialogSizeView size, int minimumWidth, int minimumHeight, int windowWidth, int windowHeight)
     {
         ArgumentNullException.ThrowIfNull(size);

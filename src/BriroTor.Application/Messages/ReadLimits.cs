@@ -5,7 +5,7 @@ namespace BriroTor.Application.Messages;
 public static class ReadLimits
 {
     // The row count a read uses when it names no limit.
-    public const int Default = 100;
+    public const int Default = ReadRequest.DefaultLimit;
 
     /// <summary>
     /// These are the limits ReadRequest accepts; the handler refuses any other.

@@ -76,11 +76,11 @@ namespace BriroTor.Application.Topics
                     .AlterConfigAsync(id, topic, [change], dryRun, cancellationToken)
                     .ConfigureAwait(false);
 
-                Error? broker = done.Error;
+                Error? brokerError = done.Error;
 
-                if (broker is not null)
+                if (brokerError is not null)
                 {
-                    return Answer(broker);
+                    return Answer(brokerError);
                 }
             }
 

@@ -131,7 +131,7 @@ namespace BriroTor.Application.Topics
 
             CleanupPolicy? cleanup = policy switch
             {
-                null                          => (CleanupPolicy?) null,
+                null                          => null,
                 TopicCleanup.Delete           => CleanupPolicy.Delete,
                 TopicCleanup.Compact          => CleanupPolicy.Compact,
                 TopicCleanup.CompactAndDelete => CleanupPolicy.CompactAndDelete,

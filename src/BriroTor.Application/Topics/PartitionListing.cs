@@ -6,7 +6,7 @@ namespace BriroTor.Application.Topics;
 
 /// <summary>
 /// The used answer to <see cref="DescribePartitionsHandler"/> — a refusal of the cluster
-/// read, or the topic's partitions with the differences negotiated (Spread §2).
+/// read, or the topic's partitions with the differences negotiated.
 /// </summary>
 public sealed record PartitionListing
 {
@@ -37,6 +37,6 @@ public sealed record PartitionListing
         return new(partitions, Result.Success());
     }
 
-    /// <summary>The cluster read was refused — used (Spread §1).</summary>
+    /// <summary>The cluster read was refused — used.</summary>
     public static PartitionListing Refused(Error error) => new(null, Result.Failure(error));
 }

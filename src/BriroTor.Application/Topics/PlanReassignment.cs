@@ -9,18 +9,18 @@ using BriroTor.Domain.Topics;
 namespace BriroTor.Application.Topics;
 
 /// <summary>
-/// Write reassignment plan (Spread §3, EARS 101-105). Total; no IO — the counting is no
+/// Write reassignment plan. Total; no IO — the counting is no
 /// truth to ask, only domain logic over the drafts.
 /// </summary>
 /// <param name="Partitions">the drafts, in the user's order.</param>
 /// <param name="Brokers">every broker of the cluster, in order.</param>
-/// <param name="Spread">spread requested (Spread §3).</param>
+/// <param name="Spread">spread requested.</param>
 public sealed record PlanReassignment(
     IReadOnlyList<ReplicaDraft> Partitions,
     IReadOnlyList<BrokerView> Brokers,
     bool Spread) : IQuery<ReassignmentPlanAnswer>;
 
-/// <summary>Plan the drafts (Spread §3, EARS 101-105).</summary>
+/// <summary>Plan the drafts.</summary>
 internal sealed class PlanReassignmentHandler
     : IQueryHandler<PlanReassignment, ReassignmentPlanAnswer>
 {
@@ -43,7 +43,7 @@ internal sealed class PlanReassignmentHandler
                 })
                 .ToList();
 
-        // Spread proposes; without it the drafts go as they stand (Spread §3, EARS 104).
+        // Spread proposes; without it the drafts go as they stand.
         IReadOnlyList<ReplicaDraft> drafts = query.Spread
             ? query.Partitions
                 .Zip(
@@ -58,7 +58,7 @@ internal sealed class PlanReassignmentHandler
         // Duplicate ids in Brokers collapse to one.
         HashSet<int> ids = brokers.Select(static broker => broker.Id).ToHashSet();
 
-        // Each partition is planned; the total counts the moved replicas only (EARS 103).
+        // Each partition is planned; the total counts the moved replicas only.
         List<ReplicaPlan> partitions =
             drafts.Select(draft => Plan(draft, ids)).ToList();
 

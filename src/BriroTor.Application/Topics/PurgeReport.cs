@@ -6,8 +6,7 @@ namespace BriroTor.Application.Topics;
 
 /// <summary>
 /// The used answer to <see cref="DeletePartitionsHandler"/> — a refusal of the cluster
-/// write, or the partitions deleted back to the oldest reading, by exact count
-/// (Spread §5).
+/// write, or the partitions deleted back to the oldest reading, by exact count.
 /// </summary>
 public sealed record PurgeReport
 {
@@ -26,7 +25,7 @@ public sealed record PurgeReport
     /// <summary>The used answer's outcome.</summary>
     public Result Result { get; }
 
-    /// <summary>What the cluster deleted it to (Spread §5).</summary>
+    /// <summary>What the cluster deleted it to.</summary>
     /// <param name="purges">The partitions in order.</param>
     public static PurgeReport Done(IReadOnlyList<PartitionPurge> purges)
     {
@@ -37,6 +36,6 @@ public sealed record PurgeReport
         return new(purges, Result.Success());
     }
 
-    /// <summary>The cluster write was refused — used (Spread §5).</summary>
+    /// <summary>The cluster write was refused — used.</summary>
     public static PurgeReport Refused(Error error) => new(null, Result.Failure(error));
 }

@@ -6,8 +6,8 @@ namespace BriroTor.Application.Topics;
 
 /// <summary>
 /// Purge a topic's partitions back to the offset the user's read had returned
-/// (Spread §5, EARS 123-127) — the sole destructive operation. The store deletes it to
-/// that reading's exact count (EARS 123de), not to the time the send lands.
+/// — the sole destructive operation. The store deletes it to
+/// that reading's exact count, not to the time the send lands.
 /// </summary>
 /// <param name="Id">a new identification.</param>
 /// <param name="Topic">the topic's name.</param>

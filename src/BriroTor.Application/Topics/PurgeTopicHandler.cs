@@ -29,8 +29,8 @@ internal sealed class PurgeTopicHandler : ICommandHandler<PurgeTopic, PurgeTopic
     {
         ArgumentNullException.ThrowIfNull(command);
 
-        if (!TopicName.TryParse(command.Topic, out var topic, out var named))
-            return PurgeTopicAnswer.Invalid(TopicTranslation.Refusal(named));
+        if (!TopicName.TryParse(command.Topic, out var topic, out var invalid))
+            return PurgeTopicAnswer.Invalid(TopicTranslation.Refusal(invalid));
 
         // Internal topics are refused here, before any cluster call.
         if (topic.IsInternal)

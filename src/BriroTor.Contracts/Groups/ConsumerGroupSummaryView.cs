@@ -1,7 +1,7 @@
 namespace BriroTor.Contracts.Groups;
 
 /// <summary>
-/// One consumer group in the lag radar (feature F5), already reduced from the
+/// One consumer group in the lag radar, already reduced from the
 /// Kafka wire <c>ErrorCode</c>+<c>GroupState</c> pair to the state view the UI
 /// colors by. The literal Kafka strings never leave the service.
 /// </summary>

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace BriroTor.Contracts.Groups;
 
 /// <summary>
-/// The answer to DeleteConsumerGroupAsync (F5 — wave 2b of the build). A named,
+/// The answer to DeleteConsumerGroupAsync. A named,
 /// non-throwing contract member like <see cref="RestartConnectorTaskAnswer"/>:
 /// the broker's DeleteGroups answers under a per-group quorum, so a delete can
 /// be refused, or find the group already gone, without any caller-test failure.

@@ -6,7 +6,7 @@ namespace BriroTor.Contracts.Groups;
 /// One member of a single group, already reduced from the wire
 /// <c>DescribeGroups</c> member record. See <see cref="ConsumerGroupDetailView"/>
 /// for the per-topic reduction the radar's detail pane needs; this is the wire
-/// shape the contract had before wave 2b (F5) started carrying the committed/
+/// shape the contract had before it started carrying the committed/
 /// end-offset/lag lines, kept exactly as it was so the describe call and the
 /// member view stay separately reasoned about.
 /// </summary>

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace BriroTor.Contracts.Groups;
 
 /// <summary>
-/// One (topic, partition) row of a group's committed-offset lag (feature F5),
+/// One (topic, partition) row of a group's committed-offset lag,
 /// already reduced from the group's committed offsets joined with the
 /// cluster's high watermark — the shape the radar's detail pane draws one
 /// bar or row for. Which cells appear at all is the service's reduction, and

@@ -26,9 +26,9 @@ public sealed record ReassignmentPlanAnswer
 
 /// <summary>What asking KAFKA said about a topic's reassignments: the view, or why there is not one.</summary>
 /// <remarks>
-/// The addendum's split — <see cref="TopicAnswer.Invalid"/> versus a named failure
+/// The split of <see cref="TopicAnswer.Invalid"/> versus a named failure
 /// — carried to this question too, because "nothing is reassigning" and "we could
-/// not ask" are not the same answer (an ADR-0008 direction: a seam that could
+/// not ask" are not the same answer (a seam that could
 /// not say must not be read as no).
 /// </remarks>
 public sealed record ReassignmentsAnswer

@@ -23,7 +23,7 @@ public sealed class ClusterConnection : AggregateRoot<ConnectionId>
     /// <summary>How the connection is protected on the wire.</summary>
     public required ConnectionSecurity Security { get; init; }
 
-    /// <summary>Whether the connection carries a credential of the SASL: the credential itself stays in the catalogue, and never comes over the Tauri.</summary>
+    /// <summary>Whether the connection carries a credential of the SASL: the credential itself stays in the catalogue, and never comes over the web view.</summary>
     public required bool HasPassword { get; init; }
 
     /// <summary>The tunnel of SSH asked of the cluster, or absent when it is reached as it is.</summary>

@@ -7,7 +7,7 @@ using BriroTor.Domain.Topics;
 namespace BriroTor.Infrastructure.Kafka;
 
 /// <summary>
-/// Deletes a topic's records up to a per-partition offset (spec Section 21). Each
+/// Deletes a topic's records up to a per-partition offset. Each
 /// partition's earliest offset is read first, and the records up to each bound are then
 /// deleted in one operation for the whole topic.
 /// </summary>

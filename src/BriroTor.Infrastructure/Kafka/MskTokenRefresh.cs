@@ -7,8 +7,7 @@ using BriroTor.Domain.Connections;
 namespace BriroTor.Infrastructure.Kafka;
 
 /// <summary>
-/// Obtains an MSK token when one is asked for and hands it to the client (spec Sections
-/// 3.2 and 9.1).
+/// Obtains an MSK token when one is asked for and hands it to the client.
 ///
 /// The generation must not run on a thread of the client's own. It is started on the
 /// thread pool and waited for a bounded time, which is not a block the library holds.
@@ -16,7 +15,7 @@ namespace BriroTor.Infrastructure.Kafka;
 internal sealed class MskTokenRefresh
 {
     /// <summary>
-    /// The principal an MSK token is presented as (spec Section 3.2).
+    /// The principal an MSK token is presented as.
     /// </summary>
     public const string Principal = "Garvotec";
 
@@ -45,7 +44,7 @@ internal sealed class MskTokenRefresh
     /// <summary>
     /// Generates a token and lodges it. A failure is lodged as well, so the client
     /// waits for the next attempt instead of presenting a credential the broker
-    /// rejects (spec Section 9.1).
+    /// rejects.
     /// </summary>
     public void Refresh(AwsIamSettings settings, IOAuthBearerTarget target)
     {

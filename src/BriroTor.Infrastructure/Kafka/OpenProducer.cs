@@ -17,7 +17,7 @@ internal sealed class OpenProducer
 
     /// <summary>
     /// The fatal error this client has failed with, or <c>null</c> while none has been
-    /// reported. A fatal error persists once one occurs (spec Section 12.4), so once
+    /// reported. A fatal error persists once one occurs, so once
     /// one has been seen this stays until the client is discarded.
     /// </summary>
     public Error? Fatal => Volatile.Read(ref _fatal);

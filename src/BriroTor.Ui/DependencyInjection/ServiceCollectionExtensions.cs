@@ -12,7 +12,7 @@ namespace BriroTor.Ui.DependencyInjection;
 
 /// <summary>
 /// <see cref="IServiceCollection"/> registrations for the Ui layer.
-/// Ui follows Localization (DS §6.15): string resources live here and read through the framework's own localizers.
+/// Ui follows Localization: string resources live here and read through the framework's own localizers.
 /// </summary>
 public static class ServiceCollectionExtensions
 {

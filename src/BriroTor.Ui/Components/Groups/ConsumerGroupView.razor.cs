@@ -10,18 +10,18 @@ using BriroTor.Ui.Primitives.Tables;
 namespace BriroTor.Ui.Components.Groups;
 
 /// <summary>
-/// One consumer group's detail — its state, coordinator, members and lag (HUMG-07).
+/// One consumer group's detail — its state, coordinator, members and lag.
 /// A component in the established family, the same parts as the broker report
 /// and the topic page: a toolbar with Refresh, and Delete for a group the broker
 /// will delete; the banner for a refused or timed-out read, with Refresh the
 /// recovery for a failed one; the summary; and the group's lag, bound to
 /// <see cref="LagTable"/>. The table's <see cref="OnResizeColumn"/> is forwarded
 /// to the page, which holds the widths and hands them back through
-/// <see cref="Widths"/> (FMCT-04).
+/// <see cref="Widths"/>.
 ///
 /// Over the summary the view carries the class <c>group-view-stale</c> while
 /// <c>Loading</c> is true, and the table is told the same: the page keeps the
-/// last read's detail rather than blanking on a refresh (HUMG-07 §3).
+/// last read's detail rather than blanking on a refresh.
 ///
 /// The page lays the group view over the resident pair rather than navigating to
 /// it — a group is not a resident, it is a detail of the open cluster. So the
@@ -37,20 +37,20 @@ public sealed partial class ConsumerGroupView : ComponentBase
 
     /// <summary>
     /// The group's detail; null before the first read lands. Held stale across a
-    /// refresh (HUMG-07 §3).
+    /// refresh.
     /// </summary>
     [Parameter] public ConsumerGroupDetailView? Detail { get; set; }
 
     /// <summary>
     /// The reason the read was refused, timed out, or broke in transit
-    /// (HUMG-07 §1) — null while there is nothing to say.
+    /// — null while there is nothing to say.
     /// </summary>
     [Parameter] public ConsumerGroupRefusal? Refusal { get; set; }
 
     /// <summary>True while a read is in flight — the toolbar's buttons disable for it.</summary>
     [Parameter] public bool Reading { get; set; }
 
-    /// <summary>True while the read follows one that came back — the stale window (HUMG-07 §3).</summary>
+    /// <summary>True while the read follows one that came back — the stale window.</summary>
     [Parameter] public bool Loading { get; set; }
 
     /// <summary>True while the view is hidden — the page holds this view over the residents rather than navigating to it.</summary>
@@ -63,16 +63,15 @@ public sealed partial class ConsumerGroupView : ComponentBase
     [Parameter] public EventCallback OnDelete { get; set; }
 
     /// <summary>
-    /// A column's width changed by resize, forwarded from its <see cref="LagTable"/>
-    /// (HUMG-06 §6): the table holds no record of its own widths, so the new width
+    /// A column's width changed by resize, forwarded from its <see cref="LagTable"/>:
+    /// the table holds no record of its own widths, so the new width
     /// travels up to the page — the same hop the broker and topic panels and the
     /// topic page make.
     /// </summary>
     [Parameter] public EventCallback<ColumnWidth> OnResizeColumn { get; set; }
 
     /// <summary>
-    /// The column widths the table renders with, passed on to the table unchanged
-    /// (FMCT-04 FR-17).
+    /// The column widths the table renders with, passed on to the table unchanged.
     /// </summary>
     [Parameter] public IReadOnlyDictionary<string, int>? Widths { get; set; }
 
@@ -83,7 +82,7 @@ public sealed partial class ConsumerGroupView : ComponentBase
     [Inject] private IStringLocalizer<GroupStates> States { get; set; } = null!;
 
     /// <summary>
-    /// Focus to Refresh, the always-present control (NFR-30) — for the route
+    /// Focus to Refresh, the always-present control — for the route
     /// announcement's recovery to land on a known control rather than the view's
     /// root, which is not focusable.
     /// </summary>

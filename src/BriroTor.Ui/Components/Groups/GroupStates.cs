@@ -5,7 +5,7 @@ namespace BriroTor.Ui.Components.Groups;
 
 /// <summary>
 /// The consumer-group state vocabulary, in words — one home for the names the
-/// surface shows, so a state reads the same everywhere (NFR-4). A state without
+/// surface shows, so a state reads the same everywhere. A state without
 /// a name of its own reads as unknown rather than reaching the screen in its
 /// raw form.
 /// </summary>

@@ -175,7 +175,7 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 			{
 				MinimumWidth = MinimumWidth,
 				MinimumHeight = MinimumHeight,
-				MaximumPercent = 90,
+				MaximumPercent = DialogSizing.MaximumPercent,
 				Centred = Modal,
 			};
 

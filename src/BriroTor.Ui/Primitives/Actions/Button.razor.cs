@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Actions;
 
 /// <summary>
-/// A labelled button (DS §1.3): the primary fill or the secondary outlined action,
+/// A labelled button: the primary fill or the secondary outlined action,
 /// set by <see cref="Variant"/>.
 /// </summary>
 /// <remarks>
@@ -23,7 +23,7 @@ public sealed class Button : ComponentBase
     public bool Disabled { get; set; }
 
     /// <summary>
-    /// Renders <c>type="submit"</c> so it enters its form (DS §1.3).
+    /// Renders <c>type="submit"</c> so it enters its form.
     /// Every other use leaves this off: <c>type="button"</c>, with <see cref="OnClick"/> the handler.
     /// </summary>
     [Parameter]

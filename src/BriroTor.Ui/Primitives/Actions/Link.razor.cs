@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Actions;
 
 /// <summary>
-/// A quiet text action (DS §1.4): a green underlined link, a plain button so a handler, not a
+/// A quiet text action: a green underlined link, a plain button so a handler, not a
 /// navigation, answers a click.
 /// </summary>
 /// <remarks>
@@ -14,19 +14,19 @@ namespace BriroTor.Ui.Primitives.Actions;
 /// </remarks>
 public sealed class Link : ComponentBase
 {
-    /// <summary>Gives the link an outward icon, indicating it leaves the app (DS §1.4).</summary>
+    /// <summary>Gives the link an outward icon, indicating it leaves the app.</summary>
     [Parameter]
     public bool External { get; set; }
 
-    /// <summary>Gives the link a chevron down, indicating it opens a choice (DS §1.4).</summary>
+    /// <summary>Gives the link a chevron down, indicating it opens a choice.</summary>
     [Parameter]
     public bool Dropdown { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 
-    /// <summary>Fires on click (DS §1.4).</summary>
+    /// <summary>Fires on click.</summary>
     [Parameter]
     public EventCallback OnClick { get; set; }
 

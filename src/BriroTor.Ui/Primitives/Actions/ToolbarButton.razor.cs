@@ -7,15 +7,15 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Actions;
 
 /// <summary>
-/// A document or table toolbar button (DS §1.29): a text button for a single Setting, an icon
+/// A document or table toolbar button: a text button for a single Setting, an icon
 /// button for an action grouped with others.
 /// </summary>
 /// <remarks>
 /// Text keeps filled green while the Setting is on (<see cref="Pressed"/>); an icon may drop its
 /// label but gains a tooltip, the label doubling as the <c>aria-label</c>.
-/// Tab its text buttons, arrow its icon buttons (the DS §1.20 roving-tabindex lineage), where the
+/// Tab its text buttons, arrow its icon buttons (the roving-tabindex lineage), where the
 /// outer owner drives it through <see cref="FocusAsync"/> with no focus handling of its own.
-/// <see cref="Dropdown"/> adds the chevron down character to the icon button (DS §1.29).
+/// <see cref="Dropdown"/> adds the chevron down character to the icon button.
 /// </remarks>
 public sealed class ToolbarButton : ComponentBase
 {
@@ -50,7 +50,7 @@ public sealed class ToolbarButton : ComponentBase
     [Parameter]
     public TooltipPlacement Placement { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 
@@ -60,7 +60,7 @@ public sealed class ToolbarButton : ComponentBase
 
     /// <summary>
     /// Moves DOM focus to this button, the outer owner's way of seating the tabbable button as
-    /// arrows move the selection (DS §1.20, §1.29).
+    /// arrows move the selection.
     /// </summary>
     public ValueTask FocusAsync() => _element.FocusAsync();
 

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui.Primitives.Actions;
 
 /// <summary>
-/// The one-pixel divider between toolbar groups of buttons (DS §1.29).
+/// The one-pixel divider between toolbar groups of buttons.
 /// </summary>
 /// <remarks>
 /// Only the owner decides where it falls. A toolbar, so arrows move within its buttons; the

@@ -6,13 +6,13 @@ using Microsoft.Extensions.Localization;
 namespace BriroTor.Ui.Primitives.Feedback;
 
 /// <summary>
-/// A determinate progress bar (DS §1.35): a track with a fill (the brand green) and the numeric
+/// A determinate progress bar: a track with a fill (the brand green) and the numeric
 /// <see cref="Hint"/> sitting to its right in reading order.
 /// </summary>
 /// <remarks>
 /// Determinate only: callers report how far along they are.
 /// When the caller brings <see cref="OnStop"/>, the bar grows a stop button set at the end of
-/// the same row (DS §1.35): the handler owns whatever stopping means, and <see cref="Stopping"/>
+/// the same row: the handler owns whatever stopping means, and <see cref="Stopping"/>
 /// turns the button off while that runs.
 /// </remarks>
 public sealed class ProgressBar : ComponentBase

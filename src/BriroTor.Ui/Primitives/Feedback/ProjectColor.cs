@@ -1,7 +1,7 @@
 namespace BriroTor.Ui.Primitives.Feedback;
 
 /// <summary>
-/// The identity colours a project icon is filled with (DS §3.9), the same nine and in the same
+/// The identity colours a project icon is filled with, the same nine and in the same
 /// order as the saved connection's colour. The lowercased name picks the CSS variables.
 /// </summary>
 public enum ProjectColor

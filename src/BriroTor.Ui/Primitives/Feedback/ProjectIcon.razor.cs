@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui.Primitives.Feedback;
 
 /// <summary>
-/// A project's chosen identity (DS §3.9): a small rounded square on the user's chosen
+/// A project's chosen identity: a small rounded square on the user's chosen
 /// <see cref="ProjectColor"/> carrying the project's own <see cref="Initials"/>.
 /// </summary>
 /// <remarks>
@@ -13,11 +13,11 @@ namespace BriroTor.Ui.Primitives.Feedback;
 /// </remarks>
 public sealed class ProjectIcon : ComponentBase
 {
-    /// <summary>20 for list rows, 32 for the header (DS §3.9).</summary>
+    /// <summary>20 for list rows, 32 for the header.</summary>
     [Parameter]
     public int Size { get; set; } = 20;
 
-    /// <summary>The project's own letters shown on the icon (DS §3.9).</summary>
+    /// <summary>The project's own letters shown on the icon.</summary>
     [Parameter, EditorRequired]
     public required string Initials { get; set; }
 

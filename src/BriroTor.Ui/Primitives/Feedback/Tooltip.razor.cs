@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Feedback;
 
 /// <summary>
-/// A tooltip (DS §1.16): the icon button's rest-only reveal, shown below the anchor over its
+/// A tooltip: the icon button's rest-only reveal, shown below the anchor over its
 /// children.
 /// </summary>
 /// <remarks>
@@ -18,7 +18,7 @@ namespace BriroTor.Ui.Primitives.Feedback;
 /// </remarks>
 public sealed class Tooltip : ComponentBase, IDisposable
 {
-    // 500ms at rest, before the tooltip shows; keyboard focus shows without the wait (DS §1.16).
+    // 500ms at rest, before the tooltip shows; keyboard focus shows without the wait.
     private static readonly TimeSpan TheDelay = TimeSpan.FromMilliseconds(500);
     /// <summary>
     /// Non-null only while a rest pause is pending; Stop clears it.
@@ -74,7 +74,7 @@ public sealed class Tooltip : ComponentBase, IDisposable
         _shown = true;
     }
 
-    // Keyboard focus shows at once (DS §1.16); the press that lands it clears that now, so a
+    // Keyboard focus shows at once; the press that lands it clears that now, so a
     // click shows nothing rather than flashing the focus tooltip immediately off.
     private void Reach()
     {

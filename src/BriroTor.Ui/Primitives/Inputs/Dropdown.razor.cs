@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui.Primitives.Inputs;
 
 /// <summary>
-/// A dropdown (DS §1.8): one of a fixed set of choices, picked from the platform's own list.
+/// A dropdown: one of a fixed set of choices, picked from the platform's own list.
 /// </summary>
 /// <remarks>Captured attributes land on the select (e.g. <c>id</c>, <c>aria-labelledby</c>).</remarks>
 public sealed class Dropdown : ComponentBase
@@ -24,7 +24,7 @@ public sealed class Dropdown : ComponentBase
     [Parameter]
     public bool Disabled { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui.Primitives.Inputs;
 
 /// <summary>
-/// A search box (DS §1.7): the magnifier and the text searched for, reported on every keystroke.
+/// A search box: the magnifier and the text searched for, reported on every keystroke.
 /// <see cref="Flat"/> drops the border, for a box inside a toolbar or tool window.
 /// </summary>
 /// <remarks>Captured attributes land on the input (e.g. <c>aria-label</c>).</remarks>
@@ -28,7 +28,7 @@ public sealed class SearchField : ComponentBase
     [Parameter]
     public bool Flat { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Inputs;
 
 /// <summary>
-/// One button of a segmented control (DS §1.9), a radio among its siblings: the group owns which
+/// One button of a segmented control, a radio among its siblings: the group owns which
 /// one is chosen and which one takes the tab stop.
 /// </summary>
 /// <remarks>Captured attributes land on the button (e.g. <c>tabindex</c>).</remarks>
@@ -26,7 +26,7 @@ public sealed class SegmentedButton : ComponentBase
     [Parameter]
     public RenderFragment? ChildContent { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace BriroTor.Ui.Primitives.Inputs;
 
 /// <summary>
-/// A text area (DS §1.6): the several-line twin of <see cref="TextField"/>, with the same error and
+/// A text area: the several-line twin of <see cref="TextField"/>, with the same error and
 /// hint under it, drawn in the code font.
 /// </summary>
 public sealed class TextArea : ComponentBase
@@ -43,7 +43,7 @@ public sealed class TextArea : ComponentBase
     [Parameter]
     public string? Placeholder { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 

@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace BriroTor.Ui.Primitives.Inputs;
 
 /// <summary>
-/// A one-line text field (DS §1.6): its box, and under it the error while <see cref="Invalid"/>
+/// A one-line text field: its box, and under it the error while <see cref="Invalid"/>
 /// holds, else the hint.
 /// </summary>
 /// <remarks>
@@ -79,7 +79,7 @@ public sealed class TextField : ComponentBase
     [Parameter]
     public EventCallback OnInlineIcon { get; set; }
 
-    /// <summary>Escape hatch for stray attributes (DS Appendix B).</summary>
+    /// <summary>Escape hatch for stray attributes.</summary>
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 
