@@ -43,18 +43,18 @@ public sealed class ClusterConnection : AggregateRoot<ConnectionId>
         // KeyPassword, ClientSecret, SshPassword, SshKeyPassphrase.
         get
         {
-            List<ConnectionSecret> s = [];
-            s.AddRange(Security.UsesPassword ? [ConnectionSecret.Password] : []);
+            List<ConnectionSecret> secrets = [];
+            secrets.AddRange(Security.UsesPassword ? [ConnectionSecret.Password] : []);
             // Tls may be null, so the check yields a nullable bool. Comparing with true counts a
             // missing Tls as no key password.
-            s.AddRange(Security.Tls?.Identity.HasPassword == true ? [ConnectionSecret.KeyPassword] : []);
-            s.AddRange(Security.OAuth is { } ? [ConnectionSecret.ClientSecret] : []);
+            secrets.AddRange(Security.Tls?.Identity.HasPassword == true ? [ConnectionSecret.KeyPassword] : []);
+            secrets.AddRange(Security.OAuth is { } ? [ConnectionSecret.ClientSecret] : []);
             // A null Tunnel asks for no SSH secret. A tunnel can add both SSH entries when it uses
             // a password and its key also has a passphrase.
-            s.AddRange(Tunnel?.UsesPassword == true ? [ConnectionSecret.SshPassword] : []);
-            s.AddRange(Tunnel?.KeyHasPassphrase == true ? [ConnectionSecret.SshKeyPassphrase] : []);
+            secrets.AddRange(Tunnel?.UsesPassword == true ? [ConnectionSecret.SshPassword] : []);
+            secrets.AddRange(Tunnel?.KeyHasPassphrase == true ? [ConnectionSecret.SshKeyPassphrase] : []);
 
-            return [.. s];
+            return [.. secrets];
         }
     }
 
@@ -68,7 +68,7 @@ public sealed class ClusterConnection : AggregateRoot<ConnectionId>
         {
             // The hash reads only the id, so renaming, moving or starring a cluster keeps its
             // color.
-            uint h = Basis;
+            uint hash = Basis;
 
             // The canonical string and UTF-8 bytes make the same id give the same bytes, and so
             // the same hash, in every session.
@@ -76,13 +76,13 @@ public sealed class ClusterConnection : AggregateRoot<ConnectionId>
             {
                 // The multiplication is meant to wrap modulo 2^32, so unchecked keeps a checked
                 // build from throwing here.
-                h = unchecked((h ^ b) * Prime);
+                hash = unchecked((hash ^ b) * Prime);
             }
 
             // The index assumes the enum's values run from 0 without gaps. Adding a member changes
             // the divisor and reshuffles most colors. For example, a hash of 4000000003 over 8
             // colors gives 4000000003 % 8 = 3. The unsigned modulus never goes negative.
-            return (IdentityColor)(int)(h % (uint)Enum.GetValues<IdentityColor>().Length);
+            return (IdentityColor)(hash % (uint)Enum.GetValues<IdentityColor>().Length);
         }
     }
 

@@ -224,7 +224,7 @@ public sealed partial record ConnectionSecurity
     // ending in a number. No list of them - AWS adds regions, and a list would
     // only ever be wrong twice a year.
     [System.Text.RegularExpressions.GeneratedRegex("^[a-z]{2}(-[a-z]+)+-[0-9]+$", System.Text.RegularExpressions.RegexOptions.CultureInvariant)]
-    private static partial System.Text.RegularExpressions.Regex TheCodeOfARegion();
+    private static partial System.Text.RegularExpressions.Regex RegionCodePattern();
 
     private static AwsIamSettings? ReadAwsIam(AwsIamChoice chosen, List<Error> refused)
     {
@@ -239,7 +239,7 @@ public sealed partial record ConnectionSecurity
 
         // Case counts: "us-east-1" and "us-gov-west-1" pass, while "US-EAST-1" and "eu-1" are
         // refused.
-        if (!TheCodeOfARegion().IsMatch(region))
+        if (!RegionCodePattern().IsMatch(region))
         {
             refused.Add(ConnectionErrors.RegionInvalid());
             return null;

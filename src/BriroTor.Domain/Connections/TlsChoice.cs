@@ -12,13 +12,13 @@ public sealed record TlsChoice
 	/// <summary>Whether and how the connection proves its identity.</summary>
 	public ClientIdentityKind Identity { get; init; }
 
-	/// <summary>PEM certificate file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.PemPair"/>.</summary>
+	/// <summary>PEM certificate file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.Pem"/>.</summary>
 	public string? CertificateFile { get; init; }
 
-	/// <summary>PEM key file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.PemPair"/>.</summary>
+	/// <summary>PEM key file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.Pem"/>.</summary>
 	public string? KeyFile { get; init; }
 
-	/// <summary>Keystore file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.Keystore"/>.</summary>
+	/// <summary>Keystore file, when <see cref="Identity"/> is <see cref="ClientIdentityKind.Pkcs12"/>.</summary>
 	public string? KeystoreFile { get; init; }
 
 	/// <summary>

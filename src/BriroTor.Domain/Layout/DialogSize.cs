@@ -38,11 +38,11 @@ public sealed record DialogSize
 
         var width = Fitted(Width, minimumWidth, windowWidth);
         var height = Fitted(Height, minimumHeight, windowHeight);
-        var fits = width == Width && height == Height;
+        var unchanged = width == Width && height == Height;
 
         // An unchanged size comes back as the same instance. A changed one passes through Of, so
         // no side drops below LeastLength.
-        return fits ? this : Of(width, height);
+        return unchanged ? this : Of(width, height);
     }
 
     /// <summary>

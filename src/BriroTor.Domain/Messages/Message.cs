@@ -8,7 +8,7 @@ namespace BriroTor.Domain.Messages;
 /// </summary>
 /// <remarks>
 /// A tombstone has a <see cref="Value"/> whose <see cref="MessagePayload.Kind"/> is
-/// <see cref="MessagePayloadKind.Missing"/> - not an empty value.
+/// <see cref="PayloadKind.Null"/> - not an empty value.
 /// </remarks>
 public sealed record Message
 {

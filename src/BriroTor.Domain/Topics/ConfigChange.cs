@@ -51,11 +51,11 @@ public sealed record ConfigChange
     {
         // A null value becomes the empty string and is checked and stored as a set of "", not as a
         // reset.
-        var reset = value ?? string.Empty;
+        var setValue = value ?? string.Empty;
         // The listing check runs first, so an unlisted, hidden or read-only entry reports that
         // refusal even when the value is also too long. Exactly 32,768 chars passes; 32,769 is
         // refused.
-        error = Refusal(name, listed) ?? (reset.Length > MaximumValueLength
+        error = Refusal(name, listed) ?? (setValue.Length > MaximumValueLength
             ? TopicErrors.ConfigTooLong()
             : null);
         // The change is null exactly when an error exists, which keeps both NotNullWhen contracts
@@ -65,7 +65,7 @@ public sealed record ConfigChange
             {
                 Name = name,
                 Operation = ConfigOperation.Set,
-                Value = reset
+                Value = setValue
             }
             : null;
 

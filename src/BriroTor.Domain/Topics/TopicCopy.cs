@@ -47,26 +47,26 @@ public sealed record TopicCopy
             return false;
         }
 
-        if (!TopicName.TryParse(target, out TopicName ok, out error))
+        if (!TopicName.TryParse(target, out TopicName targetName, out error))
         {
             return false;
         }
 
         // Exact equality is tested before CollidesWith, so the same name reports as already
         // existing, not as a collision.
-        if (ok == source)
+        if (targetName == source)
         {
             error = TopicErrors.AlreadyExists("");
             return false;
         }
 
-        if (ok.CollidesWith(source))
+        if (targetName.CollidesWith(source))
         {
             error = TopicErrors.Collides(source);
             return false;
         }
 
-        copy = new TopicCopy(source, ok, deleteSource);
+        copy = new TopicCopy(source, targetName, deleteSource);
         return true;
     }
 }

@@ -52,7 +52,7 @@ public sealed record TopicName
             "" => TopicErrors.NameRequired(),
             { Length: > MaximumLength } => TopicErrors.NameTooLong(),
             "." or ".." => TopicErrors.NameReserved(),
-            _ when !value.All(IsTaken) => TopicErrors.NameInvalid(),
+            _ when !value.All(IsNameCharacter) => TopicErrors.NameInvalid(),
             _ => null
         };
 
@@ -98,5 +98,5 @@ public sealed record TopicName
     public override string ToString() => Value;
 
     /// <summary>The characters a topic name accepts; everything else is not a name.</summary>
-    private static bool IsTaken(char character) => char.IsAsciiLetterOrDigit(character) || character is '-' or '.' or '_';
+    private static bool IsNameCharacter(char character) => char.IsAsciiLetterOrDigit(character) || character is '-' or '.' or '_';
 }

@@ -170,7 +170,7 @@ public sealed partial record TopicSpec
             case null:
                 return;
             // -1 is Unlimited. 0 and any other negative, such as -2, are refused.
-            case > 0 or -1:
+            case > 0 or Unlimited:
                 configs[entry] = value.Value.ToString(CultureInfo.InvariantCulture);
                 return;
             default:

@@ -17,7 +17,7 @@ internal static class ConnectionRecords
     // secrets is kept as absent.
     public static ConnectionRecord Of(ClusterConnection connection)
     {
-        var record = new ConnectionRecord
+        return new ConnectionRecord
         {
             Id = connection.Id.ToCanonicalString(),
             Name = connection.Name.Value,
@@ -56,7 +56,6 @@ internal static class ConnectionRecords
             Folder = connection.Folder?.Value,
             Favorite = connection.Favorite,
         };
-        return record;
     }
 
     // Reads a stored record back into a domain connection, through the same checks a connection

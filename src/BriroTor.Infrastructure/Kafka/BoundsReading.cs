@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Jalronor.Sdk.Domain;
-using Errors = Jalronor.Sdk.Domain.Error;
 
 namespace BriroTor.Infrastructure.Kafka;
 
@@ -18,5 +17,5 @@ internal sealed record BoundsReading
     /// <summary>
     /// The reason the display shows when Bounds is absent.
     /// </summary>
-    public Errors? Refusal { get; init; }
+    public Error? Refusal { get; init; }
 }

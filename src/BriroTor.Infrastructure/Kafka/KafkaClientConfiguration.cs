@@ -172,7 +172,7 @@ internal static class KafkaClientConfiguration
     {
         // Starts from the shared settings so the producer connects and authenticates exactly as
         // the admin client does.
-        var config = new ProducerConfig(Of(access))
+        return new ProducerConfig(Of(access))
         {
             Acks = Acks.All,
             EnableIdempotence = true,
@@ -180,7 +180,5 @@ internal static class KafkaClientConfiguration
             AllowAutoCreateTopics = false,
             TopicMetadataPropagationMaxMs = TopicPropagationMs
         };
-
-        return config;
     }
 }

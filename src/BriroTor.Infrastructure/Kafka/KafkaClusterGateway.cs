@@ -622,7 +622,7 @@ public sealed partial class KafkaClusterGateway : IKafkaClusterGateway, IOpenClu
                 .Where(entry => entry is { Origin: ConfigOrigin.Topic, IsHidden: false, Value: not null })
                 .Select(entry => $"{entry.Name}={entry.Value}"));
 
-        var source_ = TopicSpec.TryCreate(
+        var isValidSpec = TopicSpec.TryCreate(
             copy.Target.Value,
             partitions.Count,
             replicationFactor,
@@ -631,7 +631,7 @@ public sealed partial class KafkaClusterGateway : IKafkaClusterGateway, IOpenClu
             out var spec,
             out var errors);
 
-        if (!source_)
+        if (!isValidSpec)
         {
             yield return CopyProgress.Refused(errors[0]);
             yield break;

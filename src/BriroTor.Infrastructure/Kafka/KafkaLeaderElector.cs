@@ -57,7 +57,7 @@ internal static class KafkaLeaderElector
             try
             {
                 answers = (await client
-                    .ElectLeadersAsync(kind.ToProtocol(), set, new ElectLeadersOptions { RequestTimeout = timeout })
+                    .ElectLeadersAsync(kind.ToElectionType(), set, new ElectLeadersOptions { RequestTimeout = timeout })
                     .WaitAsync(timeout, cancellationToken)
                     .ConfigureAwait(false)).TopicPartitions;
             }

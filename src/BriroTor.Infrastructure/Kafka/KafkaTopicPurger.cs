@@ -62,7 +62,7 @@ internal static class KafkaTopicPurger
             return new BoundsReading { Refusal = partitions.Result.Error };
         }
 
-        var specs = ends
+        var topicPartitions = ends
             .Select(end => new TopicPartition(
                 topic.Value, new Partition(end.Partition)))
             .ToList();
@@ -70,17 +70,16 @@ internal static class KafkaTopicPurger
         try
         {
             var earliest = await OffsetsAsync(
-                    client, specs, OffsetSpec.Earliest(), timeout, cancellationToken)
+                    client, topicPartitions, OffsetSpec.Earliest(), timeout, cancellationToken)
                 .ConfigureAwait(false);
 
-            var starts = earliest;
             return new BoundsReading
             {
                 Bounds = ends
                     .Select(end => new PartitionBounds
                     {
                         Partition = end.Partition,
-                        Start = starts.GetValueOrDefault(end.Partition),
+                        Start = earliest.GetValueOrDefault(end.Partition),
                         End = end.Offset,
                     })
                     .ToList(),

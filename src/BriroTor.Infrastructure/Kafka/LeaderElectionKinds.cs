@@ -7,7 +7,7 @@ namespace BriroTor.Infrastructure.Kafka;
 internal static class LeaderElectionKinds
 {
     /// <summary>The library's election type of the same name.</summary>
-    public static ElectionType ToProtocol(this LeaderElectionKind kind) => kind switch
+    public static ElectionType ToElectionType(this LeaderElectionKind kind) => kind switch
     {
         LeaderElectionKind.Preferred => ElectionType.Preferred,
         LeaderElectionKind.Unclean => ElectionType.Unclean,

@@ -204,7 +204,7 @@ public sealed partial class WindowLayoutFile : IWindowLayoutRepository
     {
         // An unnamed side docks the explorer where it always was, so a file holding none reads the same as one written before the windows could move.
         var layout = DockedOrFloatingOf(record)
-            .WithEditorSplit(record.EditorSplit ?? 0.5)
+            .WithEditorSplit(record.EditorSplit ?? WindowLayout.DefaultEditorSplit)
             .WithInternalTopicsShown(record.ShowInternalTopics ?? true);
         foreach (var (table, columns) in record.Columns ?? new Dictionary<string, IReadOnlyDictionary<string, int>>())
         {
@@ -231,7 +231,7 @@ public sealed partial class WindowLayoutFile : IWindowLayoutRepository
         var explorer = record.ClusterExplorerWidth;
         // A missing height, split or internal-topics flag takes 268, 0.5 and true, so fields
         // absent from the file read as those values.
-        var height = record.ClusterExplorerHeight ?? 268;
+        var height = record.ClusterExplorerHeight ?? WindowLayout.DefaultExplorerHeight;
         var side = record.ExplorerSide ?? default;
         var floating = record.Floating is { } bounds
             ? FloatingBounds.At(bounds.X, bounds.Y, bounds.Width, bounds.Height)

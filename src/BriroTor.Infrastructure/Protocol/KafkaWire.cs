@@ -59,10 +59,10 @@ internal static class KafkaWire
     /// <summary>Writes an unsigned VARINT.</summary>
     public static void WriteUnsignedVarint(IBufferWriter<byte> writer, uint value) => WriteUnsignedVarlong(writer, value);
 
-    /// <summary>Writes a zigzag-coded variant.</summary>
+    /// <summary>Writes a zigzag-coded varint.</summary>
     public static void WriteVarint(IBufferWriter<byte> writer, int value) => WriteUnsignedVarint(writer, unchecked((uint)((value << 1) ^ (value >> 31))));
 
-    /// <summary>Writes a zigzag-coded long variant.</summary>
+    /// <summary>Writes a zigzag-coded varlong.</summary>
     public static void WriteVarlong(IBufferWriter<byte> writer, long value) => WriteUnsignedVarlong(writer, unchecked((ulong)((value << 1) ^ (value >> 63))));
 
     /// <summary>Writes a STRING, a length INT16 and UTF-8 content.</summary>
@@ -194,7 +194,7 @@ internal static class KafkaWire
         return (uint)value;
     }
 
-    /// <summary>Reads a zigzag-coded variant.</summary>
+    /// <summary>Reads a zigzag-coded varint.</summary>
     public static int ReadVarint(ref SequenceReader<byte> reader)
     {
         uint raw = ReadUnsignedVarint(ref reader);
@@ -202,7 +202,7 @@ internal static class KafkaWire
         return unchecked((int)(raw >> 1) ^ -(int)(raw & 1));
     }
 
-    /// <summary>Reads a zigzag-coded long variant.</summary>
+    /// <summary>Reads a zigzag-coded varlong.</summary>
     public static long ReadVarlong(ref SequenceReader<byte> reader)
     {
         ulong raw = ReadUnsignedVarlong(ref reader, maximumBytes: 10);
@@ -328,7 +328,7 @@ internal static class KafkaWire
             if (!reader.TryRead(out byte current)) throw PastTheEnd();
 
             // Groups arrive least significant first; byte i fills bits 7*i to 7*i+6.
-            value |= ((ulong)current & 0x7FUL) << (7 * i);
+            value |= (current & 0x7FUL) << (7 * i);
 
             if ((current & 0x80) == 0)
             {

@@ -113,9 +113,9 @@ internal static class SaslAuthentication
         var code = KafkaWire.ReadInt16(ref reader);
         // Code 33 is singled out so an unsupported mechanism is reported apart from other
         // handshake failures.
-        if (code == 33)
+        if (code == KafkaErrorCodes.UnsupportedSaslMechanism)
             throw new ProtocolRefusal(ProtocolErrors.MechanismUnsupported(mechanism));
-        if (code != 0)
+        if (code != KafkaErrorCodes.None)
             throw new ProtocolRefusal(ClusterErrors.Failed(
                 $"The broker answered SaslHandshake with {KafkaErrorCodes.NameOf(code)}."));
     }
@@ -142,7 +142,7 @@ internal static class SaslAuthentication
             var answer = _flexible ? KafkaWire.ReadCompactBytes(ref reader) : KafkaWire.ReadBytes(ref reader);
             return code switch
             {
-                0 => answer,
+                KafkaErrorCodes.None => answer,
                 KafkaErrorCodes.SaslAuthenticationFailed => throw new ProtocolRefusal(
                     ClusterErrors.CredentialsRefused(message ?? KafkaErrorCodes.NameOf(code))),
                 _ => throw new ProtocolRefusal(ClusterErrors.Failed(

@@ -104,15 +104,15 @@ public sealed partial class ConnectionSessionsFile : IConnectionSessionRepositor
         await _turn.WaitAsync( cancellationToken ).ConfigureAwait( false );
         try
         {
-            var by = await ReadAsync( cancellationToken ).ConfigureAwait( false );
+            var stored = await ReadAsync( cancellationToken ).ConfigureAwait( false );
             // When the connection is not there the file is left untouched, so removing twice
             // writes nothing.
-            if ( by.All( each => each.Connection != id ) )
+            if ( stored.All( each => each.Connection != id ) )
             {
                 return;
             }
 
-            await WriteAsync( by.Where( each => each.Connection != id ), cancellationToken ).ConfigureAwait( false );
+            await WriteAsync( stored.Where( each => each.Connection != id ), cancellationToken ).ConfigureAwait( false );
         }
         finally
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using BriroTor.Domain.Connections;
 
 namespace BriroTor.Infrastructure.Tunnels;
 
@@ -18,7 +19,7 @@ namespace BriroTor.Infrastructure.Tunnels;
 /// </summary>
 internal static class KnownHosts
 {
-    private const int ThePortOfSsh = 22;
+    private const int ThePortOfSsh = SshTunnel.DefaultPort;
     private const string CertificateAuthority = "@cert-authority";
     private const string Revoked = "@revoked";
 
@@ -31,7 +32,7 @@ internal static class KnownHosts
         "SHA256:" + Convert.ToBase64String(SHA256.HashData(key)).TrimEnd('=');
 
     /// <summary>A host key's algorithm, given within the key itself.</summary>
-    public static string KindOf(byte[] key)
+    public static string AlgorithmOf(byte[] key)
     {
         // Fewer than four bytes cannot hold the length prefix, so no algorithm is read and the
         // result is empty.
@@ -116,8 +117,8 @@ internal static class KnownHosts
         var bytes = new byte[fields[2].Length];
         // Base64 never decodes to more bytes than it has characters, so the buffer always fits,
         // and only the written part is kept.
-        return Convert.TryFromBase64String(fields[2], bytes, out var encoded)
-            ? new Entry(marker, fields[0], fields[1], bytes[..encoded])
+        return Convert.TryFromBase64String(fields[2], bytes, out var decoded)
+            ? new Entry(marker, fields[0], fields[1], bytes[..decoded])
             : null;
     }
 

@@ -59,7 +59,7 @@ internal sealed partial class SshBrokerConnector : ISshTunnel
     {
         // Keyed by name: where the tunnel was told the broker is is, for the
         // host of SSH, the same name it is looked up under on that side.
-        var reached = Forward(host, port);
+        var localPort = Forward(host, port);
 
         var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream,
             ProtocolType.Tcp) { NoDelay = true };
@@ -67,7 +67,7 @@ internal sealed partial class SshBrokerConnector : ISshTunnel
         {
             // The bound port is never 0 here, because Start has already chosen one when the
             // forwarding was created.
-            await socket.ConnectAsync(new IPEndPoint(IPAddress.Loopback, (int)reached),
+            await socket.ConnectAsync(new IPEndPoint(IPAddress.Loopback, (int)localPort),
                 cancellationToken).ConfigureAwait(false);
         }
         catch (SocketException failed)

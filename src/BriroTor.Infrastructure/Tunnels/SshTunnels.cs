@@ -79,7 +79,7 @@ public sealed partial class SshTunnels : ISshTunnels
                 ? string.Equals(pinned, fingerprint, StringComparison.Ordinal)
                     ? HostKeyVerdict.Known : HostKeyVerdict.Changed
                 : KnownHosts.Check(known, tunnel.Host, tunnel.Port,
-                    KnownHosts.KindOf(received.HostKey), received.HostKey);
+                    KnownHosts.AlgorithmOf(received.HostKey), received.HostKey);
             presented = (verdict, fingerprint);
             received.CanTrust = verdict == HostKeyVerdict.Known;
         };

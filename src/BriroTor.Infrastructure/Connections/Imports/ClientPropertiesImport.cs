@@ -224,7 +224,7 @@ internal sealed partial class ConnectionDraft
         var trimmed = Name.Trim();
         // The name is cut to 100 characters before parsing and trailing whitespace left by the cut
         // is dropped; a name that still fails to parse yields no connection.
-        if (!ConnectionName.TryParse(trimmed.Length > 100 ? trimmed[..100].TrimEnd() : trimmed, out var name, out _)) return null;
+        if (!ConnectionName.TryParse(trimmed.Length > ConnectionName.MaximumLength ? trimmed[..ConnectionName.MaximumLength].TrimEnd() : trimmed, out var name, out _)) return null;
         if (!BootstrapServers.TryParse(Servers, out var bootstrapServers, out _)) return null;
 
         var protocol = Protocol;
@@ -312,7 +312,7 @@ internal sealed partial class ConnectionDraft
 
     /// <summary>An MSK host's region, for an AWS_MSK_IAM connection whose file named none.</summary>
     private static string? RegionOf(BootstrapServers servers) => servers.Servers
-        .Select(server => TheHostOfTheMsk().Match(server))
+        .Select(server => MskHostPattern().Match(server))
         .FirstOrDefault(match => match.Success)?.Groups["region"].Value;
 
     /// <summary>
@@ -320,7 +320,7 @@ internal sealed partial class ConnectionDraft
     /// anchored at the end of the host with an optional port.
     /// </summary>
     [GeneratedRegex(@"\.kafka(-serverless)?\.(?<region>[a-z]{2}(-[a-z]+)+-[0-9]+)\.amazonaws\.com(:[0-9]+)?$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant)]
-    private static partial Regex TheHostOfTheMsk();
+    private static partial Regex MskHostPattern();
 
     private bool TrySecurity(SecurityProtocol protocol, SaslMechanism? mechanism, [NotNullWhen(true)] out ConnectionSecurity? security)
     {

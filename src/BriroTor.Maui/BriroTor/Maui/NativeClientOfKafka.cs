@@ -22,11 +22,11 @@ internal static class NativeClientOfKafka
         MethodInfo load = type.GetMethod("LoadOSXDelegates", BindingFlags.NonPublic | BindingFlags.Static)
             ?? throw new InvalidOperationException("The client of Kafka has no method 'LoadOSXDelegates'.");
 
-        FieldInfo inUse = type.GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static)
+        FieldInfo initialized = type.GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static)
             ?? throw new InvalidOperationException("The client of Kafka has no field 'isInitialized'.");
 
         // The library is already loaded; it is not loaded again.
-        if (inUse.GetValue(null) is true)
+        if (initialized.GetValue(null) is true)
         {
             return;
         }
@@ -44,6 +44,6 @@ internal static class NativeClientOfKafka
 
         // This is set only after a load succeeds, so a second call returns early at the check
         // above.
-        inUse.SetValue(null, true);
+        initialized.SetValue(null, true);
     }
 }
