@@ -36,12 +36,12 @@ public sealed class App : ComponentBase, IDisposable
     // Changed may be raised off the renderer's context, hence InvokeAsync.
     private void Repaint() => _ = InvokeAsync(StateHasChanged);
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "app " + Themed);
-        __builder.OpenComponent<AccountGate>(2);
-        __builder.AddAttribute(3, "ChildContent", (RenderFragment)(gate =>
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "app " + Themed);
+        builder.OpenComponent<AccountGate>(2);
+        builder.AddAttribute(3, "ChildContent", (RenderFragment)(gate =>
         {
             gate.OpenComponent<Routes>(4);
             gate.CloseComponent();
@@ -49,7 +49,7 @@ public sealed class App : ComponentBase, IDisposable
             gate.OpenComponent<UpdateNotice>(5);
             gate.CloseComponent();
         }));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 }

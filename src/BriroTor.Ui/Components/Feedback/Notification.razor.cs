@@ -33,7 +33,7 @@ public sealed class Notification : ComponentBase, IAsyncDisposable
    /// </summary>
    readonly string _id = $"notification-{Guid.NewGuid():N}";
    ElementReference _element;
-   IJSObjectReference? _page;
+   IJSObjectReference? _module;
 
    /// <summary>Which kind of message this is: it picks the icon and the role.</summary>
    [Parameter]
@@ -130,11 +130,11 @@ public sealed class Notification : ComponentBase, IAsyncDisposable
    public async ValueTask DisposeAsync()
    {
       // Nothing was imported, so there is nothing to release.
-      if (_page is null) return;
+      if (_module is null) return;
 
       try
       {
-         await _page.DisposeAsync();
+         await _module.DisposeAsync();
       }
       catch (JSDisconnectedException)
       {
@@ -165,14 +165,13 @@ public sealed class Notification : ComponentBase, IAsyncDisposable
       _measured = reading;
 
       NotificationMeasure? measure;
-      if (_page is null)
+      if (_module is null)
       {
          // The module is imported once, on the first measurement, and reused until disposal.
-         var module = await Scripts.InvokeAsync<IJSObjectReference>("import", Script);
-         _page = module;
+         _module = await Scripts.InvokeAsync<IJSObjectReference>("import", Script);
       }
 
-      measure = await _page.InvokeAsync<NotificationMeasure?>("measure", _element);
+      measure = await _module.InvokeAsync<NotificationMeasure?>("measure", _element);
 
       // Parameters can change while the script measures. A result taken from older words is
       // dropped, and the render for the new words measures again. A null result leaves the banner

@@ -34,7 +34,7 @@ public sealed class NotificationStack : ComponentBase, IAsyncDisposable
         var current = Items.Select(item => item.Id).ToHashSet();
         // True when an id drawn on the previous render is missing now, meaning a notice was
         // removed. New ids alone leave this false.
-        var arrived = _drawn.Except(current).Any();
+        var anyRemoved = _drawn.Except(current).Any();
         // This is updated on every render, including the first, so the next comparison always
         // starts from the ids currently shown.
         _drawn = current;
@@ -44,7 +44,7 @@ public sealed class NotificationStack : ComponentBase, IAsyncDisposable
             _focus = await Script.InvokeAsync<IJSObjectReference>("import", TheScript);
             await _focus.InvokeVoidAsync("watch", _stack);
         }
-        else if (arrived && _focus is not null)
+        else if (anyRemoved && _focus is not null)
         {
             await _focus.InvokeVoidAsync("restore", _stack, FocusFallback);
         }

@@ -114,7 +114,7 @@ public sealed class MessageTable : ComponentBase, IAsyncDisposable
 
   /// <summary>
   /// The column widths the user has set, by column name. Anything missing keeps
-  /// its default; see <see cref="WidthPreference.Columns"/>.
+  /// its default; see <see cref="BriroTor.Contracts.Layout.WindowLayoutView.Columns"/>.
   /// </summary>
   [Parameter]
   public IReadOnlyDictionary<string, int>? Widths { get; set; }
@@ -162,9 +162,9 @@ public sealed class MessageTable : ComponentBase, IAsyncDisposable
       _chosen = Chosen;
       if (Chosen is { } wanted &&
         Messages.FirstOrDefault(message =>
-          message.Partition == wanted.Partition && message.Offset == wanted.Offset) is { } at)
+          message.Partition == wanted.Partition && message.Offset == wanted.Offset) is { } chosen)
       {
-        _selected = KeyOf(at);
+        _selected = KeyOf(chosen);
         _reveal = true;
       }
     }

@@ -22,7 +22,7 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 	/// </summary>
 	private readonly string _id = $"dialog-{Guid.NewGuid():N}";
 	private ElementReference _panel;
-	private IJSObjectReference? _focus;
+	private IJSObjectReference? _module;
 	private DotNetObjectReference<Dialog>? _self;
 	private bool _held;
 	/// <summary>
@@ -103,15 +103,15 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 		{
 			// Without the imported module nothing was attached or held, so there is nothing to
 			// undo.
-			if (_focus is null) return;
+			if (_module is null) return;
 
 			if (_attached)
-				await _focus.InvokeVoidAsync("detach", _panel); // stops listening
+				await _module.InvokeVoidAsync("detach", _panel); // stops listening
 
 			if (_held)
-				await _focus.InvokeVoidAsync("release", _id);
+				await _module.InvokeVoidAsync("release", _id);
 
-			await _focus.DisposeAsync();
+			await _module.DisposeAsync();
 		}
 		catch (JSDisconnectedException)
 		{
@@ -164,9 +164,9 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 	{
 		// The script is loaded once, and only for a dialog that is modal or
 		// resizable.
-		if (!_ready || (!Modal && !Resizable) || _focus is not null) return;
+		if (!_ready || (!Modal && !Resizable) || _module is not null) return;
 
-		_focus = await Script.InvokeAsync<IJSObjectReference>("import", TheScript);
+		_module = await Script.InvokeAsync<IJSObjectReference>("import", TheScript);
 
 		if (Resizable)
 		{
@@ -181,7 +181,7 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 
 			// Attaching measures the window; a remembered size that no longer
 			// fits it is re-rendered fitted.
-			_window = await _focus.InvokeAsync<DialogMeasure>("attach", _panel, _self, options);
+			_window = await _module.InvokeAsync<DialogMeasure>("attach", _panel, _self, options);
 			_attached = true;
 
 			// Compared by value: a remembered 900×700 in a window that fits only 800×600 differs
@@ -194,7 +194,7 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 		{
 			// Held after attaching so the hold covers the panel at its settled size; OnHeld fires
 			// only once focus is held.
-			await _focus.InvokeVoidAsync("hold", _panel, _id);
+			await _module.InvokeVoidAsync("hold", _panel, _id);
 			_held = true;
 			await OnHeld.InvokeAsync();
 		}
@@ -242,7 +242,7 @@ public sealed partial class Dialog : ComponentBase, IAsyncDisposable
 	// the default width and the minimum height.
 	private async Task<DialogSizeView> DrawnSizeAsync()
 	{
-		var drawn = _focus is null ? null : await _focus.InvokeAsync<DialogMeasure?>("measure", _panel);
+		var drawn = _module is null ? null : await _module.InvokeAsync<DialogMeasure?>("measure", _panel);
 
 		return new DialogSizeView
 		{

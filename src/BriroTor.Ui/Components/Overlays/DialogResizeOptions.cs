@@ -1,6 +1,6 @@
 namespace BriroTor.Ui.Components.Overlays;
 
-/// <summary>Constraint envelope for the DesktopDialog resize loop.</summary>
+/// <summary>Constraint envelope for the Dialog resize loop.</summary>
 public sealed record DialogResizeOptions
 {
     /// <summary>Hard floor under the drawing width.</summary>

@@ -77,11 +77,11 @@ public sealed partial class ConnectionTabs : ComponentBase, IAsyncDisposable
             return Task.CompletedTask;
         }
 
-        int last = Tabs.Count;
-        // Adding last before the second modulo keeps the result non-negative for negative steps,
+        int count = Tabs.Count;
+        // Adding count before the second modulo keeps the result non-negative for negative steps,
         // since C# % keeps the dividend's sign; with 4 tabs, index 0 and step -1 give (-1 % 4 + 4)
         // % 4 = 3, so paging wraps both ways.
-        int target = ((index + step) % last + last) % last;
+        int target = ((index + step) % count + count) % count;
         return OnSelect.InvokeAsync(Tabs[target].Id);
     }
 
@@ -191,13 +191,13 @@ public sealed partial class ConnectionTabs : ComponentBase, IAsyncDisposable
             return Task.CompletedTask;
         }
 
-        int last = Tabs.Count;
+        int count = Tabs.Count;
         int target = pressed.Key switch
         {
-            "ArrowRight" => (index + 1) % last,
-            "ArrowLeft" => (index - 1 + last) % last,
+            "ArrowRight" => (index + 1) % count,
+            "ArrowLeft" => (index - 1 + count) % count,
             "Home" => 0,
-            "End" => last - 1,
+            "End" => count - 1,
             _ => index,
         };
 

@@ -65,7 +65,7 @@ public sealed class ConnectionsPopup : ComponentBase
     {
         // The "D" format gives the hyphenated Guid text, which Guid.Parse and TryParse read back
         // in ChooseAsync and OpenInNewTabAsync.
-        var line = new PopupLine
+        return new PopupLine
         {
             Key = connection.Id.ToString("D"),
             Label = connection.Name,
@@ -83,8 +83,6 @@ public sealed class ConnectionsPopup : ComponentBase
                 Label = Text["ConnectionsPopup_OpenInNewTab"]
             }
         };
-
-        return line;
     }
 
     /// <summary>

@@ -218,46 +218,46 @@ public sealed partial class Tree : ComponentBase, IAsyncDisposable
         // This is -1 when the selection is null, is a placeholder, or is hidden inside a closed
         // branch. The arrows then start again from the first visible row.
         var index = Array.FindIndex(visible, row => row.Item.Key == Selected);
-        var at_row = index < 0 ? null : visible[index];
+        var current = index < 0 ? null : visible[index];
 
         switch (pressed.Key)
         {
             case "ArrowDown":
                 // The index is clamped, not wrapped. With 5 visible rows, ArrowDown on index 4
                 // stays on index 4.
-                await MoveAsync(at_row is null ? visible[0] : visible[Math.Min(index + 1, visible.Length - 1)]);
+                await MoveAsync(current is null ? visible[0] : visible[Math.Min(index + 1, visible.Length - 1)]);
                 break;
 
             case "ArrowUp":
                 // ArrowUp on index 0 stays on index 0.
-                await MoveAsync(at_row is null ? visible[0] : visible[Math.Max(index - 1, 0)]);
+                await MoveAsync(current is null ? visible[0] : visible[Math.Max(index - 1, 0)]);
                 break;
 
             // ArrowRight on a leaf, or with nothing selected, matches no case and does nothing.
-            case "ArrowRight" when at_row?.Item is { IsBranch: true } at:
+            case "ArrowRight" when current?.Item is { IsBranch: true }:
 
                 // Open, then onto the first child - the tree's usual way down.
-                if (IsOpen(at_row.Item))
+                if (IsOpen(current.Item))
                 {
                     // An open branch draws its children, so the first non-placeholder child is
                     // always in the visible list.
-                    if (at_row.Item.Children!.FirstOrDefault(child => !child.Placeholder) is { } first)
+                    if (current.Item.Children!.FirstOrDefault(child => !child.Placeholder) is { } first)
                         await MoveAsync(visible.First(row => row.Item.Key == first.Key));
                 }
 
                 else
-                    await ToggleAsync(at_row.Item);
+                    await ToggleAsync(current.Item);
 
                 break;
 
             // ArrowLeft on a closed top-level row has no parent and does nothing.
-            case "ArrowLeft" when at_row is not null:
+            case "ArrowLeft" when current is not null:
 
                 // Close a branch that is open; otherwise step out to the one holding this row.
-                if (IsOpen(at_row.Item))
-                    await ToggleAsync(at_row.Item);
+                if (IsOpen(current.Item))
+                    await ToggleAsync(current.Item);
 
-                else if (at_row.Parent is { } parent)
+                else if (current.Parent is { } parent)
                     await MoveAsync(rows.First(row => row.Item.Key == parent.Key));
 
                 break;

@@ -54,15 +54,15 @@ public sealed class Button : ComponentBase
         return OnClick.InvokeAsync();
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
+        builder.OpenElement(0, "button");
         // Defaults to "button" because a bare button inside a form would submit it.
-        __builder.AddAttribute(1, "type", Submit ? "submit" : "button");
-        __builder.AddAttribute(2, "class", "button " + Painted);
-        __builder.AddAttribute(3, "disabled", Disabled);
-        __builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
-        __builder.AddContent(5, ChildContent);
-        __builder.CloseElement();
+        builder.AddAttribute(1, "type", Submit ? "submit" : "button");
+        builder.AddAttribute(2, "class", "button " + Painted);
+        builder.AddAttribute(3, "disabled", Disabled);
+        builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
+        builder.AddContent(5, ChildContent);
+        builder.CloseElement();
     }
 }

@@ -34,33 +34,33 @@ public sealed class Link : ComponentBase
     [Parameter]
     public RenderFragment? ChildContent { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
+        builder.OpenElement(0, "button");
         // Spread before the fixed attributes, so a caller's type, class or onclick is overridden
         // by the ones below.
-        __builder.AddMultipleAttributes(1, AdditionalAttributes);
-        __builder.AddAttribute(2, "type", "button");
+        builder.AddMultipleAttributes(1, AdditionalAttributes);
+        builder.AddAttribute(2, "type", "button");
         // A false flag contributes null, leaving only extra spaces in the class list, e.g. "link
         // " when neither is set.
-        __builder.AddAttribute(3, "class", "link " + (External ? "link-external" : null) + " " + (Dropdown ? "link-dropdown" : null));
-        __builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+        builder.AddAttribute(3, "class", "link " + (External ? "link-external" : null) + " " + (Dropdown ? "link-dropdown" : null));
+        builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
         // With both flags set only the outward icon shows; External wins the icon choice.
         if (External || Dropdown)
         {
-            __builder.OpenElement(5, "span");
-            __builder.AddAttribute(6, "class", "link-label");
-            __builder.AddContent(7, ChildContent);
-            __builder.CloseElement();
-            __builder.AddMarkupContent(8, "\n        ");
-            __builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(9);
-            __builder.AddComponentParameter(10, "Name", External ? "general/externalLink" : "general/chevronDown");
-            __builder.CloseComponent();
+            builder.OpenElement(5, "span");
+            builder.AddAttribute(6, "class", "link-label");
+            builder.AddContent(7, ChildContent);
+            builder.CloseElement();
+            builder.AddMarkupContent(8, "\n        ");
+            builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(9);
+            builder.AddComponentParameter(10, "Name", External ? "general/externalLink" : "general/chevronDown");
+            builder.CloseComponent();
         }
         else
         {
-            __builder.AddContent(11, ChildContent);
+            builder.AddContent(11, ChildContent);
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

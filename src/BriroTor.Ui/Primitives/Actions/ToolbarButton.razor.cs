@@ -87,70 +87,70 @@ public sealed class ToolbarButton : ComponentBase
         return OnClick.InvokeAsync();
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (ShowLabel)
         {
-            __builder.OpenElement(0, "button");
+            builder.OpenElement(0, "button");
             // Captured attributes go first so the fixed type, class and handler below take
             // precedence.
-            __builder.AddMultipleAttributes(1, AdditionalAttributes);
-            __builder.AddAttribute(2, "type", "button");
-            __builder.AddAttribute(3, "class", "toolbar-button toolbar-button-text " + (Pressed ? "toolbar-button-pressed" : null));
+            builder.AddMultipleAttributes(1, AdditionalAttributes);
+            builder.AddAttribute(2, "type", "button");
+            builder.AddAttribute(3, "class", "toolbar-button toolbar-button-text " + (Pressed ? "toolbar-button-pressed" : null));
             // Null rather than "false" drops the attribute when off, so the button is not
             // announced as a toggle.
-            __builder.AddAttribute(4, "aria-pressed", Pressed ? "true" : null);
-            __builder.AddAttribute(5, "disabled", Disabled);
-            __builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
+            builder.AddAttribute(4, "aria-pressed", Pressed ? "true" : null);
+            builder.AddAttribute(5, "disabled", Disabled);
+            builder.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
             // Both variants capture into the same field; only one renders at a time, so FocusAsync
             // reaches whichever is shown.
-            __builder.AddElementReferenceCapture(7, value => _element = value);
+            builder.AddElementReferenceCapture(7, value => _element = value);
             if (Icon is not null)
             {
-                __builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(8);
-                __builder.AddComponentParameter(9, "Name", Icon);
-                __builder.CloseComponent();
+                builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(8);
+                builder.AddComponentParameter(9, "Name", Icon);
+                builder.CloseComponent();
             }
-            __builder.OpenElement(10, "span");
-            __builder.AddAttribute(11, "class", "toolbar-button-label");
-            __builder.AddContent(12, Label);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(10, "span");
+            builder.AddAttribute(11, "class", "toolbar-button-label");
+            builder.AddContent(12, Label);
+            builder.CloseElement();
+            builder.CloseElement();
             return;
         }
 
         // The icon variant sits inside a Tooltip, which owns the hover and focus timing; the text
         // variant needs none since its label is visible.
-        __builder.OpenComponent<Tooltip>(13);
-        __builder.AddComponentParameter(14, "Text", Label);
-        __builder.AddComponentParameter(15, "Placement", Placement);
-        __builder.AddAttribute(16, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.OpenComponent<Tooltip>(13);
+        builder.AddComponentParameter(14, "Text", Label);
+        builder.AddComponentParameter(15, "Placement", Placement);
+        builder.AddAttribute(16, "ChildContent", (RenderFragment)(content =>
         {
-            __builder2.OpenElement(17, "button");
-            __builder2.AddMultipleAttributes(18, AdditionalAttributes);
-            __builder2.AddAttribute(19, "type", "button");
-            __builder2.AddAttribute(20, "class", "toolbar-button toolbar-button-icon " + (Pressed ? "toolbar-button-pressed" : null));
-            __builder2.AddAttribute(21, "aria-pressed", Pressed ? "true" : null);
+            content.OpenElement(17, "button");
+            content.AddMultipleAttributes(18, AdditionalAttributes);
+            content.AddAttribute(19, "type", "button");
+            content.AddAttribute(20, "class", "toolbar-button toolbar-button-icon " + (Pressed ? "toolbar-button-pressed" : null));
+            content.AddAttribute(21, "aria-pressed", Pressed ? "true" : null);
             // The visible text is gone here, so the label becomes the accessible name.
-            __builder2.AddAttribute(22, "aria-label", Label);
-            __builder2.AddAttribute(23, "disabled", Disabled);
-            __builder2.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
-            __builder2.AddElementReferenceCapture(25, value => _element = value);
-            __builder2.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(26);
-            __builder2.AddComponentParameter(27, "Name", Icon);
-            __builder2.CloseComponent();
+            content.AddAttribute(22, "aria-label", Label);
+            content.AddAttribute(23, "disabled", Disabled);
+            content.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
+            content.AddElementReferenceCapture(25, value => _element = value);
+            content.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(26);
+            content.AddComponentParameter(27, "Name", Icon);
+            content.CloseComponent();
             // Dropdown applies only to the icon variant; the text branch ignores it.
             if (Dropdown)
             {
-                __builder2.OpenElement(28, "span");
-                __builder2.AddAttribute(29, "class", "toolbar-button-dropdown");
-                __builder2.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(30);
-                __builder2.AddComponentParameter(31, "Name", "dropdown");
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
+                content.OpenElement(28, "span");
+                content.AddAttribute(29, "class", "toolbar-button-dropdown");
+                content.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(30);
+                content.AddComponentParameter(31, "Name", "dropdown");
+                content.CloseComponent();
+                content.CloseElement();
             }
-            __builder2.CloseElement();
+            content.CloseElement();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

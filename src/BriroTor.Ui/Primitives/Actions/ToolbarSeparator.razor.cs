@@ -16,8 +16,8 @@ public class ToolbarSeparator : ComponentBase
     /// Static markup; the vertical separator role makes it read as a group boundary without taking
     /// focus.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.AddMarkupContent(0, "<span class=\"toolbar-separator\" role=\"separator\" aria-orientation=\"vertical\"></span>");
+        builder.AddMarkupContent(0, "<span class=\"toolbar-separator\" role=\"separator\" aria-orientation=\"vertical\"></span>");
     }
 }

@@ -19,12 +19,12 @@ public sealed class Hint : ComponentBase
     [Parameter]
     public RenderFragment? ChildContent { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "span");
-        __builder.AddMultipleAttributes(1, AdditionalAttributes);
-        __builder.AddAttribute(2, "class", "hint");
-        __builder.AddContent(3, ChildContent);
-        __builder.CloseElement();
+        builder.OpenElement(0, "span");
+        builder.AddMultipleAttributes(1, AdditionalAttributes);
+        builder.AddAttribute(2, "class", "hint");
+        builder.AddContent(3, ChildContent);
+        builder.CloseElement();
     }
 }

@@ -18,13 +18,13 @@ public sealed class Loader : ComponentBase
 
     [Inject] private IStringLocalizer<Loader> Text { get; set; } = null!;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "span");
-        __builder.AddAttribute(1, "class", "loader " + (Large ? "loader-large" : "loader-small"));
+        builder.OpenElement(0, "span");
+        builder.AddAttribute(1, "class", "loader " + (Large ? "loader-large" : "loader-small"));
         // Announced politely as a busy status, so a screen reader says the wait once.
-        __builder.AddAttribute(2, "role", "status");
-        __builder.AddAttribute(3, "aria-label", Text["Loader_Loading"].Value);
-        __builder.CloseElement();
+        builder.AddAttribute(2, "role", "status");
+        builder.AddAttribute(3, "aria-label", Text["Loader_Loading"].Value);
+        builder.CloseElement();
     }
 }

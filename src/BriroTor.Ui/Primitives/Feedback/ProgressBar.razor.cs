@@ -65,64 +65,64 @@ public sealed class ProgressBar : ComponentBase
     /// Sequence numbers are fixed per source position, not per render, so they must stay constant
     /// for the diff to match elements across renders.
     /// </summary>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "progress-bar");
-        __builder.OpenElement(2, "span");
-        __builder.AddAttribute(3, "id", _labelId);
-        __builder.AddAttribute(4, "class", "progress-bar-label");
-        __builder.AddContent(5, Label);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(6, "\n    ");
-        __builder.OpenElement(7, "div");
-        __builder.AddAttribute(8, "class", "progress-bar-content");
-        __builder.OpenElement(9, "div");
-        __builder.AddAttribute(10, "class", "progress-bar-track");
-        __builder.AddAttribute(11, "role", "progressbar");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "progress-bar");
+        builder.OpenElement(2, "span");
+        builder.AddAttribute(3, "id", _labelId);
+        builder.AddAttribute(4, "class", "progress-bar-label");
+        builder.AddContent(5, Label);
+        builder.CloseElement();
+        builder.AddMarkupContent(6, "\n    ");
+        builder.OpenElement(7, "div");
+        builder.AddAttribute(8, "class", "progress-bar-content");
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "progress-bar-track");
+        builder.AddAttribute(11, "role", "progressbar");
         // Points at the label span's generated id, which is unique per instance so two bars on one
         // screen never share a name.
-        __builder.AddAttribute(12, "aria-labelledby", _labelId);
-        __builder.AddAttribute(13, "aria-valuemin", "0");
-        __builder.AddAttribute(14, "aria-valuemax", "100");
+        builder.AddAttribute(12, "aria-labelledby", _labelId);
+        builder.AddAttribute(13, "aria-valuemin", "0");
+        builder.AddAttribute(14, "aria-valuemax", "100");
         // The whole percent, not the raw fraction, so it agrees with the 0..100 bounds announced
         // above.
-        __builder.AddAttribute(15, "aria-valuenow", Percent);
+        builder.AddAttribute(15, "aria-valuenow", Percent);
         // A null hint leaves the attribute off, and assistive tech falls back to the numeric
         // value.
-        __builder.AddAttribute(16, "aria-valuetext", Hint);
-        __builder.OpenElement(17, "div");
-        __builder.AddAttribute(18, "class", "progress-bar-fill");
-        __builder.AddAttribute(19, "style", FillStyle);
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.AddAttribute(16, "aria-valuetext", Hint);
+        builder.OpenElement(17, "div");
+        builder.AddAttribute(18, "class", "progress-bar-fill");
+        builder.AddAttribute(19, "style", FillStyle);
+        builder.CloseElement();
+        builder.CloseElement();
         // The button exists only when a handler is bound; an unbound callback renders nothing
         // rather than a dead control.
         if (OnStop.HasDelegate)
         {
-            __builder.OpenElement(20, "button");
-            __builder.AddAttribute(21, "type", "button");
-            __builder.AddAttribute(22, "class", "progress-bar-stop");
-            __builder.AddAttribute(23, "aria-label", Text["ProgressBar_Stop"]);
-            __builder.AddAttribute(24, "title", Text["ProgressBar_Stop"]);
+            builder.OpenElement(20, "button");
+            builder.AddAttribute(21, "type", "button");
+            builder.AddAttribute(22, "class", "progress-bar-stop");
+            builder.AddAttribute(23, "aria-label", Text["ProgressBar_Stop"]);
+            builder.AddAttribute(24, "title", Text["ProgressBar_Stop"]);
             // A false value drops the attribute, so the button is enabled whenever Stopping is
             // off.
-            __builder.AddAttribute(25, "disabled", Stopping);
-            __builder.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnStop));
-            __builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(27);
-            __builder.AddComponentParameter(28, "Name", "progress/stop");
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.AddAttribute(25, "disabled", Stopping);
+            builder.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnStop));
+            builder.OpenComponent<BriroTor.Ui.Primitives.Icons.Icon>(27);
+            builder.AddComponentParameter(28, "Name", "progress/stop");
+            builder.CloseComponent();
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
         // The hint follows the content row, after the stop button, so it is never placed between
         // bar and button.
         if (Hint is not null)
         {
-            __builder.OpenComponent<BriroTor.Ui.Primitives.Feedback.Hint>(29);
-            __builder.AddAttribute(30, "ChildContent", (RenderFragment)(__builder2 => { __builder2.AddContent(31, Hint); }));
-            __builder.CloseComponent();
+            builder.OpenComponent<BriroTor.Ui.Primitives.Feedback.Hint>(29);
+            builder.AddAttribute(30, "ChildContent", (RenderFragment)(content => { content.AddContent(31, Hint); }));
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

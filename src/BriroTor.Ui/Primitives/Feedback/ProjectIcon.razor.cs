@@ -51,15 +51,15 @@ public sealed class ProjectIcon : ComponentBase
         }
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "span");
-        __builder.AddAttribute(1, "class", "project-icon project-icon-" + Size.ToString());
-        __builder.AddAttribute(2, "style", Filled);
+        builder.OpenElement(0, "span");
+        builder.AddAttribute(1, "class", "project-icon project-icon-" + Size.ToString());
+        builder.AddAttribute(2, "style", Filled);
         // Hidden from assistive tech; the initials are decoration beside the project name shown
         // elsewhere.
-        __builder.AddAttribute(3, "aria-hidden", "true");
-        __builder.AddContent(4, Initials);
-        __builder.CloseElement();
+        builder.AddAttribute(3, "aria-hidden", "true");
+        builder.AddContent(4, Initials);
+        builder.CloseElement();
     }
 }

@@ -119,25 +119,25 @@ public sealed class Tooltip : ComponentBase, IDisposable
         _resting = null;
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "span");
-        __builder.AddAttribute(1, "class", "tooltip-anchor");
-        __builder.AddAttribute(2, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, RestAsync));
-        __builder.AddAttribute(3, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, Depart));
-        __builder.AddAttribute(4, "onpointerdown", EventCallback.Factory.Create<PointerEventArgs>(this, Press));
-        __builder.AddAttribute(5, "onfocusin", EventCallback.Factory.Create<FocusEventArgs>(this, Reach));
-        __builder.AddAttribute(6, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, Blur));
+        builder.OpenElement(0, "span");
+        builder.AddAttribute(1, "class", "tooltip-anchor");
+        builder.AddAttribute(2, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, RestAsync));
+        builder.AddAttribute(3, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, Depart));
+        builder.AddAttribute(4, "onpointerdown", EventCallback.Factory.Create<PointerEventArgs>(this, Press));
+        builder.AddAttribute(5, "onfocusin", EventCallback.Factory.Create<FocusEventArgs>(this, Reach));
+        builder.AddAttribute(6, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, Blur));
         // Children render before the tooltip span, keeping the anchor first in reading order.
-        __builder.AddContent(7, ChildContent);
+        builder.AddContent(7, ChildContent);
         if (_shown)
         {
-            __builder.OpenElement(8, "span");
-            __builder.AddAttribute(9, "class", "tooltip " + Place);
-            __builder.AddAttribute(10, "role", "tooltip");
-            __builder.AddContent(11, Text);
-            __builder.CloseElement();
+            builder.OpenElement(8, "span");
+            builder.AddAttribute(9, "class", "tooltip " + Place);
+            builder.AddAttribute(10, "role", "tooltip");
+            builder.AddContent(11, Text);
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

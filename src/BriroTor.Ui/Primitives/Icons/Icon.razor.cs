@@ -23,39 +23,39 @@ public sealed class Icon : ComponentBase
 
     [Inject] private IIconSet Icons { get; set; } = null!;
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         switch (Icons.Find(Name))
         {
             case ThemedIcon themed:
-                Draw(__builder, 0, "icon icon-light", themed.Light);
-                Draw(__builder, 10, "icon icon-dark", themed.Dark);
+                Draw(builder, 0, "icon icon-light", themed.Light);
+                Draw(builder, 10, "icon icon-dark", themed.Dark);
                 break;
 
             case SingleIcon single:
-                Draw(__builder, 20, "icon", single.Markup);
+                Draw(builder, 20, "icon", single.Markup);
                 break;
 
             default:
-                Draw(__builder, 30, "icon icon-missing", null);
+                Draw(builder, 30, "icon icon-missing", null);
                 break;
         }
     }
 
-    private void Draw(RenderTreeBuilder __builder, int sequence, string painted, string? markup)
+    private void Draw(RenderTreeBuilder builder, int sequence, string painted, string? markup)
     {
-        __builder.OpenElement(sequence, "svg");
-        __builder.AddAttribute(sequence + 1, "class", painted);
-        __builder.AddAttribute(sequence + 2, "width", Size);
-        __builder.AddAttribute(sequence + 3, "height", Size);
-        __builder.AddAttribute(sequence + 4, "viewBox", "0 0 24 24");
-        __builder.AddAttribute(sequence + 5, "data-icon", Name);
-        __builder.AddAttribute(sequence + 6, "aria-hidden", "true");
-        __builder.AddAttribute(sequence + 7, "focusable", "false");
+        builder.OpenElement(sequence, "svg");
+        builder.AddAttribute(sequence + 1, "class", painted);
+        builder.AddAttribute(sequence + 2, "width", Size);
+        builder.AddAttribute(sequence + 3, "height", Size);
+        builder.AddAttribute(sequence + 4, "viewBox", "0 0 24 24");
+        builder.AddAttribute(sequence + 5, "data-icon", Name);
+        builder.AddAttribute(sequence + 6, "aria-hidden", "true");
+        builder.AddAttribute(sequence + 7, "focusable", "false");
         if (markup is not null)
         {
-            __builder.AddMarkupContent(sequence + 8, markup);
+            builder.AddMarkupContent(sequence + 8, markup);
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

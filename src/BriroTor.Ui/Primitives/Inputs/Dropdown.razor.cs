@@ -31,26 +31,26 @@ public sealed class Dropdown : ComponentBase
     private Task ChooseAsync(ChangeEventArgs chosen) =>
         ValueChanged.InvokeAsync(chosen.Value?.ToString() ?? string.Empty);
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "select");
-        __builder.AddMultipleAttributes(1, AdditionalAttributes);
-        __builder.AddAttribute(2, "class", "dropdown");
-        __builder.AddAttribute(3, "disabled", Disabled);
-        __builder.AddAttribute(4, "value", Value);
-        __builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, ChooseAsync));
+        builder.OpenElement(0, "select");
+        builder.AddMultipleAttributes(1, AdditionalAttributes);
+        builder.AddAttribute(2, "class", "dropdown");
+        builder.AddAttribute(3, "disabled", Disabled);
+        builder.AddAttribute(4, "value", Value);
+        builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, ChooseAsync));
 
         foreach (var option in Options)
         {
-            __builder.OpenElement(6, "option");
-            __builder.SetKey(option.Key);
-            __builder.AddAttribute(7, "value", option.Key);
-            __builder.AddAttribute(8, "disabled", option.Disabled);
-            __builder.AddAttribute(9, "title", option.Hint);
-            __builder.AddContent(10, option.Text);
-            __builder.CloseElement();
+            builder.OpenElement(6, "option");
+            builder.SetKey(option.Key);
+            builder.AddAttribute(7, "value", option.Key);
+            builder.AddAttribute(8, "disabled", option.Disabled);
+            builder.AddAttribute(9, "title", option.Hint);
+            builder.AddContent(10, option.Text);
+            builder.CloseElement();
         }
 
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -38,27 +38,27 @@ public sealed class SearchField : ComponentBase
     private Task TypeAsync(ChangeEventArgs typed) =>
         ValueChanged.InvokeAsync(typed.Value?.ToString() ?? string.Empty);
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "search-field " + (Flat ? "search-field-flat" : null));
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "search-field " + (Flat ? "search-field-flat" : null));
 
-        __builder.OpenComponent<Icon>(2);
-        __builder.AddComponentParameter(3, "Name", "general/search");
-        __builder.CloseComponent();
+        builder.OpenComponent<Icon>(2);
+        builder.AddComponentParameter(3, "Name", "general/search");
+        builder.CloseComponent();
 
-        __builder.OpenElement(4, "input");
-        __builder.AddMultipleAttributes(5, AdditionalAttributes);
-        __builder.AddAttribute(6, "type", "search");
-        __builder.AddAttribute(7, "role", "searchbox");
-        __builder.AddAttribute(8, "class", "search-field-input");
-        __builder.AddAttribute(9, "value", Value);
-        __builder.AddAttribute(10, "placeholder", Placeholder);
-        __builder.AddAttribute(11, "spellcheck", "false");
-        __builder.AddAttribute(12, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
-        __builder.AddElementReferenceCapture(13, input => _input = input);
-        __builder.CloseElement();
+        builder.OpenElement(4, "input");
+        builder.AddMultipleAttributes(5, AdditionalAttributes);
+        builder.AddAttribute(6, "type", "search");
+        builder.AddAttribute(7, "role", "searchbox");
+        builder.AddAttribute(8, "class", "search-field-input");
+        builder.AddAttribute(9, "value", Value);
+        builder.AddAttribute(10, "placeholder", Placeholder);
+        builder.AddAttribute(11, "spellcheck", "false");
+        builder.AddAttribute(12, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
+        builder.AddElementReferenceCapture(13, input => _input = input);
+        builder.CloseElement();
 
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -32,17 +32,17 @@ public sealed class SegmentedButton : ComponentBase
 
     private Task ClickAsync() => Disabled ? Task.CompletedTask : OnClick.InvokeAsync();
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
-        __builder.AddMultipleAttributes(1, AdditionalAttributes);
-        __builder.AddAttribute(2, "type", "button");
-        __builder.AddAttribute(3, "role", "radio");
-        __builder.AddAttribute(4, "aria-checked", Selected ? "true" : "false");
-        __builder.AddAttribute(5, "class", "segmented-button " + (Selected ? "segmented-button-selected" : null));
-        __builder.AddAttribute(6, "disabled", Disabled);
-        __builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
-        __builder.AddContent(8, ChildContent);
-        __builder.CloseElement();
+        builder.OpenElement(0, "button");
+        builder.AddMultipleAttributes(1, AdditionalAttributes);
+        builder.AddAttribute(2, "type", "button");
+        builder.AddAttribute(3, "role", "radio");
+        builder.AddAttribute(4, "aria-checked", Selected ? "true" : "false");
+        builder.AddAttribute(5, "class", "segmented-button " + (Selected ? "segmented-button-selected" : null));
+        builder.AddAttribute(6, "disabled", Disabled);
+        builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClickAsync));
+        builder.AddContent(8, ChildContent);
+        builder.CloseElement();
     }
 }

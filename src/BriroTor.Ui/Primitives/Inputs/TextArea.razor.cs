@@ -59,42 +59,42 @@ public sealed class TextArea : ComponentBase
     private Task TypeAsync(ChangeEventArgs typed) =>
         ValueChanged.InvokeAsync(typed.Value?.ToString() ?? string.Empty);
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class",
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class",
             "text-area " + (Invalid ? "text-area-invalid" : null) + " " + (Disabled ? "text-area-disabled" : null));
 
-        __builder.OpenElement(2, "textarea");
-        __builder.AddMultipleAttributes(3, AdditionalAttributes);
-        __builder.AddAttribute(4, "id", AreaId);
-        __builder.AddAttribute(5, "class", "text-area-input");
-        __builder.AddAttribute(6, "value", Value);
-        __builder.AddAttribute(7, "placeholder", Placeholder);
-        __builder.AddAttribute(8, "disabled", Disabled);
-        __builder.AddAttribute(9, "spellcheck", "false");
-        __builder.AddAttribute(10, "aria-invalid", Invalid ? "true" : null);
-        __builder.AddAttribute(11, "aria-describedby", Erring || Hint != null ? BelowId : null);
-        __builder.AddAttribute(12, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
-        __builder.AddElementReferenceCapture(13, area => _area = area);
-        __builder.CloseElement();
+        builder.OpenElement(2, "textarea");
+        builder.AddMultipleAttributes(3, AdditionalAttributes);
+        builder.AddAttribute(4, "id", AreaId);
+        builder.AddAttribute(5, "class", "text-area-input");
+        builder.AddAttribute(6, "value", Value);
+        builder.AddAttribute(7, "placeholder", Placeholder);
+        builder.AddAttribute(8, "disabled", Disabled);
+        builder.AddAttribute(9, "spellcheck", "false");
+        builder.AddAttribute(10, "aria-invalid", Invalid ? "true" : null);
+        builder.AddAttribute(11, "aria-describedby", Erring || Hint != null ? BelowId : null);
+        builder.AddAttribute(12, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
+        builder.AddElementReferenceCapture(13, area => _area = area);
+        builder.CloseElement();
 
         if (Erring)
         {
-            __builder.OpenElement(14, "span");
-            __builder.AddAttribute(15, "id", BelowId);
-            __builder.AddAttribute(16, "class", "text-area-error");
-            __builder.AddContent(17, Error);
-            __builder.CloseElement();
+            builder.OpenElement(14, "span");
+            builder.AddAttribute(15, "id", BelowId);
+            builder.AddAttribute(16, "class", "text-area-error");
+            builder.AddContent(17, Error);
+            builder.CloseElement();
         }
         else if (Hint != null)
         {
-            __builder.OpenComponent<Hint>(18);
-            __builder.AddComponentParameter(19, "id", BelowId);
-            __builder.AddAttribute(20, "ChildContent", (RenderFragment)(hint => hint.AddContent(21, Hint)));
-            __builder.CloseComponent();
+            builder.OpenComponent<Hint>(18);
+            builder.AddComponentParameter(19, "id", BelowId);
+            builder.AddAttribute(20, "ChildContent", (RenderFragment)(hint => hint.AddContent(21, Hint)));
+            builder.CloseComponent();
         }
 
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -95,66 +95,66 @@ public sealed class TextField : ComponentBase
     private Task TypeAsync(ChangeEventArgs typed) =>
         ValueChanged.InvokeAsync(typed.Value?.ToString() ?? string.Empty);
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class",
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class",
             "text-field " + (Invalid ? "text-field-invalid" : null) + " " + (Disabled ? "text-field-disabled" : null));
 
-        __builder.OpenElement(2, "div");
-        __builder.AddAttribute(3, "class", "text-field-box");
+        builder.OpenElement(2, "div");
+        builder.AddAttribute(3, "class", "text-field-box");
 
-        __builder.OpenElement(4, "input");
+        builder.OpenElement(4, "input");
         // Spread first, so the fixed attributes below win over a caller's.
-        __builder.AddMultipleAttributes(5, AdditionalAttributes);
-        __builder.AddAttribute(6, "id", InputId);
-        __builder.AddAttribute(7, "type", Password ? "password" : "text");
-        __builder.AddAttribute(8, "inputmode", Numeric ? "numeric" : null);
-        __builder.AddAttribute(9, "class", "text-field-input " + (Monospace ? "text-field-monospace" : null));
-        __builder.AddAttribute(10, "value", Value);
-        __builder.AddAttribute(11, "placeholder", Placeholder);
-        __builder.AddAttribute(12, "disabled", Disabled);
-        __builder.AddAttribute(13, "spellcheck", "false");
-        __builder.AddAttribute(14, "aria-invalid", Invalid ? "true" : null);
-        __builder.AddAttribute(15, "aria-describedby", Erring || Hint != null ? BelowId : null);
-        __builder.AddAttribute(16, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
-        __builder.AddElementReferenceCapture(17, input => _input = input);
-        __builder.CloseElement();
+        builder.AddMultipleAttributes(5, AdditionalAttributes);
+        builder.AddAttribute(6, "id", InputId);
+        builder.AddAttribute(7, "type", Password ? "password" : "text");
+        builder.AddAttribute(8, "inputmode", Numeric ? "numeric" : null);
+        builder.AddAttribute(9, "class", "text-field-input " + (Monospace ? "text-field-monospace" : null));
+        builder.AddAttribute(10, "value", Value);
+        builder.AddAttribute(11, "placeholder", Placeholder);
+        builder.AddAttribute(12, "disabled", Disabled);
+        builder.AddAttribute(13, "spellcheck", "false");
+        builder.AddAttribute(14, "aria-invalid", Invalid ? "true" : null);
+        builder.AddAttribute(15, "aria-describedby", Erring || Hint != null ? BelowId : null);
+        builder.AddAttribute(16, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, TypeAsync));
+        builder.AddElementReferenceCapture(17, input => _input = input);
+        builder.CloseElement();
 
         if (InlineIcon != null)
         {
-            __builder.OpenElement(18, "button");
-            __builder.AddAttribute(19, "type", "button");
-            __builder.AddAttribute(20, "class", "text-field-inline");
-            __builder.AddAttribute(21, "aria-label", InlineIconLabel);
-            __builder.AddAttribute(22, "title", InlineIconUnavailable ?? InlineIconLabel);
-            __builder.AddAttribute(23, "disabled", Disabled || InlineIconUnavailable != null);
-            __builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnInlineIcon));
-            __builder.OpenComponent<Icon>(25);
-            __builder.AddComponentParameter(26, "Name", InlineIcon);
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.OpenElement(18, "button");
+            builder.AddAttribute(19, "type", "button");
+            builder.AddAttribute(20, "class", "text-field-inline");
+            builder.AddAttribute(21, "aria-label", InlineIconLabel);
+            builder.AddAttribute(22, "title", InlineIconUnavailable ?? InlineIconLabel);
+            builder.AddAttribute(23, "disabled", Disabled || InlineIconUnavailable != null);
+            builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnInlineIcon));
+            builder.OpenComponent<Icon>(25);
+            builder.AddComponentParameter(26, "Name", InlineIcon);
+            builder.CloseComponent();
+            builder.CloseElement();
         }
 
-        __builder.CloseElement();
+        builder.CloseElement();
 
         // The error takes the hint's place, so the line under the box never doubles.
         if (Erring)
         {
-            __builder.OpenElement(27, "span");
-            __builder.AddAttribute(28, "id", BelowId);
-            __builder.AddAttribute(29, "class", "text-field-error");
-            __builder.AddContent(30, Error);
-            __builder.CloseElement();
+            builder.OpenElement(27, "span");
+            builder.AddAttribute(28, "id", BelowId);
+            builder.AddAttribute(29, "class", "text-field-error");
+            builder.AddContent(30, Error);
+            builder.CloseElement();
         }
         else if (Hint != null)
         {
-            __builder.OpenComponent<Hint>(31);
-            __builder.AddComponentParameter(32, "id", BelowId);
-            __builder.AddAttribute(33, "ChildContent", (RenderFragment)(hint => hint.AddContent(34, Hint)));
-            __builder.CloseComponent();
+            builder.OpenComponent<Hint>(31);
+            builder.AddComponentParameter(32, "id", BelowId);
+            builder.AddAttribute(33, "ChildContent", (RenderFragment)(hint => hint.AddContent(34, Hint)));
+            builder.CloseComponent();
         }
 
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

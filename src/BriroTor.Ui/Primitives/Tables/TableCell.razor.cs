@@ -165,15 +165,15 @@ public sealed class TableCell : ComponentBase, IAsyncDisposable
         builder.CloseElement();
     }
 
-    private Task PressAsync(KeyboardEventArgs key)
+    private Task PressAsync(KeyboardEventArgs pressed)
     {
-        if (Width is not { } width || !key.AltKey)
+        if (Width is not { } width || !pressed.AltKey)
         {
             return Task.CompletedTask;
         }
 
         // Only Alt with Left or Right moves the width, by 16 px; any other key yields no step.
-        int? step = key.Key switch
+        int? step = pressed.Key switch
         {
             "ArrowRight" => WidthStep,
             "ArrowLeft" => -WidthStep,

@@ -26,7 +26,7 @@ namespace BriroTor.Ui.Screens.Cluster;
 /// The cluster's own tree: topics, consumer groups and brokers.
 /// </summary>
 /// <remarks>
-/// Explorer is the shell phrase (Main Window Reference, §3.1), and the
+/// Explorer is the shell phrase, and the
 /// docked panel title reads it. The component stays named for the screen it
 /// is. Tooling names apart too: <c>cluster-tree</c>, <c>cluster-filter</c>,
 /// <c>cluster-context-menu</c> and the confirmation titles.
@@ -46,7 +46,7 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
 
     /// <summary>
     /// How long a read may take before the tree gets a loader inside the
-    /// old one (Main Window Reference, §3.1).
+    /// old one.
     /// </summary>
     /// <remarks>
     /// Under the threshold a slow broker never flashes one: the answer
@@ -157,7 +157,7 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
     public EventCallback<bool> ShowInternalTopicsChanged { get; set; }
 
     /// <summary>
-    /// The path down to the selected node (kb §3 and its item 3):
+    /// The path down to the selected node:
     /// nothing selected, one level, or two. Empty when nothing is
     /// selected.
     /// </summary>
@@ -204,16 +204,16 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
 
     /// <summary>
     /// A topic was deleted, so whatever the shell shows for that topic can
-    /// stop looking at what is gone (§3.2).
+    /// stop looking at what is gone.
     /// </summary>
     [Parameter]
     public EventCallback<string> OnTopicDeleted { get; set; }
 
-    /// <summary>A topic was purged (§3.2).</summary>
+    /// <summary>A topic was purged.</summary>
     [Parameter]
     public EventCallback<string> OnTopicPurged { get; set; }
 
-    /// <summary>A topic was renamed (§3.2).</summary>
+    /// <summary>A topic was renamed.</summary>
     [Parameter]
     public EventCallback<TopicRename> OnTopicRenamed { get; set; }
 
@@ -239,14 +239,13 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
     private readonly CancellationTokenSource _leaving = new();
 
     /// <summary>
-    /// Unique: nearly every part of this surface must be findable (tooling
-    /// naming rule). Falls back to the historical id so a mount without a
+    /// Unique: nearly every part of this surface must be findable. Falls back to the historical id so a mount without a
     /// window id still works.
     /// </summary>
     private string TheTree => Id is null ? "cluster-tree" : $"{Id}-tree";
 
     /// <summary>
-    /// Unique for the same reason (tooling naming rule): two windows open at
+    /// Unique for the same reason: two windows open at
     /// once is the ordinary case here, not a corner case.
     /// </summary>
     private string TheFilter => Id is null ? "cluster-filter" : $"{Id}-filter";
@@ -255,8 +254,8 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
 
     /// <summary>
     /// What the Filter box keeps: branch names that hold a match and every
-    /// row under one, case-insensitive substring (Main Window Reference
-    /// §3.1; the field's own note). Empty shows everything.
+    /// row under one, case-insensitive substring (the field's own note). Empty
+    /// shows everything.
     /// </summary>
     private string _filter = string.Empty;
 
@@ -396,8 +395,7 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
     /// <summary>
     /// <c>47 hidden</c> and <c>1 hidden</c> beat the opaque <c>+47</c> the
     /// neighbouring tools print: a number with no subject is a puzzle some
-    /// users refuse to solve (Main Window Reference note on
-    /// <c>Explorer_HiddenMany</c>).
+    /// users refuse to solve (the note on <c>Explorer_HiddenMany</c>).
     /// </summary>
     /// <remarks>
     /// Counts against the full set, not against what is shown: the

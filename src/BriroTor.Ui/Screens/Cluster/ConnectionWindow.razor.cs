@@ -123,7 +123,7 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     {
         get
         {
-            var limits = ToolWindowSizing.ClusterExplorerUnmeasured((ExplorerSide)(int)_placement);
+            var limits = ToolWindowSizing.ClusterExplorerUnmeasured((ExplorerSide)_placement);
             return _area is { } area
                 ? limits with { Maximum = Math.Max(limits.Minimum, area - EditorRoom) }
                 : limits;
@@ -260,16 +260,16 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
             : new[] { (saved.Tabs, saved.Selected) };
 
         IReadOnlyList<TopicView>? topics = null;
-        if (groups.Any(group => group.Item1.Any(tab => tab.Kind == SessionTabKind.Topic)))
+        if (groups.Any(group => group.Tabs.Any(tab => tab.Kind == SessionTabKind.Topic)))
         {
             topics = (await Dispatcher.QueryAsync(new ListTopics(id), _leaving.Token)).Topics;
         }
 
         var reopened = groups.Select(group =>
         {
-            var tabs = group.Item1.Select(tab => TabOf(tab, topics)).ToList();
+            var tabs = group.Tabs.Select(tab => TabOf(tab, topics)).ToList();
             // The selection is kept by key, so dropping a gone topic never moves it onto another tab.
-            var selected = group.Item2 is { } at && at >= 0 && at < tabs.Count ? tabs[at]?.Key : null;
+            var selected = group.Selected is { } at && at >= 0 && at < tabs.Count ? tabs[at]?.Key : null;
             return ((IReadOnlyList<OpenTab>)[.. tabs.OfType<OpenTab>()], selected);
         }).ToList();
 
@@ -281,8 +281,8 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
     // The explorer's place and sizes, the editor's split, the internal topics and the columns as left.
     private void Lay(WindowLayoutView layout)
     {
-        _placement = (ToolWindowPlacement)(int)layout.ExplorerSide;
-        _dockSide = (ToolWindowPlacement)(int)layout.DockSide;
+        _placement = (ToolWindowPlacement)layout.ExplorerSide;
+        _dockSide = (ToolWindowPlacement)layout.DockSide;
         _width = layout.ExplorerWidth;
         _height = layout.ExplorerHeight;
         _floating = layout.Floating ?? _floating;
@@ -381,8 +381,8 @@ public sealed partial class ConnectionWindow : ComponentBase, IDisposable
         {
             ExplorerWidth = _width,
             ExplorerHeight = _height,
-            ExplorerSide = (ExplorerSide)(int)_placement,
-            DockSide = (ExplorerSide)(int)_dockSide,
+            ExplorerSide = (ExplorerSide)_placement,
+            DockSide = (ExplorerSide)_dockSide,
             Floating = _floating,
             EditorSplit = _split,
             ShowInternalTopics = _showInternal,

@@ -94,7 +94,7 @@ public sealed class MessageTab : ComponentBase, IDisposable
     {
         _refusal = answer.Refusal;
 
-        // A Stopped refusal without a message keeps the message already shown, while the refusal
+        // A TimedOut refusal without a message keeps the message already shown, while the refusal
         // is still recorded.
         if (answer.Message is null && answer.Refusal?.Reason is MessageRefusalReason.TimedOut)
         {

@@ -164,11 +164,11 @@ public sealed class TopicConfig : ComponentBase, IDisposable
     private Task CommitAsync(ConfigEdit edit)
     {
         // The value about to be overwritten, as last read.
-        string? kafkafied = _answer?.Entries?.FirstOrDefault(entry => entry.Name == edit.Name)?.Value;
+        string? currentValue = _answer?.Entries?.FirstOrDefault(entry => entry.Name == edit.Name)?.Value;
 
         // The comparison uses the value as last read. With no answer yet, or no entry by that
         // name, the current value passed in is null.
-        if (ConfigRisk.ErasesSooner(edit.Name, kafkafied, edit.Value))
+        if (ConfigRisk.ErasesSooner(edit.Name, currentValue, edit.Value))
         {
             // Nothing is sent yet. The edit is parked here and the warning renders from it, so the
             // change is sent only by ApplyAsync, and KeepConfig discards it.

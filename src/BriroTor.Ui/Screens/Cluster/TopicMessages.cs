@@ -53,7 +53,7 @@ public sealed partial class TopicMessages : ComponentBase, IDisposable
     private string _partition = AllPartitions;
     private ReadFrom _from;
     private string _value = string.Empty;
-    private int _limit = 100;
+    private int _limit = ReadLimits.Default;
 
     private MessageRefusalReason? _invalid;
     private TextField? _field;
@@ -617,7 +617,7 @@ public sealed partial class TopicMessages : ComponentBase, IDisposable
             // When the end is reached, the Next button is linked to the end hint by EndId, so
             // assistive technology explains why it is disabled.
             builder.AddComponentParameter(128, "aria-describedby", _ended ? EndId : null);
-            builder.AddComponentParameter(129, "OnClick", EventCallback.Factory.Create(this, (Func<Task>)ReadNextAsync));
+            builder.AddComponentParameter(129, "OnClick", EventCallback.Factory.Create(this, ReadNextAsync));
             builder.CloseComponent();
 
             builder.CloseElement();

@@ -187,8 +187,8 @@ public sealed class ProduceDialog : ComponentBase {
             content.AddComponentParameter(20, "ValueChanged", EventCallback.Factory.Create<string>(this, TypeValue));
             content.AddComponentParameter(21, "ValueError", ValueError);
             content.AddComponentParameter(22, "Refusal", ClusterRefusal);
-            // The form is disabled while a send is in flight, and line 187 disables the submit
-            // button the same way.
+            // The form is disabled while a send is in flight, and the submit button below is
+            // disabled the same way.
             content.AddComponentParameter(23, "Disabled", _producing);
             content.AddComponentParameter(24, "OnSubmit", EventCallback.Factory.Create(this, ProduceAsync));
             // This capture gives OnAfterRenderAsync the composer it needs to move focus.
