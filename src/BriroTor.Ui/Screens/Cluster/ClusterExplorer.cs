@@ -81,8 +81,8 @@ public sealed class ClusterExplorer : ComponentBase, IDisposable
 
     /// <summary>
     /// Copy actions. Same keys for every row kind: what a row's Copy copies
-    /// is the right-clicked row's own text, not its heading (Main Window
-    /// Reference, §3.2). Copying the heading is what the style's
+    /// is the right-clicked row's own text, not its heading. Copying the
+    /// heading is what the style's
     /// <c>copy</c> with no value does, and it is how a broker's address ended
     /// up on the clipboard as "Broker 1".
     /// </summary>
