@@ -1,5 +1,7 @@
 using System.Globalization;
 using BriroTor.Application.DependencyInjection;
+using BriroTor.Application.Settings;
+using BriroTor.Domain.Settings;
 using BriroTor.Infrastructure.DependencyInjection;
 using Jalronor.Sdk.Desktop.DependencyInjection;
 using Jalronor.Sdk.Localization.Cultures;
@@ -14,7 +16,7 @@ namespace BriroTor.Tests;
 public sealed class StoredCultureTests
 {
     [Fact]
-    public async Task A_culture_written_through_the_settings_store_is_applied_at_start()
+    public async Task A_culture_written_through_the_settings_store_keeps_the_other_settings_and_is_applied_at_start()
     {
         await using var services = new ServiceCollection()
             .AddLogging()
@@ -24,7 +26,10 @@ public sealed class StoredCultureTests
             .AddJalronorLocalization()
             .AddJalronorStoredCulture()
             .BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true });
+        var settings = services.GetRequiredService<IAppSettingsRepository>();
+        await settings.SaveAsync(AppSettings.Of(AppTheme.Dark, AppDensity.Compact, null, AppUpdateChannel.Beta), default);
         await services.GetRequiredService<ICultureStore>().WriteAsync("pt-BR");
+        Assert.Equal(AppSettings.Of(AppTheme.Dark, AppDensity.Compact, "pt-BR", AppUpdateChannel.Beta), await settings.GetAsync(default));
         var (culture, uiCulture) = (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture);
         try
         {

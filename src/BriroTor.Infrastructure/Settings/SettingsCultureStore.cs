@@ -6,7 +6,7 @@ namespace BriroTor.Infrastructure.Settings;
 
 /// <summary>
 /// The culture of Garvotec in the settings file — the <see cref="ICultureStore"/> the localization
-/// reads and writes. Writing keeps the theme and the density of the settings as they are.
+/// reads and writes. Writing keeps the theme, the density and the update channel of the settings as they are.
 /// </summary>
 public sealed class SettingsCultureStore : ICultureStore
 {
@@ -26,10 +26,11 @@ public sealed class SettingsCultureStore : ICultureStore
 
     public async ValueTask WriteAsync(string cultureName, CancellationToken cancellationToken = default)
     {
-        // The current settings are read first so that the theme and the density are carried into
-        // the save.
+        // The current settings are read first so that the theme, the density and the update channel
+        // are carried into the save.
         var current = await _settings.GetAsync(cancellationToken).ConfigureAwait(false);
         await _settings.SaveAsync(
-            AppSettings.Of(current.Theme, current.Density, cultureName), cancellationToken).ConfigureAwait(false);
+            AppSettings.Of(current.Theme, current.Density, cultureName, current.UpdateChannel),
+            cancellationToken).ConfigureAwait(false);
     }
 }
